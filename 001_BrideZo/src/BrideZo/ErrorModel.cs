@@ -1,0 +1,9 @@
+using System;
+
+namespace BrideZo
+{
+    class ErrorModel
+    {
+        public Exception errorInfo { get; set; }
+    }
+}

@@ -1,0 +1,23 @@
+using MaterialDesignThemes.Wpf;
+using Microsoft.Win32;
+using MaterialDesignColors.WpfExample.Domain;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace BrideZo
+{
+    /// <summary>
+    /// Interaction logic for PDFUnlockView.xaml
+    /// </summary>
+    public partial class PDFUnlockView : Window
+    {
+        /// <summary>
+        /// Each window creates its own view model, and the XAML bindings resolve against it.
+        /// </summary>
+        public PDFUnlockView()
+        {
+            InitializeComponent();
+            this.DataContext = new PDFUnlockViewModel();
+        }
+    }
+}

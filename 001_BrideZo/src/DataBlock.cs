@@ -1,0 +1,15 @@
+using System;
+
+internal sealed class DataBlock
+{
+    public byte[] Data;
+    public int Offset;
+    public int Length;
+    /// <summary>
+    /// Set in UTC when the object is constructed, one tick after the current time.
+    /// </summary>
+    public DateTime ts = DateTime.UtcNow.AddTicks(1L);
+    public DataBlock()
+    {
+    }
+}

@@ -1,0 +1,115 @@
+using System;
+
+/// <summary>
+/// Float value node. The base receives type code 3, which is also the code that copies another
+/// FloatItem directly.
+/// </summary>
+internal sealed class FloatItem : ValueBase
+{
+    #region Private Fields
+
+    private float singleValue;
+
+    #endregion Private Fields
+
+    #region Public Constructors
+
+    public FloatItem() : base(3)
+    {
+    }
+
+    #endregion Public Constructors
+
+    #region Public Methods
+
+    public float GetValue()
+    {
+        return singleValue;
+    }
+
+    public void SetValue(float value)
+    {
+        singleValue = value;
+    }
+
+    #endregion Public Methods
+
+    #region Accessors
+
+    [System.Runtime.CompilerServices.SpecialName]
+    public override object __n66d7df92ca7cf2fabf4a9c82()
+    {
+        return GetValue();
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    public override void __n66d7df92ca7cf2fabf4a9c82(object value)
+    {
+        // Convert.ToSingle accepts any IConvertible and turns null into 0.
+        SetValue(System.Convert.ToSingle(value));
+    }
+
+    #endregion Accessors
+
+    #region Other
+
+    public override ValueBase CreateCopy()
+    {
+        FloatItem floatItem = new FloatItem();
+        floatItem.SetValue(singleValue);
+        floatItem.cjb(ema());
+        return floatItem;
+    }
+
+    public override ValueBase __n66d7df92ca7cf2fabf4a9c82(ValueBase other)
+    {
+        // This runs before the switch, so an unsupported type code throws after it has already
+        // been applied.
+        cjb(other.ema());
+        switch (other.cjb())
+        {
+            case 3:
+                singleValue = ((FloatItem)other).GetValue();
+                break;
+            case 23:
+                // Casting to float can lose precision for large 64-bit integers and for doubles.
+                singleValue = (float)((LongValue)other).cjy();
+                break;
+            case 18:
+                singleValue = (float)((ShortDataValue)other).Value();
+                break;
+            case 12:
+                singleValue = (float)((UIntValue)other).btm();
+                break;
+            case 6:
+                singleValue = (float)((LongValue2)other).GetValue();
+                break;
+            case 19:
+                singleValue = (float)((SByteValueNode)other).GetSByteValue();
+                break;
+            case 25:
+                singleValue = (float)((UInt16Value)other).GetValue();
+                break;
+            case 9:
+                singleValue = (float)((ByteValue)other).clc();
+                break;
+            case 8:
+                singleValue = (float)((UnsignedLongValue)other).Value();
+                break;
+            case 14:
+                singleValue = (float)((DoubleValueNode)other).GetDoubleValue();
+                break;
+            case 2:
+                singleValue = Convert.ToSingle((object)((EnumValueNode)other).GetEnum());
+                break;
+            case 4:
+                singleValue = (float)((ValueNode)other).GetValue();
+                break;
+            default:
+                throw new ArgumentOutOfRangeException();
+        }
+        return this;
+    }
+
+    #endregion Other
+}

@@ -1,0 +1,34 @@
+using System;
+
+internal abstract partial class StreamBase : IDisposable {
+    public abstract bool CanSeek();
+    public abstract void SetPosition(Int64 cPosition);
+    public abstract Int64 Seek2(Int64 cPosition, int cSeekFlags);
+    public abstract void SetPosition2(Int64 cPosition);
+    protected StreamBase() {}
+	/// <summary>
+	/// Dispose routes through here, so overriding Close changes both paths; finalization is
+	/// suppressed once cleanup has run.
+	/// </summary>
+	public virtual void Close() {
+	    Dispose2(true);
+	    GC.SuppressFinalize(this);
+	}
+    public void Dispose() {
+        Close();
+    }
+    protected virtual void Dispose2(bool cIsDisposing) {}
+    public virtual int ReadByte() {
+        byte[] tempBuffer = new byte[1];
+        // Zero bytes read means end of stream and gives -1; otherwise the result is 0 to 255.
+        if (Read(tempBuffer, 0, 1) == 0) {
+            return -1;
+        }
+        return (int)tempBuffer[0];
+    }
+    public virtual void WriteByte(byte cValue) {
+        byte[] tempBuffer = new byte[1];
+        tempBuffer[0] = cValue;
+        Write(tempBuffer, 0, 1);
+    }
+}

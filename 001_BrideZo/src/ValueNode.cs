@@ -1,0 +1,47 @@
+/// <summary>
+/// CopyFrom and Clone copy the stored reference and kind, not the object itself.
+/// </summary>
+internal sealed class ValueNode : ValueBase
+{
+	private object storedValue;
+
+	public ValueNode()
+		: base(4)
+	{
+	}
+
+	public object GetValue()
+	{
+		return storedValue;
+	}
+
+	public void SetValue(object value)
+	{
+		storedValue = value;
+	}
+
+	public override object GetBoxedValue()
+	{
+		return GetValue();
+	}
+
+	public override void SetBoxedValue(object value)
+	{
+		SetValue(value);
+	}
+
+	public override ValueBase CopyFrom(ValueBase other)
+	{
+		SetKind(other.GetKind());
+		SetValue(other.GetBoxedValue());
+		return this;
+	}
+
+	public override ValueBase Clone()
+	{
+		ValueNode clone = new ValueNode();
+		clone.SetValue(storedValue);
+		clone.SetKind(GetKind());
+		return clone;
+	}
+}
