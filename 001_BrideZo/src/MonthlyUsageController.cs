@@ -10,11 +10,12 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using SimpleEncryption;
 using SettingsProvider;
+using Utility = BrideZo.Utility;
 
 
 public class MonthlyUsageController
 {
-    private string ResetFile = Path.Combine(App.gAppDataSettingsFolder, "BrideZo\\aap.bmp");
+    private string ResetFile = Path.Combine(BrideZo.App.gAppDataSettingsFolder, "BrideZo\\aap.bmp");
     private const string SettingName = "APPUpdateUrl";
 
     private void UpdateResetFileTask(string currentUsageJson)
@@ -67,8 +68,8 @@ public class MonthlyUsageController
             model.TotalProcessed = model.TotalProcessed + num;
             string currentUsageJson = JsonConvert.SerializeObject(model);
             currentUsageJson = SimpleEncryption.encryption.EncryptStringAES(currentUsageJson);
-            App.gApplicationSettings.SaveSetting(SettingName, currentUsageJson);
-            App.gApplicationSettings.SaveToDisk();
+            BrideZo.App.gApplicationSettings.SaveSetting(SettingName, currentUsageJson);
+            BrideZo.App.gApplicationSettings.SaveToDisk();
             try
             {
                 Task.Run(() =>
@@ -98,7 +99,7 @@ public class MonthlyUsageController
         {
             string json;
             MonthlyUsageModel monthlyUsage;
-            if (string.IsNullOrEmpty(json = (string)App.gApplicationSettings.GetSetting(SettingName, "")))
+            if (string.IsNullOrEmpty(json = (string)BrideZo.App.gApplicationSettings.GetSetting(SettingName, "")))
             {
                 if (File.Exists(ResetFile))
                 {
@@ -121,12 +122,12 @@ public class MonthlyUsageController
 
                         // Set back to app Settings and save...
                         resetBackup = SimpleEncryption.encryption.EncryptStringAES(resetBackup);
-                        App.gApplicationSettings.SaveSetting(SettingName, resetBackup);
-                        App.gApplicationSettings.SaveToDisk();
+                        BrideZo.App.gApplicationSettings.SaveSetting(SettingName, resetBackup);
+                        BrideZo.App.gApplicationSettings.SaveToDisk();
                     }
                     catch (Exception)
                     {
-                        return new MonthlyUsageModel() { Month = DateTime.Now.Month, TotalProcessed = App.gTotalPDFsAllowed };
+                        return new MonthlyUsageModel() { Month = DateTime.Now.Month, TotalProcessed = BrideZo.App.gTotalPDFsAllowed };
                     }
                 }
                 else
@@ -143,7 +144,7 @@ public class MonthlyUsageController
                     }
                     else
                     {
-                        return new MonthlyUsageModel() { Month = DateTime.Now.Month, TotalProcessed = App.gTotalPDFsAllowed };
+                        return new MonthlyUsageModel() { Month = DateTime.Now.Month, TotalProcessed = BrideZo.App.gTotalPDFsAllowed };
                     }
                 }
             }

@@ -32,7 +32,7 @@ namespace SettingsProvider
         }
 
         /// <summary>Returns the stored value, else defaultValue; with saveDefault a missing key keeps the default.</summary>
-        public object GetSetting(string key, object defaultValue, bool encrypt, bool saveDefault = false)
+        public object GetSetting(string key, object defaultValue, bool encrypt = false, bool saveDefault = false)
         {
             if (!values.TryGetValue(key, out var entry))
             {

@@ -3,7 +3,10 @@ namespace PDFDRM
     using System;
     using System.IO;
     using System.Management;
+    using System.Reflection;
     using System.Security.Principal;
+    using System.Threading.Tasks;
+    using RestSharp;
 
     public class Utility
     {
@@ -34,6 +37,25 @@ namespace PDFDRM
                 Directory.CreateDirectory(path);
 
             return s;
+        }
+
+        /// <summary>
+        /// Asks the update server for the latest build number; true, with that number, when it is
+        /// above the build of the running program. An unreachable server means no update.
+        /// </summary>
+        public async Task<Tuple<bool, string>> isUpdateAvailable(string versionUrl = "https://updates.example/version.xml")
+        {
+            try
+            {
+                var response = await new RestClient(versionUrl).ExecuteAsync(new RestRequest(Method.GET));
+                int.TryParse(response.Content, out int latest);
+                var current = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version.Build;
+                return Tuple.Create(latest > current, response.Content);
+            }
+            catch (Exception)
+            {
+                return Tuple.Create(false, "");
+            }
         }
 
         public static bool isUserAdmin()

@@ -93,9 +93,9 @@ namespace BrideZo
                     // On success, the encrypted machine name becomes a confirmation code and is
                     // copied to the clipboard. Either way the process ends without opening a
                     // window.
+                    gApplicationSettings = BrideZo.Settings.SettingsController.InitializeSettings();
                     if (licenseController.RemoveLicense())
                     {
-                        gApplicationSettings = BrideZo.Settings.SettingsController.InitializeSettings();
                         var message = SimpleEncryption.encryption.EncryptStringAES(Environment.MachineName);
                         Clipboard.SetText(message);
 

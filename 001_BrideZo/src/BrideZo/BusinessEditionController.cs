@@ -1,5 +1,6 @@
 using BrideZo.Data_Access;
 using BrideZo.Models;
+using BusinessUsageModel = CountedRecord;
 using Newtonsoft.Json;
 using PDFDRM;
 using RestSharp;

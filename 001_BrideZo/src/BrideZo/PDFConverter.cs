@@ -86,7 +86,7 @@ namespace BrideZo
                 {
                     // Any failure to read the setting leaves 1. ParallelOptions accepts only
                     // positive values or -1, and 0 makes its setter throw.
-                    maxThreads = (int)LicenseManager.Settings.GetSetting("MaxDegreeOfParallelism", 1, false, true);
+                    maxThreads = (int)LicenseManager.Settings.GetSetting("Maxthreads", 1, false, true);
                 }
                 catch (Exception)
                 {

@@ -209,7 +209,7 @@ namespace BrideZo
             set
             {
                 MonthlyUsageController monthlyUsageController = new MonthlyUsageController();
-                MonthlyUsage monthlyUsage = monthlyUsageController.GetCurrentMonthlyUsage();
+                MonthlyUsageModel monthlyUsage = monthlyUsageController.GetCurrentMonthlyUsage();
                 _totalProcessed = monthlyUsage.TotalProcessed;
             }
         }
@@ -220,13 +220,13 @@ namespace BrideZo
             {
                 // Queries the current month's usage on every read; nothing is cached.
                 MonthlyUsageController monthlyUsageController = new MonthlyUsageController();
-                MonthlyUsage monthlyUsage = monthlyUsageController.GetCurrentMonthlyUsage();
+                MonthlyUsageModel monthlyUsage = monthlyUsageController.GetCurrentMonthlyUsage();
                 return monthlyUsage.TotalProcessed;
             }
             set
             {
                 MonthlyUsageController monthlyUsageController = new MonthlyUsageController();
-                MonthlyUsage monthlyUsage = monthlyUsageController.GetCurrentMonthlyUsage();
+                MonthlyUsageModel monthlyUsage = monthlyUsageController.GetCurrentMonthlyUsage();
                 _totalProcessed = monthlyUsage.TotalProcessed;
             }
         }

@@ -345,7 +345,7 @@ namespace BrideZo
         /// Get response from a POST API call and returns it in string format
         /// </summary>
         /// <returns>Returns response from POST reqeust in string format</returns>
-        public static string MakePostAPICall(string url, string endpoint, Dictionary<string,string> dic, KeyValuePair<string,string> header)
+        public static string MakePostAPICall(string url, string endpoint, Dictionary<string,string> dic, KeyValuePair<string,string> header = default)
         {
             try
             {

@@ -10,7 +10,7 @@ namespace App.Windows
     /// Viewer that never offers Save As and prints only after SetPrintAllowed(true); printing
     /// starts disabled.
     /// </summary>
-    public sealed class RestrictedPdfViewer : PdfViewerControl
+    public class RestrictedPdfViewer : PdfViewerControl
     {
         bool printAllowed;
         DevExpress.Mvvm.DelegateCommand printCommand;

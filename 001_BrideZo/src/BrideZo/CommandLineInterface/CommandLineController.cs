@@ -83,7 +83,7 @@ namespace BrideZo.CommandLineInterface
         public void invokeExternalProcess(string[] files, Dictionary<String, String> dict, String pageRanges, Boolean strikethrough, Boolean underline, string outputFolder)
         {
             // Reads the "MaximumProcs" setting, with 10 as the default.
-            int maxProcesses = Convert.ToInt32(App.gApplicationSettings.GetSetting("MaximumProcs", 10, false, true));
+            int maxProcesses = Convert.ToInt32(App.gApplicationSettings.GetSetting("Maxthreads", 10, false, true));
             Queue<String> filesQueue = new Queue<string>();
             foreach (var file in files)
             {

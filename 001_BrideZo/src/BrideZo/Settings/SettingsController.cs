@@ -54,9 +54,9 @@ namespace BrideZo.Settings
                 if (!File.Exists(settingsFile))
                 {
                     settings.SaveSetting("AutoUpdateCheck", BrideZo.Properties.Settings.Default.AutoUpdateCheck, false);
-                    settings.SaveSetting("Id", BrideZo.Properties.Settings.Default.ID, false);
+                    settings.SaveSetting("ID", BrideZo.Properties.Settings.Default.ID, false);
                     settings.SaveSetting("IsDarkMode", BrideZo.Properties.Settings.Default.IsDarkMode, false);
-                    settings.SaveSetting("License", BrideZo.Properties.Settings.Default.license, false);
+                    settings.SaveSetting("license", BrideZo.Properties.Settings.Default.license, false);
                     settings.SaveSetting("OpenAfterProcessing", BrideZo.Properties.Settings.Default.OpenAfterProcessing, false);
                     settings.SaveSetting("Palette", BrideZo.Properties.Settings.Default.Palette, false);
                     settings.SaveSetting("Maxthreads", 1, false);
