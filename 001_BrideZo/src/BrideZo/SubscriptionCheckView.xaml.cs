@@ -1,4 +1,3 @@
-using MaterialDesignColors.Recommended;
 using System.Windows;
 using System.Windows.Controls;
 
