@@ -11,6 +11,7 @@ using System.ComponentModel;
 using System.Windows.Input;
 using DevExpress.Pdf;
 using System.Security.Policy;
+using CountryEntry = BrideZo.CountryModel;
 
 public sealed class PurchaseViewModel : INotifyPropertyChanged, IDataErrorInfo
 {

@@ -9,7 +9,6 @@ namespace BrideZo
     using SettingsProvider;
     using System.Windows.Markup;
     using System.Windows.Threading;
-    using PDFdotNetAPI;
 
     /// <summary>
     /// Interaction logic for App.xaml
@@ -71,7 +70,7 @@ namespace BrideZo
             }
         }
 
-        public static SettingsProvider.Settings gApplicationSettings;
+        public static global::SettingsProvider.Settings gApplicationSettings;
         [STAThread]
         static void Main()
         {
@@ -123,14 +122,18 @@ namespace BrideZo
                     jsonString = jsonString.Trim();
                     jsonString = jsonString + "}";
 
+                    gApplicationSettings = BrideZo.Settings.SettingsController.InitializeSettings();
+                    ReadEdition();
                     CommandLineInterface.CommandLineController controller = new CommandLineInterface.CommandLineController();
                     controller.ProcessFindReplaceCommand(jsonString);
 
                     Application.Current.Shutdown();
+                    return;
                 }
                 else if (commandLineArgumentArray[1].ToLower() == "/findreplacewjsonfile")
                 {
                     gApplicationSettings = BrideZo.Settings.SettingsController.InitializeSettings();
+                    ReadEdition();
 
                     if (gApplicationEdition == LICENSE_TYPE_ENUM.STANDARD ||
                         (gApplicationEdition == LICENSE_TYPE_ENUM.TRIAL && gTotalDaysInstalled > 14))
@@ -154,6 +157,7 @@ namespace BrideZo
                     
 
                     Application.Current.Shutdown();
+                    return;
                 }
                 else if(System.IO.File.Exists(commandLineArgumentArray[1]))
                 {
@@ -189,12 +193,7 @@ namespace BrideZo
             else
             {
               
-                // The installed-day count is read only for trial editions; other editions keep 0.
-                App.gApplicationEdition = licenseController.getApplicationEdition();
-                if(App.gApplicationEdition == LICENSE_TYPE_ENUM.TRIAL)
-                {
-                    App.gTotalDaysInstalled = licenseController.getTotalDaysInstalled();
-                } 
+                ReadEdition();
 
 #region License to use Aspose PDF Library
                 // A missing or invalid Aspose license is ignored, and the library then runs
@@ -220,6 +219,19 @@ namespace BrideZo
             gApplicationSettings.SaveToDisk();
         }
 
+
+        /// <summary>
+        /// Reads the licence edition from the settings, which must be loaded first.
+        /// </summary>
+        static void ReadEdition()
+        {
+            // The installed-day count is read only for trial editions; other editions keep 0.
+            App.gApplicationEdition = licenseController.getApplicationEdition();
+            if(App.gApplicationEdition == LICENSE_TYPE_ENUM.TRIAL)
+            {
+                App.gTotalDaysInstalled = licenseController.getTotalDaysInstalled();
+            }
+        }
 
         /// <summary>
         /// The handler is registered before base startup so exceptions from startup handlers are

@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using BuyMorePDFProcessingViewModel = PurchaseViewModel;
 using System.Windows;
 using System.Windows.Navigation;
 

@@ -8,7 +8,6 @@ using MaterialDesignColors.WpfExample.Domain;
 using MaterialDesignThemes.Wpf;
 using Prism.Commands;
 using AutoUpdaterDotNET;
-using DevExpress.Spreadsheet;
 
 namespace BrideZo
 {

@@ -497,9 +497,9 @@ namespace BrideZo
                     else
                     {
                         PayLoadController plc = new PayLoadController();
-                        // Extraction goes through App.SERVERURL. On failure, erm.Reason is shown
+                        // Extracts into a new temporary folder. On failure, erm.Reason is shown
                         // instead of opening the reader.
-                        PDFDRM.ExtractionResultModel erm = plc.ExtractPDF(pdfFileName, App.SERVERURL);
+                        PDFDRM.ExtractionResultModel erm = plc.ExtractPDF(pdfFileName, "");
                         if (erm.Success)
                         {
                             // Set before Read so the reader opens the extracted file in PDFE mode.

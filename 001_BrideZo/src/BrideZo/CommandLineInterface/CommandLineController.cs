@@ -82,7 +82,7 @@ namespace BrideZo.CommandLineInterface
         /// </summary>
         public void invokeExternalProcess(string[] files, Dictionary<String, String> dict, String pageRanges, Boolean strikethrough, Boolean underline, string outputFolder)
         {
-            // Reads the "MaximumProcs" setting, with 10 as the default.
+            // Reads the "Maxthreads" setting, with 10 as the default.
             int maxProcesses = Convert.ToInt32(App.gApplicationSettings.GetSetting("Maxthreads", 10, false, true));
             Queue<String> filesQueue = new Queue<string>();
             foreach (var file in files)
@@ -372,7 +372,7 @@ namespace BrideZo.CommandLineInterface
                         }
                     }
 
-                PDFUtility pdfUtil = new PDFUtility(showViewer: true);
+                PDFUtility pdfUtil = new PDFUtility();
                 int maxMatches = 99999;
                 int totalMatchCount = 0;
                 string outputFolder = model.outputFolder;
@@ -445,7 +445,7 @@ namespace BrideZo.CommandLineInterface
                         }
                     }
 
-                PDFUtility pdfUtil = new PDFUtility(showViewer: true);
+                PDFUtility pdfUtil = new PDFUtility();
                 int maxMatches = 99999;
                 int totalMatchCount = 0;
                 string outputFolder = model.outputFolder;

@@ -1,16 +1,16 @@
 using System.Windows;
 
-namespace App.Windows
+namespace BrideZo
 {
-	public sealed partial class SettingDialogWindow : Window
+	public sealed partial class ExpiryPitchView : Window
 	{
-		public SettingDialogWindow()
+		public ExpiryPitchView()
 		{
 			InitializeComponent();
 			DataContext = new DialogViewModel();
 		}
 
-		public System.Windows.Forms.DialogResult ShowAsDialog()
+		public System.Windows.Forms.DialogResult ShowPitch()
 		{
 			ShowDialog();
 			// Always reports OK, whether closed by the button or the window frame.
@@ -21,5 +21,10 @@ namespace App.Windows
 		{
 			Close();
 		}
+	}
+
+	/// <summary>The pitch window's data context; its view binds nothing.</summary>
+	internal sealed class DialogViewModel
+	{
 	}
 }
