@@ -183,6 +183,7 @@ namespace BrideZo
                         context.FindReplaceDict.Add(frs.Find, frs.ReplaceWith);
                     }
                 });
+                context.validateAll();
             }
         }
     }

@@ -12,10 +12,10 @@ namespace BrideZo
     public partial class KeyValueInputWindow : Window
     {
         /// <summary>
-        /// Set only by the Cancel button, which Escape also triggers because the markup marks it
-        /// IsCancel.
+        /// Starts true so that any close other than OK, including the title bar button and Escape
+        /// (the markup marks Cancel IsCancel), counts as a cancel.
         /// </summary>
-        bool IsCancel = false;
+        bool IsCancel = true;
 
         public KeyValueInputWindow()
         {
@@ -48,6 +48,7 @@ namespace BrideZo
                 System.Windows.MessageBox.Show("Please provide the required values","BrideZo",MessageBoxButton.OK,MessageBoxImage.Exclamation);
                 return;
             }
+            IsCancel = false;
             Close();
         }
 

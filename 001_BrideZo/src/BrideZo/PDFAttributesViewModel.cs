@@ -219,7 +219,7 @@ namespace BrideZo
 
         private void browseForPDF(object context)
         {
-            string file = Utility.browseToOpenPDFFile("Select PDF file to modify");
+            string file = Utility.browseToOpenPDFFile("Select PDF file to modify", false);
 
             if (!string.IsNullOrEmpty(file))
             {
@@ -228,7 +228,7 @@ namespace BrideZo
 
                 // Fills every field from the chosen file, so a later run writes back whatever was
                 // not edited.
-                PDFUtility utility = new PDFUtility(useGnostice: false);
+                PDFUtility utility = new PDFUtility(false);
                 PDFUtility.PDFAttributes attrib = utility.getPDFAttributes(file);
                 title = attrib.title;
                 author = attrib.author;
@@ -265,7 +265,7 @@ namespace BrideZo
         {
             // Set before any work so the busy indicator covers the background run.
             IsProcessing = true;
-            PDFUtility utility = new PDFUtility(useGnostice: false);
+            PDFUtility utility = new PDFUtility(false);
 
             PDFUtility.PDFAttributes attributes = new PDFUtility.PDFAttributes()
             {

@@ -225,7 +225,7 @@ namespace BrideZo
 
         private void browsePDF(object context)
         {
-            string file = Utility.browseToOpenPDFFile("Please select a PDF file to compress");
+            string file = Utility.browseToOpenPDFFile("Please select a PDF file to compress", false);
 
             if (!string.IsNullOrEmpty(file))
             {
@@ -246,7 +246,7 @@ namespace BrideZo
         {
             IsProcessing = true;
 
-            PDFUtility util = new PDFUtility(useGnostice: false);
+            PDFUtility util = new PDFUtility(false);
             // Sizes feed the percentage message only. For wildcards originalSize stays 0 and no
             // percentage is shown.
             double newSize = 0;
@@ -329,12 +329,10 @@ namespace BrideZo
                 }
 
 
-
-                // Cleared only after the user dismisses the message.
-                IsProcessing = false;
-
-
             }
+            // Cleared only after the user dismisses the message, or at once when nothing was
+            // compressed.
+            IsProcessing = false;
         }
 
         private bool FuncToEvaluate(object context)

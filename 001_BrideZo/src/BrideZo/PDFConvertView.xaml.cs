@@ -95,7 +95,7 @@ namespace BrideZo
         {
             var chip = (Chip)sender;
             var inputBox = new InputBoxView();
-            string fileName = inputBox.InputBox("Add Wildcards to File name", "Please enter the file name with wild cards", defaultValue: chip.Content.ToString());
+            string fileName = inputBox.InputBox("Add Wildcards to File name", "Please enter the file name with wild cards", initialValue: chip.Content.ToString());
             if (!string.IsNullOrEmpty(fileName))
             {
                 string file = Path.Combine(Path.GetDirectoryName(chip.Tag.ToString()), fileName);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using App.Windows;
 using Aspose.Pdf;
 using Aspose.Pdf.Devices;
 using Aspose.Pdf.Text;
@@ -31,7 +30,7 @@ namespace BrideZo
         }
 
         /// <summary>
-        /// Forwarded to every PdfProcessor this class creates.
+        /// Forwarded to every PDFUtility this class creates.
         /// </summary>
         public bool IsAPICall;
 
@@ -42,9 +41,9 @@ namespace BrideZo
         }
 
         /// <summary>
-        /// Runs one conversion for every file that passes PdfProcessor.CheckAccess and returns
+        /// Runs one conversion for every file that passes PDFUtility.preprocessPDF and returns
         /// (true, output path), or (false, every error message joined by newlines) if any file
-        /// failed. A file skipped by CheckAccess is neither converted nor reported.
+        /// failed. A file skipped by preprocessPDF is neither converted nor reported.
         /// </summary>
         public Tuple<bool, string> convertPDFsToFormat(FORMAT_ENUM format, List<string> files, string outputFolder,
             bool useZip = false, string pageRange = "")
@@ -56,7 +55,7 @@ namespace BrideZo
             var errs = new List<string>();
             var isSplit = false;
 
-            var pmp = new PdfProcessor(IsAPICall);
+            var pmp = new PDFUtility(IsAPICall);
 
             foreach (var fl in files)
             {
@@ -65,8 +64,8 @@ namespace BrideZo
                 {
                     // The password is filled in through ref and stored under the file's path,
                     // because each conversion looks up its password by that path. A file for which
-                    // CheckAccess returns false is dropped silently.
-                    if (pmp.CheckAccess(fl, ref pass))
+                    // preprocessPDF returns false is dropped silently.
+                    if (pmp.preprocessPDF(fl, ref pass))
                     {
                         ProcessedFiles.Add(fl, pass);
                         LockedFiles.Add(fl);
@@ -86,7 +85,7 @@ namespace BrideZo
                 {
                     // Any failure to read the setting leaves 1. ParallelOptions accepts only
                     // positive values or -1, and 0 makes its setter throw.
-                    maxThreads = (int)LicenseManager.Settings.GetSetting("Maxthreads", 1, false, true);
+                    maxThreads = (int)App.gApplicationSettings.GetSetting("Maxthreads", 1, false, true);
                 }
                 catch (Exception)
                 {
@@ -98,12 +97,12 @@ namespace BrideZo
                 if (!string.IsNullOrEmpty(pageRange))
                 {
                     isSplit = true;
-                    var splitter = new PdfProcessor(IsAPICall);
+                    var splitter = new PDFUtility(IsAPICall);
                     foreach (var lf in LockedFiles)
                     {
                         // Blocks on the split. A failure comes back as an AggregateException and
                         // is handled by the outer catch.
-                        var parts = splitter.SplitRangesAsync(lf, pageRange, lf).Result;
+                        var parts = splitter.SplitPDFByRange(lf, pageRange, lf).Result;
                         var password = ProcessedFiles[lf];
                         parts.ForEach(p =>
                         {
@@ -304,7 +303,7 @@ namespace BrideZo
                     Directory.CreateDirectory(userFolder);
                     var epubFileName = Path.Combine(userFolder,
                         Path.GetFileNameWithoutExtension(file) + ".zip");
-                    AppUtilities.ZipDirectory(newOutputFolder, epubFileName);
+                    Utility.zipDirectory(newOutputFolder, epubFileName);
                     return epubFileName;
                 }
             }
@@ -316,7 +315,7 @@ namespace BrideZo
         {
             string outputFileName;
             // Pages are rendered at the screen's DPI, so image size follows the display setting.
-            var dpii = AppUtilities.GetScreenDpi();
+            var dpii = Utility.getDPI();
             var tempPath = Environment.GetEnvironmentVariable("TEMP");
 
             using (var pdfDocument = new Document(file, password))
@@ -340,7 +339,7 @@ namespace BrideZo
                     outputFiles.Add(outputFileName);
                 }
 
-                var joinedImage = AppUtilities.MergeImagesToJpeg(outputFiles);
+                var joinedImage = Utility.CombineImages(outputFiles);
 
                 var resultPath = Path.Combine(outputFolder, Path.GetFileNameWithoutExtension(file) + ".jpg");
                 // File.Move fails when the target exists, so an earlier output is removed first.
@@ -358,7 +357,7 @@ namespace BrideZo
         private string convertPDFToPng(string file, string outputFolder, string password = "")
         {
             string outputFileName;
-            var dpii = AppUtilities.GetScreenDpi();
+            var dpii = Utility.getDPI();
             var tempPath = Environment.GetEnvironmentVariable("TEMP");
 
             using (var pdfDocument = new Document(file, password))
@@ -385,7 +384,7 @@ namespace BrideZo
                     outputFiles.Add(outputFileName);
                 }
 
-                var joinedImage = AppUtilities.MergeImagesToJpeg(outputFiles);
+                var joinedImage = Utility.CombineImages(outputFiles);
 
 
                 var resultPath = Path.Combine(outputFolder, Path.GetFileNameWithoutExtension(file) + ".png");
@@ -419,7 +418,7 @@ namespace BrideZo
                 Directory.CreateDirectory(userFolder);
                 var epubFileName = Path.Combine(userFolder,
                     Path.GetFileNameWithoutExtension(file) + ".zip");
-                AppUtilities.ZipDirectory(outputFolder, epubFileName);
+                Utility.zipDirectory(outputFolder, epubFileName);
                 return epubFileName;
             }
 

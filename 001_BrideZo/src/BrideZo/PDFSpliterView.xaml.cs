@@ -184,7 +184,7 @@ namespace BrideZo
                     this.splitHint = "Save split file as (page range will be appended)";
                 }
 
-                OnPropertyChanged("saveFileTemplate");
+                OnPropertyChanged("saveFileName");
                 OnPropertyChanged("useSelectionAsFileName");
             }
         }
@@ -339,7 +339,7 @@ namespace BrideZo
             }
         }
 
-        public PDFSplitViewModel(string filetosplit)
+        public PDFSplitViewModel(string filetosplit) : this()
         {
             // This goes through the setter. Passing "" when the field already holds "" returns
             // early, so the page count is not read and _totalPages keeps its initial value until a
@@ -654,6 +654,8 @@ namespace BrideZo
                 //error processing file
                 return;
             }
+            // The extraction calls below read pdfPassword, so keep the password preprocessPDF asked for.
+            this.pdfPassword = asPDFFilePassword;
 
             IsProcessing = true;
 
@@ -779,7 +781,7 @@ namespace BrideZo
 
                 //extract pages based on pattern
                 await Task.Run(() => util.SplitPDFByTextPositionAndPattern(this.fileToSplit, finalFile, this.selectedCordinates, 
-                                                            this.textPattern, useregex:true, this.useSelectionAsFileName));
+                                                            this.textPattern, matchCase:true, this.useSelectionAsFileName));
             }
             else
             {

@@ -320,8 +320,6 @@ namespace BrideZo
 
                 _fontDetailsString = value;
                 OnPropertyChanged("fontDetailsString");
-                // Raises a second name so bindings that use fontDetails also refresh.
-                OnPropertyChanged("fontDetails");
             }
 
             get
@@ -509,8 +507,9 @@ namespace BrideZo
                     foreach (var fileName in fileNames)
                     {
                        // Every matched file gets the same caption, image, position, angle, font
-                       // and colour. output is overwritten on each pass.
-                       temp = utility.addWaterMark(fileName, this.caption, this.imageFile, stampType, this.stampType, this.vAlignment, this.hAlignment, this.selectedAngle, this.selectedFont, this.selectedFontColor, out output);
+                       // and colour. output is cleared on each pass: a set path is where the text stamp goes.
+                       output = "";
+                       temp = utility.addWaterMark(fileName, this.caption, this.imageFile, stampType, this.stampType, this.vAlignment, this.hAlignment, this.selectedAngle, this.selectedFont, this.selectedFontColor, ref output);
                     }
 
                     return temp;
@@ -520,7 +519,7 @@ namespace BrideZo
             {
                 toReturn = await Task.Run<bool>(() =>
                 {
-                    return utility.addWaterMark(this.fileToStamp, this.caption, this.imageFile, stampType, this.stampType, this.vAlignment, this.hAlignment, this.selectedAngle, this.selectedFont, this.selectedFontColor, out output);
+                    return utility.addWaterMark(this.fileToStamp, this.caption, this.imageFile, stampType, this.stampType, this.vAlignment, this.hAlignment, this.selectedAngle, this.selectedFont, this.selectedFontColor, ref output);
                 });
             }
 

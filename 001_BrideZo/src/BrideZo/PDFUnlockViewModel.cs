@@ -197,6 +197,7 @@ namespace BrideZo
            
             PDFUtility unlocker = new PDFUtility(false);
             string output = "";
+            bool unlocked = false;
 
             await Task.Run(() =>
             {
@@ -215,17 +216,18 @@ namespace BrideZo
                     {
                         // Every matched file is unlocked with the same owner password, and output
                         // is overwritten on each pass.
-                        unlocker.unlockPDF(fileName, this.ownerPassword, out output);
+                        unlocked = unlocker.unlockPDF(fileName, this.ownerPassword, ref output);
                     }
 
-                    // Returns from the lambda only. The awaiting method then continues to the
-                    // dialog below.
+                    // Returns from the lambda only. The awaiting method then continues below,
+                    // where the dialog shows only if the last file was unlocked.
                     return;
                 }
 
-                unlocker.unlockPDF(this.selectedFile, this.ownerPassword, out output);
+                unlocked = unlocker.unlockPDF(this.selectedFile, this.ownerPassword, ref output);
             });
 
+            if (unlocked)
             await DialogHost.Show(new SampleMessageDialog { Message = { Text = "PDF protection removed successfully!" } }, "RootDialog");
 
             this.IsProcessing = false;

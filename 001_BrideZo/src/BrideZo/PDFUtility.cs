@@ -17,7 +17,6 @@ using Aspose.Pdf.Facades;
 using DevExpress.Xpf.DocumentViewer;
 using DevExpress.Xpf.PdfViewer;
 using iTextSharp.text;
-using iTextSharp.text.io;
 using iTextSharp.text.pdf;
 using IOPath = System.IO.Path;
 using PDFDRM;

@@ -378,9 +378,10 @@ namespace BrideZo
 
             List<bool> results = new List<bool>();
 
-            // Parallel.ForEach returns only when all files are done. Results go into a plain List,
-            // so each add is locked.
-            Parallel.ForEach(files, po, file =>
+            // Parallel.ForEach returns only when all files are done; it runs off the UI thread so
+            // password prompts that preprocessPDF sends to the dispatcher can show. Results go
+            // into a plain List, so each add is locked.
+            await Task.Run(() => Parallel.ForEach(files, po, file =>
             {
                 string errorMessage = "";
                 // _totalPages comes from the previewed file and bounds the range for every matched
@@ -390,7 +391,7 @@ namespace BrideZo
                 {
                     results.Add(result);
                 }
-            });
+            }));
 
             isProcessing = false;
 

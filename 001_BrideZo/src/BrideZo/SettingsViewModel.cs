@@ -46,7 +46,7 @@ namespace BrideZo
                 if (value == Convert.ToBoolean(App.gApplicationSettings.GetSetting("UseCustomBackground", true, false, false))) return;
                 this._useCustomBackground = value;
                 App.gApplicationSettings.SaveSetting("UseCustomBackground", value, false);
-                this.OnPropertyChanged("UseCustomBackground");
+                this.OnPropertyChanged("useCustomBackground");
             }
         }
         private string _backgroundImage = "";
@@ -61,7 +61,7 @@ namespace BrideZo
             {
                 if(value == (string)App.gApplicationSettings.GetSetting("BackgroundImage", true, false, false)) return;
                 App.gApplicationSettings.SaveSetting("BackgroundImage", value, false);
-                this.OnPropertyChanged("BackgroundImage");
+                this.OnPropertyChanged("backgroundImage");
             }
         }
 

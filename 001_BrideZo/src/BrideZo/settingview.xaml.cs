@@ -5,7 +5,6 @@ namespace BrideZo
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Media.Imaging;
-    using BrideZo.Model;
     using System.ComponentModel;
     using System.IO;
     using System.Windows.Input;

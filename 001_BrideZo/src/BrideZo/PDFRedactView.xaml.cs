@@ -6,17 +6,17 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Chip = MaterialDesignThemes.Wpf.Chip;
 
-namespace App.Windows
+namespace BrideZo
 {
-    public sealed partial class SearchTermsWindow : Window, IComponentConnector
+    public sealed partial class PDFRedactView : Window, IComponentConnector
     {
         private Chip add_chip;
 
         #region Constructor
-        public SearchTermsWindow()
+        public PDFRedactView()
         {
             this.InitializeComponent();
-            this.DataContext = new PdfSearchViewModel();
+            this.DataContext = new PDFRedactViewModel();
             this.Add_button();
         }
         #endregion
@@ -51,23 +51,23 @@ namespace App.Windows
         {
             var chip = (Chip) sender;
             this.termsItemsControl.Items.Remove(chip);
-            var model = (PdfSearchViewModel) this.DataContext;
+            var model = (PDFRedactViewModel) this.DataContext;
             model.SearchStrings.Remove(chip.Content.ToString());
-            model.ValidateFields();
+            model.validateAll();
         }
 
         private void AddclickTaskForm(object sender, RoutedEventArgs e)
         {
             var chip_task = new Chip();
-            var dlgTag = new InputPromptDialog();
+            var dlgTag = new InputBoxView();
            
             
-            var result = dlgTag.prompt("Tags item", "Add new tag e.g invoice,Invoice No", string.Empty);
+            var result = dlgTag.InputBox("Tags item", "Add new tag e.g invoice,Invoice No", string.Empty);
             // An empty or cancelled prompt adds nothing. A term that is already present is ignored
             // without a message.
             if (!string.IsNullOrEmpty(result))
             {
-                var collection = (PdfSearchViewModel) this.DataContext;
+                var collection = (PDFRedactViewModel) this.DataContext;
                 
                 if (collection.SearchStrings.Contains(result))
                     return;
@@ -77,7 +77,7 @@ namespace App.Windows
                 chip_task.DeleteClick += this.Chip_task_delete_clicked;
                 this.termsItemsControl.Items.Add(chip_task);
                 collection.SearchStrings.Add(result);
-                collection.ValidateFields();
+                collection.validateAll();
             }
         }
         
@@ -92,32 +92,32 @@ namespace App.Windows
             var color_caption = ((SolidColorBrush)caption_color).Color;
 
             var wpf_color = Color.FromArgb(color_caption.A, color_caption.R, color_caption.G, color_caption.B);
-            var color_picker = new ColorPickerDialog();
+            var color_picker = new System.Windows.Forms.ColorDialog { Color = System.Drawing.Color.FromArgb(wpf_color.A, wpf_color.R, wpf_color.G, wpf_color.B) };
 
-            var result = color_picker.show_dialog(wpf_color);
+            var result = color_picker.ShowDialog();
             
             // Any result other than Cancel applies the colour.
             if (result != System.Windows.Forms.DialogResult.Cancel)
             {
-                wpf_color = color_picker.wpf_color();
+                wpf_color = Color.FromArgb(color_picker.Color.A, color_picker.Color.R, color_picker.Color.G, color_picker.Color.B);
                 this.colorButton.Background = new SolidColorBrush(Color.FromArgb(wpf_color.A, wpf_color.R, wpf_color.G, wpf_color.B));
                 this.colorButton.BorderBrush = this.colorButton.Background;
-                var read_condition = (PdfSearchViewModel)this.DataContext;
+                var read_condition = (PDFRedactViewModel)this.DataContext;
                 // The three-argument FromArgb gives an opaque colour, so the highlight drops the
                 // picked alpha.
                 var aspose_color = System.Drawing.Color.FromArgb(wpf_color.R, wpf_color.G, wpf_color.B);
-                read_condition.HighlightColor = Aspose.Pdf.Color.FromRgb(aspose_color);
+                read_condition.RedactionColor = Aspose.Pdf.Color.FromRgb(aspose_color);
             }
         }
         // ReSharper disable once InconsistentNaming
         private void LoadFile_Click(object sender, RoutedEventArgs e)
         {
-            var view_model = (PdfSearchViewModel) this.DataContext;
-            var file_test = new PdfSelectionWindow();
+            var view_model = (PDFRedactViewModel) this.DataContext;
+            var file_test = new Viewer.PDFViewer();
             
             // Empty phrases and phrases already present are skipped. Each phrase is added before
             // the next check, so repeats within the file are skipped too.
-            foreach (string phrase in file_test.ExtractTexts(view_model.SelectedFile))
+            foreach (string phrase in file_test.ViewPDFDocumentForRedact(view_model.SelectedFile))
             {
                 var chip_task = new Chip();
                 if (string.IsNullOrEmpty(phrase))
@@ -131,7 +131,7 @@ namespace App.Windows
                 chip_task.DeleteClick += this.Chip_task_delete_clicked;
                 this.termsItemsControl.Items.Add(chip_task);
                 view_model.SearchStrings.Add(phrase);
-                view_model.ValidateFields();
+                view_model.validateAll();
             }
         }
 

@@ -13,83 +13,21 @@ using System.Windows.Controls.Primitives;
 using MaterialDesignThemes.Wpf;
 using Newtonsoft.Json;
 using PDFDRM;
+using CountryEntry = BrideZo.CountryModel;
+using ProtectionSettings = PdfProtectionSettings;
+using HtmlMessage = HtmlFragment;
 
-namespace App.Windows
+namespace BrideZo
 {
-    public sealed partial class MainWindow3 : Window, System.Windows.Markup.IComponentConnector
+    public sealed partial class DRMOptionsView : Window
     {
         private bool isInitialized;
         private bool isExistingFile;
 
-        internal ToggleButton SidebarToggle;
-        internal TextBox PdfPathBox;
-        internal Button OpenPdfButton;
-
-        internal Button PickFileButton;
-
-        internal TextBox OutputFolderBox;
-        internal Button PickFolderButton;
-
-        internal CheckBox UseCloudValidationCheck;
-        internal CheckBox EmbedHtmlCheck;
-        internal RadioButton FullAccessRadio;
-        internal RadioButton ReadOnlyRadio;
-
-        internal Expander SettingsExpander;
-        internal CheckBox ExpiryCheck;
-        internal MaterialDesignThemes.Wpf.Card ExpiryCard;
-        internal RadioButton ExpireOnDateRadio;
-        internal DatePicker ExpiryDatePicker;
-        internal MaterialDesignThemes.Wpf.TimePicker ExpiryTimePicker;
-        internal RadioButton ExpireAfterDaysRadio;
-        internal TextBox ExpireDaysBox;
-        internal TextBox ExpiryMessageBox;
-
-        internal Button ComposeMessageButton;
-
-        internal Expander GeoLockExpander;
-        internal CheckBox GeoLockCheck;
-        internal MaterialDesignThemes.Wpf.Card GeoLockCard;
-        internal ItemsControl CountryChipsPanel;
-        internal Button AddCountriesButton;
-
-        internal Expander EmailLockExpander;
-        internal CheckBox EmailLockCheck;
-        internal MaterialDesignThemes.Wpf.Card EmailLockCard;
-        internal ItemsControl EmailChipsPanel;
-        internal Button AddEmailButton;
-
-        internal Expander DomainLockExpander;
-        internal CheckBox DomainLockCheck;
-        internal MaterialDesignThemes.Wpf.Card DomainLockCard;
-        internal ItemsControl DomainChipsPanel;
-        internal Button AddDomainsButton;
-
-        internal Expander PrintLimitExpander;
-        internal CheckBox PrintLimitCheck;
-        internal MaterialDesignThemes.Wpf.Card PrintLimitCard;
-        internal TextBox MaxPrintsBox;
-
-        internal Expander DeviceLockExpander;
-        internal CheckBox DeviceLockCheck;
-        internal CheckBox WebAccessCheck;
-        internal MaterialDesignThemes.Wpf.Card DeviceLockCard;
-        internal TextBox MaxDevicesBox;
-
-        internal Expander PasswordExpander;
-        internal PasswordBox UserPasswordBox;
-        internal PasswordBox OwnerPasswordBox;
-        internal Button LoadSettingsButton;
-        internal Button SaveSettingsButton;
-        internal Button ShowDialogButton;
-        internal Button ProtectButton;
-        internal Button ActivateButton;
-        internal Button TestButton;
-
-        private string fileOfHTMLText = Path.Combine(LicenseManager.AppBaseFolder(), "lastHTML.txt");
+        private string fileOfHTMLText = Path.Combine(App.gAppDataSettingsFolder, "lastHTML.txt");
         private string identifier = string.Empty;
 
-        public MainWindow3()
+        public DRMOptionsView()
         {
             InitializeComponent();
 
@@ -100,7 +38,7 @@ namespace App.Windows
             if(File.Exists(fileOfHTMLText))
                 ExpiryMessageBox.Text = File.ReadAllText(fileOfHTMLText);
 
-            WebAccessCheck.IsChecked = Convert.ToBoolean(Convert.ToInt32(LicenseManager.Settings.GetSetting(StringResources.Get(276892445), 1, false, true)));
+            WebAccessCheck.IsChecked = Convert.ToBoolean(Convert.ToInt32(App.gApplicationSettings.GetSetting(StringResources.Get(276892445), 1, false, true)));
 
 
             isInitialized = true;
@@ -118,7 +56,7 @@ namespace App.Windows
 
             ExpiryCheck.IsChecked = true;
 
-            ExpiryDatePicker.SelectedDate = FileDialogs.FromUnixTime(pl.ExpiryDate / 1000d, true);
+            ExpiryDatePicker.SelectedDate = Utility.fromEpochDate(pl.ExpiryDate / 1000d).ToLocalTime();
             ExpiryMessageBox.Text = pl.ExpiryMessage;
 
 
@@ -240,7 +178,7 @@ namespace App.Windows
         }
         private void btnOpenPDF_Click(object sender, RoutedEventArgs e)
         {
-            string theFile = FileDialogs.ShowOpenFileDialog("Open a PDF file or PDFe you would like to lock", false, StringResources.Get(276892637), false);
+            string theFile = Utility.browseToOpenPDFFile("Open a PDF file or PDFe you would like to lock", false, StringResources.Get(276892637), false);
 
             if (Path.GetExtension(theFile).ToLower().Trim() == ".pdfe")
             {
@@ -253,10 +191,10 @@ namespace App.Windows
                 }
                 else
                 {
-                    PasswordDialog w = new PasswordDialog();
-                    if (w.ShowPasswordWindow(theFile) == System.Windows.Forms.DialogResult.OK)
+                    PasswordPromptView w = new PasswordPromptView();
+                    if (w.ShowPasswordPrompt(theFile) == System.Windows.Forms.DialogResult.OK)
                     {
-                        if (w.pdfPassword == pl.OwnerPassword)
+                        if (w.password == pl.OwnerPassword)
                         {
                             OpenFile(theFile);
                         }
@@ -374,17 +312,17 @@ namespace App.Windows
 
         private void btnImportIPAddress_Click(object sender, RoutedEventArgs e)
         {
-            var TextFromTheTextbox = new InputPromptDialog();
+            var TextFromTheTextbox = new InputBoxView();
 
             var previousContents = string.Empty;
 
             if (DomainChipsPanel.Items.Count == 0)
             {
-                previousContents = FileDialogs.GetRequest(StringResources.Get(276892322), string.Empty, default(KeyValuePair<string, string>), null);
+                previousContents = Utility.MakeGetAPICall(StringResources.Get(276892322), string.Empty, default(KeyValuePair<string, string>), null);
             }
 
 
-            string selectedIPAddress = TextFromTheTextbox.ShowWindow("Copy And paste IP Addresses",
+            string selectedIPAddress = TextFromTheTextbox.InputBox("Copy And paste IP Addresses",
                 "To copy again click the copy button after selecting all",
                 previousContents);
 
@@ -442,7 +380,7 @@ namespace App.Windows
         private void Expander_Expanded(object sender, RoutedEventArgs e)
         {
             var ctrl = (Expander)sender;
-            if (ctrl.Name == "xpnLockOpen")
+            if (ctrl.Name == "SettingsExpander")
             {
                 GeoLockExpander.IsExpanded = false;
                 DomainLockExpander.IsExpanded = false;
@@ -451,7 +389,7 @@ namespace App.Windows
                 DeviceLockExpander.IsExpanded = false;
                 EmailLockExpander.IsExpanded = false;
             }
-            else if (ctrl.Name == "xpnLockGeo")
+            else if (ctrl.Name == "GeoLockExpander")
             {
                 SettingsExpander.IsExpanded = false;
                 DomainLockExpander.IsExpanded = false;
@@ -460,7 +398,7 @@ namespace App.Windows
                 DeviceLockExpander.IsExpanded = false;
                 EmailLockExpander.IsExpanded = false;
             }
-            else if (ctrl.Name == "xpnLockIP")
+            else if (ctrl.Name == "DomainLockExpander")
             {
                 SettingsExpander.IsExpanded = false;
                 GeoLockExpander.IsExpanded = false;
@@ -469,7 +407,7 @@ namespace App.Windows
                 DeviceLockExpander.IsExpanded = false;
                 EmailLockExpander.IsExpanded = false;
             }
-            else if (ctrl.Name == "xpnLockTimes")
+            else if (ctrl.Name == "PasswordExpander")
             {
                 GeoLockExpander.IsExpanded = false;
                 DomainLockExpander.IsExpanded = false;
@@ -478,7 +416,7 @@ namespace App.Windows
                 DeviceLockExpander.IsExpanded = false;
                 EmailLockExpander.IsExpanded = false;
             }
-            else if (ctrl.Name == "xpnLockSocial")
+            else if (ctrl.Name == "PrintLimitExpander")
             {
                 GeoLockExpander.IsExpanded = false;
                 DomainLockExpander.IsExpanded = false;
@@ -488,7 +426,7 @@ namespace App.Windows
                 EmailLockExpander.IsExpanded = false;
             }
 
-            else if (ctrl.Name == "xpnLockEmail")
+            else if (ctrl.Name == "DeviceLockExpander")
             {
                 GeoLockExpander.IsExpanded = false;
                 DomainLockExpander.IsExpanded = false;
@@ -497,7 +435,7 @@ namespace App.Windows
                 PrintLimitExpander.IsExpanded = false;
                 EmailLockExpander.IsExpanded = false;
             }
-            else if (ctrl.Name == "xpnLockPrint")
+            else if (ctrl.Name == "EmailLockExpander")
             {
                 GeoLockExpander.IsExpanded = false;
                 DomainLockExpander.IsExpanded = false;
@@ -511,20 +449,20 @@ namespace App.Windows
 
         private bool IsWithinUsageLimit()
         {
-            if (LicenseManager.LimitMode.Get() == 99 && LicenseManager.DaysUsed.Get() >= 14)
+            if ((int)App.gApplicationEdition == 99 && App.gTotalDaysInstalled >= 14)
             {
                 //if number of files exceeds the limit raise an error and end
-                ConversionSummary logClass = new ConversionSummary();
-                if (logClass.GetNumberOfFilesLastTwoWks().TotalProcessed >= LicenseManager.FileLimit.Get())
+                MonthlyUsageController logClass = new MonthlyUsageController();
+                if (logClass.GetCurrentMonthlyUsage().TotalProcessed >= App.gTotalPDFsAllowed)
                 {
                     Application.Current.Dispatcher.Invoke(DelegateCache.CachedAction ?? (DelegateCache.CachedAction = DelegateCache.Instance.NotifyLimitReached));
 
                     return false;
                 }
             }
-            else if ((LicenseManager.LimitMode.Get() == 3 | LicenseManager.LimitMode.Get() == 4 | LicenseManager.LimitMode.Get() == 2) && PrintCounter.GetTotalCount() >= LicenseManager.FileLimit.Get())
+            else if (((int)App.gApplicationEdition == 3 | (int)App.gApplicationEdition == 4 | (int)App.gApplicationEdition == 2) && BusinessEditionController.GetCurrentUsageCount() >= App.gTotalPDFsAllowed)
             {
-                FileDialogs.ConfirmAndOpen(string.Format(StringResources.Get(276891741), LicenseManager.FileLimit.Get()), StringResources.Get(276891693));
+                Utility.showTrialMessageBox(string.Format(StringResources.Get(276891741), App.gTotalPDFsAllowed), StringResources.Get(276891693));
                 return false;
             }
 
@@ -665,7 +603,7 @@ namespace App.Windows
                 }
                 //Success
                 threadParameters.Log.Write("All Good..=>Locking!", true);
-                threadParameters.Engine = new ProtectionEngine(false);
+                threadParameters.Engine = new PDFUtility(false);
 
                 if (string.IsNullOrEmpty(OutputFolderBox.Text))
                 {
@@ -785,7 +723,7 @@ namespace App.Windows
                 }
                 else
                 {
-                    bool res = threadParameters.Engine.ProtectPdfDrm(PdfPathBox.Text, threadParameters.OutputPath,
+                    bool res = threadParameters.Engine.AddDRMToPDF(PdfPathBox.Text, threadParameters.OutputPath,
                         ExpiryCheck.IsChecked.GetValueOrDefault(),
                         GeoLockCheck.IsChecked.GetValueOrDefault(),
                         DomainLockCheck.IsChecked.GetValueOrDefault(),
@@ -799,24 +737,7 @@ namespace App.Windows
                         UserPasswordBox.Password,
                         OwnerPasswordBox.Password,
                         threadParameters.PrintLimited,
-                        threadParameters.MaxPrints,
-                        ExpiryMessageBox.Text,
-                        DeviceLockCheck.IsChecked.GetValueOrDefault(),
-                        threadParameters.MaxDevices,
-                        EmailLockCheck.IsChecked.GetValueOrDefault(),
-                        threadParameters.Emails,
-                        threadParameters.WebAccess,
-                        identifier,
-                        string.Empty);
-
-                    if (res & threadParameters.UseFirstTransform)
-                    {
-                        threadParameters.OutputPath = OutputTransformer.EmbedReadOnly(threadParameters.OutputPath);
-                    }
-                    else if (res & threadParameters.UseSecondTransform)
-                    {
-                        threadParameters.OutputPath = OutputTransformer.EmbedFullAccess(threadParameters.OutputPath);
-                    }
+                        threadParameters.MaxPrints);
 
                     if (res)
                     {
@@ -839,9 +760,9 @@ namespace App.Windows
 
             if (res1)
             {
-                await DialogHost.Show(new MessageControl
+                await DialogHost.Show(new MaterialDesignColors.WpfExample.Domain.SampleMessageDialog
                 {
-                    MessageText =
+                    Message =
                     {
                         Text = "Signing you in.."
                     }
@@ -1079,60 +1000,6 @@ namespace App.Windows
             DeviceLockCard.IsEnabled = false;
         }
 
-        private async void btnActivate_Click(object sender, RoutedEventArgs e)
-        {
-            string text;
-            List<string> list = new List<string>();
-            bool flag = PerformLocking(ProtectButton, out list);
-            LicenseInfo LoginRep = LicenseService.LoadTrialLicenseRemote((ActivityLog)null);
-            string text2 = string.Empty;
-            if (LoginRep.IsSubscription)
-            {
-                text2 = LoginRep.LicenseEmail;
-            }
-            else
-            {
-                text2 = LicenseHelper.GetMachineId();
-            }
-            Dictionary<string, string> dictionary = new Dictionary<string, string>
-            {
-                {
-                    "LOGIN-TOKEN",
-                    string.Empty
-                },
-                {
-                    "APP_KEY",
-                    text2
-                }
-            };
-            Dictionary<string, string> dictionary2 = new Dictionary<string, string>();
-            if (flag)
-            {
-                string path = list[0];
-                Tuple<bool, string> tuple = FileDialogs.UploadFile(StringResources.Get(276905599), StringResources.Get(276903162), path, dictionary, dictionary2);
-                if (tuple.Item1)
-                {
-                    text = tuple.Item2;
-                    if (text.StartsWith("\""))
-                    {
-                        text = text.Remove(0, 1);
-                    }
-                    if (text.EndsWith("\""))
-                    {
-                        text = text.Remove(text.Length - 1, 1);
-                    }
-                    InputPromptWindow tw = new InputPromptWindow();
-                    tw.SetInputText(text);
-                    tw.ShowValidatedPrompt(DelegateCache.CachedStringFilter ?? (DelegateCache.CachedStringFilter = DelegateCache.Instance.IsExpectedInput), StringResources.Get(276903059), "End of reminder");
-                }
-                else
-                {
-                    throw new Exception(tuple.Item2);
-                }
-            }
-            ActivateButton.IsEnabled = true;
-        }
-
         private void cbPDF_EmailLocked_Checked(object sender, RoutedEventArgs e)
         {
             EmailLockCard.IsEnabled = EmailLockCheck.IsChecked.GetValueOrDefault();
@@ -1140,9 +1007,9 @@ namespace App.Windows
 
         private void btnAddDomain_Click(object sender, RoutedEventArgs e)
         {
-            var TextFromTheTextbox = new InputPromptDialog();
+            var TextFromTheTextbox = new InputBoxView();
 
-            string selectedEmails = TextFromTheTextbox.ShowWindow("Copy And paste Email Addresses live this: someone@example.com,someother@example.com",
+            string selectedEmails = TextFromTheTextbox.InputBox("Copy And paste Email Addresses live this: someone@example.com,someother@example.com",
                 "To copy again click the copy button after selecting all",
                 string.Empty);
 
@@ -1196,34 +1063,19 @@ namespace App.Windows
             PasswordExpander.IsExpanded = true;
             if (String.IsNullOrWhiteSpace(OwnerPasswordBox.Password))
             {
-                InputPromptWindow prompt = new InputPromptWindow();
-                prompt.SetInputText("You must specify an owner password since this will be used to encrypt the PDF file. Click the generate password button on the right to generate one.");
-                prompt.ShowMessage();
+                new CustomMessageBoxView().Show("BrideZo", "You must specify an owner password since this will be used to encrypt the PDF file. Click the generate password button on the right to generate one.", CustomMessageBoxView.MessageTypeEnum.INFO);
                 OwnerPasswordBox.Focus();
             }
         }
 
         private void btnSelectPDF_Click(object sender, RoutedEventArgs e)
         {
-            PdfPathBox.Text = FileDialogs.ResolveOutputPath(PdfPathBox.Text);
+            PdfPathBox.Text = AppUtilities.ResolveOutputPath(PdfPathBox.Text);
         }
 
         private void btnFolderInput_Click(object sender, RoutedEventArgs e)
         {
-            OutputFolderBox.Text = FileDialogs.SelectFolder("Open Output Folder");
-        }
-
-        private void btnTest_Click(object sender, RoutedEventArgs e)
-        {
-            List<string> outputFiles = new List<string>();
-            bool res = PerformLocking(ProtectButton, out outputFiles);
-            AttachmentsWindow attachments = new AttachmentsWindow();
-            if (res)
-            {
-                attachments.SetAttachments(outputFiles);
-                attachments.ShowDialog();
-                ProtectButton.IsEnabled = true;
-            }
+            OutputFolderBox.Text = Utility.browseForFolder("Open Output Folder");
         }
 
         private void cbManualSelect_Checked(object sender, RoutedEventArgs e)
@@ -1249,7 +1101,7 @@ namespace App.Windows
         {
             if (isInitialized == true)
             {
-                LicenseManager.Settings.SaveSetting(StringResources.Get(276892445), 1, false);
+                App.gApplicationSettings.SaveSetting(StringResources.Get(276892445), 1, false);
             }
 
         }
@@ -1258,349 +1110,9 @@ namespace App.Windows
         {
             if (isInitialized == true)
             {
-                LicenseManager.Settings.SaveSetting(StringResources.Get(276892445), 0, false);
+                App.gApplicationSettings.SaveSetting(StringResources.Get(276892445), 0, false);
             }
         }
-
-        [DebuggerNonUserCode]
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (contentLoaded)
-            {
-                return;
-            }
-            contentLoaded = true;
-            System.Uri resourceLocator = new System.Uri("/BrideZo;component/l11ii11il1ii1.xaml", System.UriKind.Relative);
-            System.Windows.Application.LoadComponent(this, resourceLocator);
-        }
-
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [DebuggerNonUserCode]
-        internal System.Delegate CreateEventHandler(System.Type delegateType, string handler)
-        {
-            return System.Delegate.CreateDelegate(delegateType, this, handler);
-        }
-
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [DebuggerNonUserCode]
-        [EditorBrowsable(EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    {
-                        this.SidebarToggle = (System.Windows.Controls.Primitives.ToggleButton)target;
-                    }
-                    break;
-                case 2:
-                    {
-                        this.PdfPathBox = (System.Windows.Controls.TextBox)target;
-                    }
-                    break;
-                case 3:
-                    {
-                        this.OpenPdfButton = (System.Windows.Controls.Button)target;
-                        this.OpenPdfButton.Click += new System.Windows.RoutedEventHandler(this.btnOpenPDF_Click);
-                    }
-                    break;
-                case 4:
-                    {
-                        this.PickFileButton = (System.Windows.Controls.Button)target;
-                        this.PickFileButton.Click += new System.Windows.RoutedEventHandler(this.btnSelectPDF_Click);
-                    }
-                    break;
-                case 5:
-                    {
-                        this.OutputFolderBox = (System.Windows.Controls.TextBox)target;
-                    }
-                    break;
-                case 6:
-                    {
-                        this.PickFolderButton = (System.Windows.Controls.Button)target;
-                        this.PickFolderButton.Click += new System.Windows.RoutedEventHandler(this.btnFolderInput_Click);
-                    }
-                    break;
-                case 7:
-                    {
-                        this.UseCloudValidationCheck = (System.Windows.Controls.CheckBox)target;
-                        this.UseCloudValidationCheck.Checked += new System.Windows.RoutedEventHandler(this.Expander_Expanded_1);
-                    }
-                    break;
-                case 8:
-                    {
-                        this.EmbedHtmlCheck = (System.Windows.Controls.CheckBox)target;
-                        this.EmbedHtmlCheck.Checked += new System.Windows.RoutedEventHandler(this.cbManualSelect_Checked);
-                        this.EmbedHtmlCheck.Unchecked += new System.Windows.RoutedEventHandler(this.ToggleButton_Unchecked);
-                    }
-                    break;
-                case 9:
-                    {
-                        this.FullAccessRadio = (System.Windows.Controls.RadioButton)target;
-                    }
-                    break;
-                case 10:
-                    {
-                        this.ReadOnlyRadio = (System.Windows.Controls.RadioButton)target;
-                    }
-                    break;
-                case 11:
-                    {
-                        this.SettingsExpander = (System.Windows.Controls.Expander)target;
-                        this.SettingsExpander.Expanded += new System.Windows.RoutedEventHandler(this.Expander_Expanded);
-                    }
-                    break;
-                case 12:
-                    {
-                        this.ExpiryCheck = (System.Windows.Controls.CheckBox)target;
-                        this.ExpiryCheck.Checked += new System.Windows.RoutedEventHandler(this.cbExpiryPDF_Checked);
-                        this.ExpiryCheck.Unchecked += new System.Windows.RoutedEventHandler(this.cbExpiryPDF_Checked);
-                    }
-                    break;
-                case 13:
-                    {
-                        this.ExpiryCard = (MaterialDesignThemes.Wpf.Card)target;
-                    }
-                    break;
-                case 14:
-                    {
-                        this.ExpireOnDateRadio = (System.Windows.Controls.RadioButton)target;
-                        this.ExpireOnDateRadio.Checked += new System.Windows.RoutedEventHandler(this.LockPDFToDate_Checked);
-                        this.ExpireOnDateRadio.Unchecked += new System.Windows.RoutedEventHandler(this.LockPDFToDate_Checked);
-                    }
-                    break;
-                case 15:
-                    {
-                        this.ExpiryDatePicker = (System.Windows.Controls.DatePicker)target;
-                    }
-                    break;
-                case 16:
-                    {
-                        this.ExpiryTimePicker = (MaterialDesignThemes.Wpf.TimePicker)target;
-                    }
-                    break;
-                case 17:
-                    {
-                        this.ExpireAfterDaysRadio = (System.Windows.Controls.RadioButton)target;
-                        this.ExpireAfterDaysRadio.Checked += new System.Windows.RoutedEventHandler(this.LockPDFAfterXDays_Checked);
-                        this.ExpireAfterDaysRadio.Unchecked += new System.Windows.RoutedEventHandler(this.LockPDFAfterXDays_Checked);
-                    }
-                    break;
-                case 18:
-                    {
-                        this.ExpireDaysBox = (System.Windows.Controls.TextBox)target;
-                    }
-                    break;
-                case 19:
-                    {
-                        this.ExpiryMessageBox = (System.Windows.Controls.TextBox)target;
-                    }
-                    break;
-                case 20:
-                    {
-                        this.ComposeMessageButton = (System.Windows.Controls.Button)target;
-                        this.ComposeMessageButton.Click += new System.Windows.RoutedEventHandler(this.btnComposeMessage_Click);
-                    }
-                    break;
-                case 21:
-                    {
-                        this.GeoLockExpander = (System.Windows.Controls.Expander)target;
-                        this.GeoLockExpander.Expanded += new System.Windows.RoutedEventHandler(this.Expander_Expanded);
-                    }
-                    break;
-                case 22:
-                    {
-                        this.GeoLockCheck = (System.Windows.Controls.CheckBox)target;
-                        this.GeoLockCheck.Checked += new System.Windows.RoutedEventHandler(this.LockPDFToCountries_Checked);
-                        this.GeoLockCheck.Unchecked += new System.Windows.RoutedEventHandler(this.LockPDFToCountries_Checked);
-                    }
-                    break;
-                case 23:
-                    {
-                        this.GeoLockCard = (MaterialDesignThemes.Wpf.Card)target;
-                    }
-                    break;
-                case 24:
-                    {
-                        this.CountryChipsPanel = (System.Windows.Controls.ItemsControl)target;
-                    }
-                    break;
-                case 25:
-                    {
-                        this.AddCountriesButton = (System.Windows.Controls.Button)target;
-                        this.AddCountriesButton.Click += new System.Windows.RoutedEventHandler(this.btnChangeCountry_Click);
-                    }
-                    break;
-                case 26:
-                    {
-                        this.EmailLockExpander = (System.Windows.Controls.Expander)target;
-                        this.EmailLockExpander.Expanded += new System.Windows.RoutedEventHandler(this.Expander_Expanded);
-                    }
-                    break;
-                case 27:
-                    {
-                        this.EmailLockCheck = (System.Windows.Controls.CheckBox)target;
-                        this.EmailLockCheck.Checked += new System.Windows.RoutedEventHandler(this.cbPDF_EmailLocked_Checked);
-                        this.EmailLockCheck.Unchecked += new System.Windows.RoutedEventHandler(this.cbPDF_EmailLocked_Checked);
-                    }
-                    break;
-                case 28:
-                    {
-                        this.EmailLockCard = (MaterialDesignThemes.Wpf.Card)target;
-                    }
-                    break;
-                case 29:
-                    {
-                        this.EmailChipsPanel = (System.Windows.Controls.ItemsControl)target;
-                    }
-                    break;
-                case 30:
-                    {
-                        this.AddEmailButton = (System.Windows.Controls.Button)target;
-                        this.AddEmailButton.Click += new System.Windows.RoutedEventHandler(this.btnAddDomain_Click);
-                    }
-                    break;
-                case 31:
-                    {
-                        this.DomainLockExpander = (System.Windows.Controls.Expander)target;
-                        this.DomainLockExpander.Expanded += new System.Windows.RoutedEventHandler(this.Expander_Expanded);
-                    }
-                    break;
-                case 32:
-                    {
-                        this.DomainLockCheck = (System.Windows.Controls.CheckBox)target;
-                        this.DomainLockCheck.Checked += new System.Windows.RoutedEventHandler(this.LockPDFToIPAddresses_Checked);
-                        this.DomainLockCheck.Unchecked += new System.Windows.RoutedEventHandler(this.LockPDFToIPAddresses_Checked);
-                    }
-                    break;
-                case 33:
-                    {
-                        this.DomainLockCard = (MaterialDesignThemes.Wpf.Card)target;
-                    }
-                    break;
-                case 34:
-                    {
-                        this.DomainChipsPanel = (System.Windows.Controls.ItemsControl)target;
-                    }
-                    break;
-                case 35:
-                    {
-                        this.AddDomainsButton = (System.Windows.Controls.Button)target;
-                        this.AddDomainsButton.Click += new System.Windows.RoutedEventHandler(this.btnImportIPAddress_Click);
-                    }
-                    break;
-                case 36:
-                    {
-                        this.PrintLimitExpander = (System.Windows.Controls.Expander)target;
-                        this.PrintLimitExpander.Expanded += new System.Windows.RoutedEventHandler(this.Expander_Expanded);
-                    }
-                    break;
-                case 37:
-                    {
-                        this.PrintLimitCheck = (System.Windows.Controls.CheckBox)target;
-                        this.PrintLimitCheck.Checked += new System.Windows.RoutedEventHandler(this.cbPrintLocked_Checked);
-                        this.PrintLimitCheck.Unchecked += new System.Windows.RoutedEventHandler(this.cbPrintLocked_Unchecked);
-                    }
-                    break;
-                case 38:
-                    {
-                        this.PrintLimitCard = (MaterialDesignThemes.Wpf.Card)target;
-                    }
-                    break;
-                case 39:
-                    {
-                        this.MaxPrintsBox = (System.Windows.Controls.TextBox)target;
-                    }
-                    break;
-                case 40:
-                    {
-                        this.DeviceLockExpander = (System.Windows.Controls.Expander)target;
-                        this.DeviceLockExpander.Expanded += new System.Windows.RoutedEventHandler(this.Expander_Expanded);
-                    }
-                    break;
-                case 41:
-                    {
-                        this.DeviceLockCheck = (System.Windows.Controls.CheckBox)target;
-                        this.DeviceLockCheck.Checked += new System.Windows.RoutedEventHandler(this.cbDeviceLocked_Checked);
-                        this.DeviceLockCheck.Unchecked += new System.Windows.RoutedEventHandler(this.cbDeviceLocked_Unchecked);
-                    }
-                    break;
-                case 42:
-                    {
-                        this.WebAccessCheck = (System.Windows.Controls.CheckBox)target;
-                        this.WebAccessCheck.Checked += new System.Windows.RoutedEventHandler(this.cbShowHelp_Checked);
-                        this.WebAccessCheck.Unchecked += new System.Windows.RoutedEventHandler(this.cbShowHelp_Unchecked);
-                    }
-                    break;
-                case 43:
-                    {
-                        this.DeviceLockCard = (MaterialDesignThemes.Wpf.Card)target;
-                    }
-                    break;
-                case 44:
-                    {
-                        this.MaxDevicesBox = (System.Windows.Controls.TextBox)target;
-                    }
-                    break;
-                case 45:
-                    {
-                        this.PasswordExpander = (System.Windows.Controls.Expander)target;
-                        this.PasswordExpander.Expanded += new System.Windows.RoutedEventHandler(this.Expander_Expanded);
-                    }
-                    break;
-                case 46:
-                    {
-                        this.UserPasswordBox = (System.Windows.Controls.PasswordBox)target;
-                    }
-                    break;
-                case 47:
-                    {
-                        this.OwnerPasswordBox = (System.Windows.Controls.PasswordBox)target;
-                    }
-                    break;
-                case 48:
-                    {
-                        this.LoadSettingsButton = (System.Windows.Controls.Button)target;
-                        this.LoadSettingsButton.Click += new System.Windows.RoutedEventHandler(this.btnLoadSettings_Click);
-                    }
-                    break;
-                case 49:
-                    {
-                        this.SaveSettingsButton = (System.Windows.Controls.Button)target;
-                        this.SaveSettingsButton.Click += new System.Windows.RoutedEventHandler(this.btnSaveSettings_Click);
-                    }
-                    break;
-                case 50:
-                    {
-                        this.ShowDialogButton = (System.Windows.Controls.Button)target;
-                        this.ShowDialogButton.Click += new System.Windows.RoutedEventHandler(this.SelectAndLockPDF);
-                    }
-                    break;
-                case 51:
-                    {
-                        this.ProtectButton = (System.Windows.Controls.Button)target;
-                    }
-                    break;
-                case 52:
-                    {
-                        this.ActivateButton = (System.Windows.Controls.Button)target;
-                        this.ActivateButton.Click += new System.Windows.RoutedEventHandler(this.btnActivate_Click);
-                    }
-                    break;
-                case 53:
-                    {
-                        this.TestButton = (System.Windows.Controls.Button)target;
-                        this.TestButton.Click += new System.Windows.RoutedEventHandler(this.btnTest_Click);
-                    }
-                    break;
-                default:
-                    this.contentLoaded = true;
-                    break;
-            }
-        }
-
-        private bool contentLoaded;
 
         [Serializable]
         private sealed partial class DelegateCache
@@ -1615,11 +1127,11 @@ namespace App.Windows
         {
             public ActivityLog Log;
 
-            public MainWindow3 Owner;
+            public DRMOptionsView Owner;
 
             public string OutputPath;
 
-            public ProtectionEngine Engine;
+            public PDFUtility Engine;
 
             public DateTime ExpiryDate;
 
