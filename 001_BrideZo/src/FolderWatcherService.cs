@@ -128,5 +128,40 @@ public sealed partial class FolderWatcherService
 		public CreatedEventContext()
 		{
 		}
+
+		/// <summary>
+		/// Converts the new file into the job's output folder in each format the job asks for, then
+		/// deletes the original if the job says so and every conversion succeeded. An output that
+		/// is already there is kept unless the job overwrites.
+		/// </summary>
+		public void amn(FolderWatchJob job)
+		{
+			string file = FileEvent.FullPath, name = Path.GetFileNameWithoutExtension(file);
+			// Created is raised as the file appears: wait until its writer has let go of it.
+			for (int i = 0; i < 50; i++)
+			{
+				try { using (File.Open(file, FileMode.Open, FileAccess.Read, FileShare.None)) break; }
+				catch (IOException) { System.Threading.Thread.Sleep(200); }
+			}
+			PDFConverter converter = new PDFConverter();
+			bool converted = true;
+			foreach (var (wanted, format, output) in new[]
+			{
+				(job.convertToWord, PDFConverter.FORMAT_ENUM.MSWORD, name + ".docx"),
+				(job.convertToExcel, PDFConverter.FORMAT_ENUM.MSEXCEL, name + ".xlsx"),
+				(job.convertToPowerPoint, PDFConverter.FORMAT_ENUM.POWERPOINT, name + ".pptx"),
+				(job.convertToHTML, PDFConverter.FORMAT_ENUM.HTML, Path.Combine(name, name + ".html")),
+				(job.convertToJPG, PDFConverter.FORMAT_ENUM.JPG, name + ".jpg")
+			})
+			{
+				if (!wanted || (!job.overwriteExisting && File.Exists(Path.Combine(job.outputFolder, output))))
+					continue;
+				Tuple<bool, string> result = converter.convertPDFsToFormat(format, new List<string> { file }, job.outputFolder);
+				// A file refused before converting (by the monthly quota, say) also reports success, with no output.
+				converted &= result.Item1 && File.Exists(result.Item2);
+			}
+			if (job.deleteOriginal && converted)
+				File.Delete(file);
+		}
 	}
 }

@@ -18,7 +18,7 @@ namespace BrideZo
             {
                 List<T> list = new List<T>();
 
-                foreach (var row in table.AsEnumerable())
+                foreach (DataRow row in table.Rows)
                 {
                     T obj = new T();
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace BrideZo
@@ -18,7 +19,7 @@ namespace BrideZo
             {
                 // Doubling single quotes keeps the value inside the SQL string literal.
                 System.Data.DataTable results = await this.Database.WriteToDatabaseAsync($@"SELECT * FROM {this.GetTableName()} WHERE Id = '{Id?.Replace("'", "''")}'");
-                return null;
+                return results.DataTableToList<FolderWatchJob>().FirstOrDefault();
             }
             catch
             {
@@ -31,11 +32,7 @@ namespace BrideZo
             try
             {
                 System.Data.DataTable results = await this.Database.WriteToDatabaseAsync($"SELECT * FROM {this.GetTableName()}");
-                List<FolderWatchJob> settings = new List<FolderWatchJob>();
-                foreach (System.Data.DataRow row in results.Rows)
-                {
-                    settings.Add(null);
-                }
+                List<FolderWatchJob> settings = results.DataTableToList<FolderWatchJob>();
                 return settings;
             }
             catch
@@ -48,12 +45,8 @@ namespace BrideZo
         {
             try
             {
-                System.Data.DataTable results = await this.Database.WriteToDatabaseAsync($"SELECT * FROM {this.GetTableName()} WHERE WatchFolder = '{folder?.Replace("'", "''")}'");
-                List<FolderWatchJob> settings = new List<FolderWatchJob>();
-                foreach (System.Data.DataRow row in results.Rows)
-                {
-                    settings.Add(null);
-                }
+                System.Data.DataTable results = await this.Database.WriteToDatabaseAsync($"SELECT * FROM {this.GetTableName()} WHERE folderToWatch = '{folder?.Replace("'", "''")}'");
+                List<FolderWatchJob> settings = results.DataTableToList<FolderWatchJob>();
                 return settings;
             }
             catch

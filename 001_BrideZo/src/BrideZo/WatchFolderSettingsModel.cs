@@ -1,9 +1,12 @@
+// The list and settings screens name this job WatchFolderSettingsModel; the settings database and the runner name it FolderWatchJob.
+global using WatchFolderSettingsModel = BrideZo.FolderWatchJob;
+
 namespace BrideZo
 {
     /// <summary>
     /// One watch-folder rule. Id stays the same when a rule is edited, so saving reuses it.
     /// </summary>
-    public class WatchFolderSettingsModel
+    public class FolderWatchJob
     {
         public string Id { get; set; }
         
