@@ -26,7 +26,7 @@ namespace BrideZo.Tests
             return folder;
         }
 
-        public static string WritePdf(string folder, string name = "sample.pdf", string text = "Hello BrideZo")
+        public static string WritePdf(string folder, string name = "sample.pdf", string text = "Hello BrideZo", string title = null)
         {
             var objects = new[]
             {
@@ -34,7 +34,8 @@ namespace BrideZo.Tests
                 "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
                 "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Contents 4 0 R /Resources << /Font << /F1 5 0 R >> >> >>",
                 null,
-                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>"
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
+                "<< /Title (" + title + ") /Author (BrideZo Tests) >>"
             };
             var content = "BT /F1 24 Tf 72 700 Td (" + text + ") Tj ET";
             objects[3] = "<< /Length " + content.Length + " >>\nstream\n" + content + "\nendstream";
@@ -49,7 +50,7 @@ namespace BrideZo.Tests
             pdf.Append("xref\n0 ").Append(objects.Length + 1).Append("\n0000000000 65535 f \n");
             foreach (var offset in offsets)
                 pdf.Append(offset.ToString("D10")).Append(" 00000 n \n");
-            pdf.Append("trailer\n<< /Size ").Append(objects.Length + 1).Append(" /Root 1 0 R >>\nstartxref\n").Append(xref).Append("\n%%EOF\n");
+            pdf.Append("trailer\n<< /Size ").Append(objects.Length + 1).Append(" /Root 1 0 R /Info 6 0 R >>\nstartxref\n").Append(xref).Append("\n%%EOF\n");
             var path = Path.Combine(folder, name);
             File.WriteAllText(path, pdf.ToString(), Encoding.ASCII);
             return path;

@@ -1,0 +1,69 @@
+using System.Collections.Generic;
+using System.IO;
+using UglyToad.PdfPig;
+using Xunit;
+
+namespace BrideZo.Tests
+{
+    /// <summary>
+    /// The parts of BrideZo's PDF jobs that run without WPF (PDFUtility's preprocessPDF and
+    /// postprocessPDF name WPF types, so the jobs that call them can't run under Mono).
+    /// </summary>
+    public class PdfUtilityTests
+    {
+        private readonly string folder = TestFiles.NewFolder();
+
+        [Fact]
+        public void MergeTableOfContentsIsANewFirstPageListingEachFileAndItsPage()
+        {
+            var merged = TestFiles.WritePdf(folder, "merged.pdf");
+            var toc = new Dictionary<string, int> { { "January report", 2 }, { "February report", 5 } };
+
+            var output = new PDFUtility().AddTableOfContentsToPDF(merged, toc);
+
+            using (var pdf = PdfDocument.Open(output))
+            {
+                Assert.Equal(2, pdf.NumberOfPages);
+                var text = pdf.GetPage(1).Text;
+                Assert.Contains("Table Of Contents", text);
+                Assert.Contains("2  -  January report", text);
+                Assert.Contains("5  -  February report", text);
+                Assert.Contains("Hello BrideZo", pdf.GetPage(2).Text);
+            }
+        }
+
+        [Fact]
+        public void AttributesAreReadFromTheDocumentInfo()
+        {
+            var pdf = TestFiles.WritePdf(folder, title: "Quarterly figures");
+
+            var attributes = new PDFUtility().getPDFAttributes(pdf);
+
+            Assert.Equal("Quarterly figures", attributes.title);
+            Assert.Equal("BrideZo Tests", attributes.author);
+        }
+
+        [Fact]
+        public void PageCountCoversWildcardsAndReportsUnreadableFilesAsUnlimited()
+        {
+            TestFiles.WritePdf(folder, "a.pdf");
+            File.Copy(new PDFUtility().AddTableOfContentsToPDF(Path.Combine(folder, "a.pdf"), new Dictionary<string, int>()), Path.Combine(folder, "b.pdf"));
+
+            Assert.Equal(1, PDFUtility.getTotalPagesFromPDF(Path.Combine(folder, "a.pdf")));
+            Assert.Equal(2, PDFUtility.getTotalPagesFromPDF(Path.Combine(folder, "*.pdf")));
+            Assert.Equal(99999, PDFUtility.getTotalPagesFromPDF(Path.Combine(folder, "missing.pdf")));
+        }
+
+        [Fact]
+        public void OutputNamesTakeASuffixBesideTheInputAndThePlainNameElsewhere()
+        {
+            var input = Path.Combine(folder, "report.pdf");
+            var other = TestFiles.NewFolder();
+
+            Assert.Equal(Path.Combine(folder, "report_processed.pdf"), Utility.GetNewFileNameFromExisting(input, "processed"));
+            Assert.Equal(Path.Combine(other, "report.pdf"), Utility.GetNewFileNameFromExisting(input, "processed", other));
+            Assert.Matches("^copy-[0-9]{3}-[a-z][A-Z]$", PDFUtility.GenerateReplacementStringFrom("copy-{{###}}-{{aA}}"));
+            Assert.Equal("plain", PDFUtility.GenerateReplacementStringFrom("plain"));
+        }
+    }
+}
