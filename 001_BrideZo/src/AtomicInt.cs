@@ -173,3 +173,9 @@ public struct AtomicInt
     #endregion
 
 }
+
+/// <summary>The one lock object shared by every AtomicInt's interlocked methods.</summary>
+internal static class LockGlobally
+{
+    public static readonly object _MyLockType = new object();
+}

@@ -17,7 +17,7 @@ public sealed class DocumentProtectionOptions {
     private string mExpiryMessage = StringTable.GetText(276896358);
     private string mUserPassword;
     private string mOwnerPassword;
-    private PdfProcessor.ProtectionOptions mPermissions;
+    private BrideZo.PDFUtility.PDFPermissions mPermissions;
     private string mOutputFolder;
     public DocumentProtectionOptions() { }
     public string FileToProcess {
@@ -66,7 +66,7 @@ public sealed class DocumentProtectionOptions {
         get { return mOwnerPassword; }
         set { mOwnerPassword = value; }
     }
-    public PdfProcessor.ProtectionOptions Permissions {
+    public BrideZo.PDFUtility.PDFPermissions Permissions {
         get { return mPermissions; }
         set { mPermissions = value; }
     }

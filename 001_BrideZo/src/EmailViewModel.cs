@@ -33,7 +33,7 @@ public sealed partial class EmailViewModel : INotifyPropertyChanged, IDataErrorI
 	/// <summary>
 	/// Fixed once, when the object is built.
 	/// </summary>
-	private string cacheFilePath = Path.Combine(LicenseManager.cyo(), StringTable.biy(276919995));
+	private string cacheFilePath = Path.Combine(App.Windows.LicenseManager.cyo(), StringTable.biy(276919995));
 
 	public EmailViewModel()
 	{
@@ -328,7 +328,7 @@ public sealed partial class EmailViewModel : INotifyPropertyChanged, IDataErrorI
 		string defaults = JsonConvert.SerializeObject(settings);
 		// The built-in values, port 587 and a timeout of 60, are serialized and passed as the
 		// default for the stored setting.
-		settings = JsonConvert.DeserializeObject<SmtpSettings>(LicenseManager.cyl.GetSetting(StringTable.biy(276919953), defaults, true, false).ToString());
+		settings = JsonConvert.DeserializeObject<SmtpSettings>(App.Windows.LicenseManager.cyl.GetSetting(StringTable.biy(276919953), defaults, true, false).ToString());
 		List<TextPair> toList = this.ParseAddresses(this.sendTo);
 		List<TextPair> ccList = this.ParseAddresses(this.sendCc);
 		List<TextPair> bccList = this.ParseAddresses(this.sendBcc);

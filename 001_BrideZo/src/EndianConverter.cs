@@ -113,3 +113,9 @@ internal static class EndianConverter
     }
     #endregion
 }
+
+/// <summary>True when BitConverter reads a little-endian IEEE double as written (1.0 = 00 .. F0 3F).</summary>
+internal static class RuntimeCapabilities
+{
+    public static readonly bool DoubleLayoutOk = BitConverter.ToDouble(new byte[] { 0, 0, 0, 0, 0, 0, 0xF0, 0x3F }, 0) == 1.0;
+}

@@ -22,7 +22,7 @@ internal static class IntegerInvoker
         });
     }
 
-    public static int InvokeNullableInteger(int? value)
+    public static int InvokeNullable(int? value)
     {
         return (int)DynamicInvoker.cko().ego(DynamicInvoker.ckq(), "(`>scFWDMF", new object[]
         {

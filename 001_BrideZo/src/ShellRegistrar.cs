@@ -123,3 +123,17 @@ public sealed class ShellRegistrar
 		return false;
 	}
 }
+
+/// <summary>One file-type registration passed to RegisterEntries.</summary>
+public sealed class ShellEntry
+{
+	private string extension, progId, description, executablePath;
+	public string GetExtension() => extension;
+	public void SetExtension(string value) => extension = value;
+	public string GetProgId() => progId;
+	public void SetProgId(string value) => progId = value;
+	public string GetDescription() => description;
+	public void SetDescription(string value) => description = value;
+	public string GetExecutablePath() => executablePath;
+	public void SetExecutablePath(string value) => executablePath = value;
+}

@@ -92,7 +92,7 @@ namespace App.Windows
             // The text is read here, on the UI thread, because the TextBox cannot be read from the
             // worker thread.
             var text = this.contentTextBox.Text;
-            var parameter = await Task.Run(() => ocr.get_parameter(text)).ConfigureAwait(false);
+            var parameter = await Task.Run(() => ocr.TranslateText(null, this.wrap_mode, this.pool_time, this.sg_file, -1, -1, true, text)).ConfigureAwait(false);
 
             // Because of ConfigureAwait(false), this may run on a pool thread. Invoke moves the
             // control updates back to the UI thread.
@@ -225,8 +225,8 @@ namespace App.Windows
               var response_text = string.Empty;
               // A null choices list leaves the reply empty. Otherwise every choice text is
               // appended in order.
-              if (response.choices !=null)
-                response.choices.ForEach(choice => response_text += choice.text);
+              if (response.Choices !=null)
+                response.Choices.ForEach(choice => response_text += choice.Text);
 
              
               var  maximum_chars = 120;
