@@ -12,11 +12,21 @@ namespace BrideZo
     // Bodies of the closures that DRMOptionsView (the other version's MainWindow3) calls.
     public sealed partial class DRMOptionsView
     {
+        // The first commit's ProtectButton (disabled while its files are locked) is the PROTECT button here.
+        private Button ProtectButton => ShowDialogButton;
+
         private sealed partial class DelegateCache
         {
             internal void NotifyLimitReached() => new BuyMorePDFProcessingView().ShowDialog();
 
             internal bool IsRejected(KeyValuePair<string, bool> scanned) => !scanned.Value;
+
+            // The upload prompt's action button hands over the link it shows; it goes to the clipboard.
+            internal bool IsExpectedInput(string link)
+            {
+                Clipboard.SetText(link);
+                return true;
+            }
         }
 
         private sealed partial class ProtectionContext

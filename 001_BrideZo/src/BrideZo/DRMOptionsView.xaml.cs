@@ -16,6 +16,8 @@ using PDFDRM;
 using CountryEntry = BrideZo.CountryModel;
 using ProtectionSettings = PdfProtectionSettings;
 using HtmlMessage = HtmlFragment;
+using AttachmentsWindow = App.Windows.AttachmentsWindow;
+using InputPromptWindow = App.Windows.InputPromptWindow;
 
 namespace BrideZo
 {
@@ -1000,6 +1002,60 @@ namespace BrideZo
             DeviceLockCard.IsEnabled = false;
         }
 
+        private async void btnActivate_Click(object sender, RoutedEventArgs e)
+        {
+            string text;
+            List<string> list = new List<string>();
+            bool flag = PerformLocking(ActivateButton, out list);
+            licenseModel LoginRep = licenseController.GetLicense();
+            string text2 = string.Empty;
+            if (LoginRep.IsSubscription)
+            {
+                text2 = LoginRep.LicenseEmail;
+            }
+            else
+            {
+                text2 = fingerPrintController.getRawMachineFingerPrint();
+            }
+            Dictionary<string, string> dictionary = new Dictionary<string, string>
+            {
+                {
+                    "LOGIN-TOKEN",
+                    string.Empty
+                },
+                {
+                    "APP_KEY",
+                    text2
+                }
+            };
+            Dictionary<string, string> dictionary2 = new Dictionary<string, string>();
+            if (flag)
+            {
+                string path = list[0];
+                Tuple<bool, string> tuple = AppUtilities.UploadFile(StringResources.Get(276905599), StringResources.Get(276903162), path, dictionary, dictionary2);
+                if (tuple.Item1)
+                {
+                    text = tuple.Item2;
+                    if (text.StartsWith("\""))
+                    {
+                        text = text.Remove(0, 1);
+                    }
+                    if (text.EndsWith("\""))
+                    {
+                        text = text.Remove(text.Length - 1, 1);
+                    }
+                    InputPromptWindow tw = new InputPromptWindow();
+                    tw.SetInputText(text);
+                    tw.ShowValidatedPrompt(DelegateCache.CachedStringFilter ?? (DelegateCache.CachedStringFilter = DelegateCache.Instance.IsExpectedInput), StringResources.Get(276903059), "End of reminder");
+                }
+                else
+                {
+                    throw new Exception(tuple.Item2);
+                }
+            }
+            ActivateButton.IsEnabled = true;
+        }
+
         private void cbPDF_EmailLocked_Checked(object sender, RoutedEventArgs e)
         {
             EmailLockCard.IsEnabled = EmailLockCheck.IsChecked.GetValueOrDefault();
@@ -1076,6 +1132,19 @@ namespace BrideZo
         private void btnFolderInput_Click(object sender, RoutedEventArgs e)
         {
             OutputFolderBox.Text = Utility.browseForFolder("Open Output Folder");
+        }
+
+        private void btnTest_Click(object sender, RoutedEventArgs e)
+        {
+            List<string> outputFiles = new List<string>();
+            bool res = PerformLocking(ProtectButton, out outputFiles);
+            AttachmentsWindow attachments = new AttachmentsWindow();
+            if (res)
+            {
+                attachments.SetAttachments(outputFiles);
+                attachments.ShowDialog();
+                ProtectButton.IsEnabled = true;
+            }
         }
 
         private void cbManualSelect_Checked(object sender, RoutedEventArgs e)
