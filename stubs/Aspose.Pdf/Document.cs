@@ -54,6 +54,7 @@ namespace Aspose.Pdf
         internal PdfDocument Pdf;
         internal string Password;
         Pig pig;
+        byte[] saved;
         internal readonly List<TextFragment> Edits = new List<TextFragment>();
         internal readonly SortedDictionary<int, List<TextFragment>> Paragraphs = new SortedDictionary<int, List<TextFragment>>();
 
@@ -144,11 +145,13 @@ namespace Aspose.Pdf
             Pdf.Save(ms, false);
             var bytes = ms.ToArray();
             Pdf = PdfReader.Open(new MemoryStream(bytes), Password, PdfDocumentOpenMode.Modify);
-            return bytes;
+            return saved = bytes;
         }
 
-        internal void Touch() { pig?.Dispose(); pig = null; }
-        internal Pig Pig => pig ?? (pig = Pig.Open(Snapshot(), new UglyToad.PdfPig.ParsingOptions { Password = Password }));
+        // The bytes last written, while nothing has changed since.
+        internal byte[] Bytes => saved != null && Edits.Count == 0 && Paragraphs.Count == 0 ? saved : Snapshot();
+        internal void Touch() { pig?.Dispose(); pig = null; saved = null; }
+        internal Pig Pig => pig ?? (pig = Pig.Open(Bytes, new UglyToad.PdfPig.ParsingOptions { Password = Password }));
 
         public void Save(string file) => File.WriteAllBytes(file, Snapshot());
         public void Save(Stream stream) { var b = Snapshot(); stream.Write(b, 0, b.Length); }
@@ -247,7 +250,7 @@ namespace Aspose.Pdf
         internal Page(Document doc, int number) { Doc = doc; Number = number; }
         internal PdfPage Pdf => Doc.Pdf.Pages[Number - 1];
 
-        public Rotation Rotate { get => (Rotation)(((Pdf.Rotate % 360 + 360) % 360) / 90); set => Pdf.Rotate = (int)value * 90; }
+        public Rotation Rotate { get => (Rotation)(((Pdf.Rotate % 360 + 360) % 360) / 90); set { Pdf.Rotate = (int)value * 90; Doc.Touch(); } }
         public Rectangle Rect { get { var b = Pdf.MediaBox; return new Rectangle(b.X1, b.Y1, b.X2, b.Y2); } }
         public List<TextFragment> Paragraphs => Doc.Paragraphs.TryGetValue(Number, out var l) ? l : Doc.Paragraphs[Number] = new List<TextFragment>();
 
@@ -259,6 +262,9 @@ namespace Aspose.Pdf
             var p = Doc.Pig.GetPage(Number);
             return !p.Letters.Any(l => !string.IsNullOrWhiteSpace(l.Value)) && p.NumberOfImages == 0 && p.Paths.Count == 0;
         }
+
+        // The page as shown, drawn by PDFium (PDFtoImage) on white.
+        internal SkiaSharp.SKBitmap Render(int dpi) => PDFtoImage.Conversion.ToImage(Doc.Bytes, Number - 1, Doc.Password, new PDFtoImage.RenderOptions(Dpi: dpi, WithAnnotations: true));
 
         public void AddStamp(PageStamp stamp)
         {

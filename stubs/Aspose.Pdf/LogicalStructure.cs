@@ -1,8 +1,10 @@
 // Part of the Aspose.Pdf stand-in (Aspose.Pdf.LogicalStructure is named by a caller's using): the reading order of a
 // page's letters as read by PdfPig, as one string with the letter behind each character (null for an added space or line
-// break), each letter's line, and the way back from PdfPig's page-as-shown coordinates to PDF user space.
+// break), each letter's line, the letters by the text-showing operation that showed them, and the way back from PdfPig's
+// page-as-shown coordinates to PDF user space.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using UglyToad.PdfPig.Content;
 using UglyToad.PdfPig.Core;
@@ -14,6 +16,7 @@ namespace Aspose.Pdf.LogicalStructure
         internal string Text;
         internal readonly List<Letter> Map = new List<Letter>();
         internal readonly Dictionary<Letter, int> Line = new Dictionary<Letter, int>();
+        internal Dictionary<int, List<Letter>> Shown;
         internal int Rotation;
         internal double Width, Height;
 
@@ -29,6 +32,7 @@ namespace Aspose.Pdf.LogicalStructure
         internal static PageText Read(UglyToad.PdfPig.Content.Page page)
         {
             var t = new PageText { Rotation = page.Rotation.Value, Width = page.Rotation.SwapsAxis ? page.Height : page.Width, Height = page.Rotation.SwapsAxis ? page.Width : page.Height };
+            t.Shown = page.Letters.GroupBy(l => l.TextSequence).ToDictionary(g => g.Key, g => g.ToList());
             var sb = new StringBuilder();
             Letter prev = null;
             int line = 0;

@@ -1,6 +1,7 @@
 // Stand-in for Aspose.Pdf.Text (not available here): text of pages (TextAbsorber), search with positions
-// (TextFragmentAbsorber, plain or regular expression) read with PdfPig; a changed fragment is covered with a box and its new
-// text drawn in its place with PDFsharp when the document is saved (a redaction is a box in the given colour).
+// (TextFragmentAbsorber, plain or regular expression) read with PdfPig. When the document is saved, a changed fragment's
+// letters are taken out of the page (TextRemover.cs), then covered with a box and its new text drawn in its place with
+// PDFsharp (a redaction is a box in the given colour).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -91,11 +92,14 @@ namespace Aspose.Pdf.Text
             }
         }
 
-        // Draws the changed fragments of each page: cover each line (background colour, else white) from below the baseline to
+        // Takes the changed fragments' letters out of each page, then draws them: cover each line (background colour, else white) from below the baseline to
         // above the letters, then the new text on the first line's baseline, turned with the text.
         internal static void Apply(Document doc)
         {
             foreach (var page in doc.Edits.GroupBy(f => f.Page.Number))
+            {
+                TextRemover.Remove(doc.Pdf.Pages[page.Key - 1], page.First().source.Shown,
+                    new HashSet<(int, int)>(page.SelectMany(f => f.Letters.Select(l => (l.TextSequence, f.source.Shown[l.TextSequence].IndexOf(l))))));
                 using (var g = XGraphics.FromPdfPage(doc.Pdf.Pages[page.Key - 1]))
                 {
                     double h = g.PageSize.Height;
@@ -120,6 +124,7 @@ namespace Aspose.Pdf.Text
                         }
                     }
                 }
+            }
             doc.Edits.Clear();
         }
     }

@@ -1,6 +1,7 @@
 // Stand-in for DevExpress.Xpf.PdfViewer (not available here): a plain WPF control that holds the PDF
 // OpenDocument opens (read with PdfPig: pages, password), its current page, zoom and selection, and
-// raises the viewer's events. It draws no page content, only a blank page frame and the selection.
+// raises the viewer's events. It shows the current page as PDFium draws it (PDFtoImage, with the
+// document's password) at the zoom, with the selection over it; CreateBitmap is such a page image.
 // Area text comes from DevExpress.Pdf's PdfDocumentProcessor; printing goes to the system "print" verb.
 using System;
 using System.Collections.Generic;
@@ -17,6 +18,9 @@ using System.Windows.Media.Imaging;
 using DevExpress.Mvvm;
 using DevExpress.Pdf;
 using DevExpress.Xpf.DocumentViewer;
+using PDFtoImage;
+using RenderOptions = PDFtoImage.RenderOptions;
+using SkiaSharp;
 using UglyToad.PdfPig;
 using UglyToad.PdfPig.Exceptions;
 using UglyToad.PdfPig.Writer;
@@ -42,6 +46,8 @@ namespace DevExpress.Xpf.PdfViewer
 
         UglyToad.PdfPig.PdfDocument pdf;
         byte[] data;
+        string password;
+        (int page, int dpi, BitmapSource image) shown;
         object source;
         int page = 1;
         double zoom = 1;
@@ -136,6 +142,7 @@ namespace DevExpress.Xpf.PdfViewer
                 }
             }
             data = bytes;
+            this.password = password;
             page = 1;
             Document = new Doc { Pages = Enumerable.Range(0, pdf.NumberOfPages).Select(i => (IPdfPage)new Page()).ToList() };
             InvalidateVisual();
@@ -146,7 +153,7 @@ namespace DevExpress.Xpf.PdfViewer
         {
             if (Document != null) DocumentClosing?.Invoke(this, new DocumentClosingEventArgs());
             pdf?.Dispose();
-            pdf = null; data = null; source = null; Document = null; selection = null;
+            pdf = null; data = null; password = null; source = null; Document = null; selection = null; shown = default;
             sizes.Clear();
             InvalidateVisual();
         }
@@ -192,13 +199,24 @@ namespace DevExpress.Xpf.PdfViewer
             return new PdfDocumentPosition(page, new PdfPoint(point.X / k, PageSize(page).Height - point.Y / k));
         }
 
-        // A blank page image of the page's proportions, its longer edge the given length.
+        // The page's image, its longer edge the given length.
         public BitmapSource CreateBitmap(int pageNumber, int largestEdgeLength)
         {
             var s = PageSize(pageNumber);
             double k = largestEdgeLength / Math.Max(s.Width, s.Height);
-            int w = Math.Max(1, (int)(s.Width * k)), h = Math.Max(1, (int)(s.Height * k));
-            return BitmapSource.Create(w, h, 96, 96, PixelFormats.Gray8, null, Enumerable.Repeat((byte)255, w * h).ToArray(), w);
+            return Render(pageNumber, new RenderOptions(Width: Math.Max(1, (int)(s.Width * k)), Height: Math.Max(1, (int)(s.Height * k)), WithAnnotations: true));
+        }
+
+        BitmapSource Render(int pageNumber, RenderOptions options)
+        {
+            using (var drawn = Conversion.ToImage(data, pageNumber - 1, password, options))
+            using (var bgra = drawn.ColorType == SKColorType.Bgra8888 ? null : drawn.Copy(SKColorType.Bgra8888))
+            {
+                var b = bgra ?? drawn;
+                var image = BitmapSource.Create(b.Width, b.Height, 96, 96, PixelFormats.Pbgra32, null, b.Bytes, b.RowBytes);
+                image.Freeze();
+                return image;
+            }
         }
 
         public void Select(PdfDocumentArea area) { selection = area; InvalidateVisual(); }
@@ -215,7 +233,11 @@ namespace DevExpress.Xpf.PdfViewer
             dc.DrawRectangle(Background ?? Brushes.LightGray, null, new Rect(RenderSize));
             if (pdf == null) return;
             double k = ZoomFactor * 4 / 3, h = PageSize(page).Height;
-            dc.DrawRectangle(Brushes.White, new Pen(Brushes.Gray, 1), new Rect(0, 0, PageSize(page).Width * k, h * k));
+            var frame = new Rect(0, 0, PageSize(page).Width * k, h * k);
+            dc.DrawRectangle(Brushes.White, new Pen(Brushes.Gray, 1), frame);
+            int dpi = Math.Max(1, (int)Math.Round(72 * k));
+            if (shown.image == null || shown.page != page || shown.dpi != dpi) shown = (page, dpi, Render(page, new RenderOptions(Dpi: dpi, WithAnnotations: true)));
+            dc.DrawImage(shown.image, frame);
             if (selection?.PageNumber == page)
             {
                 var r = selection.Area;

@@ -1,7 +1,9 @@
 // Stand-in for Gnostice.PDFOne (not available here): PDFDocument with load, open-action JavaScript,
-// document info, compression and save, done with iTextSharp.LGPLv2.Core (PdfReader/PdfStamper).
+// document info (the Producer set is the one read back), compression and save, done with iTextSharp.LGPLv2.Core
+// (PdfReader/PdfStamper).
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using iTextSharp.text.pdf;
 using System.util;
@@ -48,9 +50,10 @@ namespace Gnostice.PDFOne
             if (openJs != null)
                 stamper.Writer.SetOpenAction(PdfAction.JavaScript(openJs, stamper.Writer));
             if (DocInfo.Creator != null) stamper.MoreInfo = new NullValueDictionary<string, string> { ["Creator"] = DocInfo.Creator };
+            bool encrypted = reader.IsEncrypted();
             if (DocInfo.Producer != null)
             {
-                // iTextSharp ignores a Producer in MoreInfo but keeps the input's, adding "; modified using iTextSharp..."
+                // iTextSharp ignores a Producer in MoreInfo but keeps the input's, adding "; modified using iTextSharp..." (see PutProducer)
                 var info = reader.Trailer.GetAsDict(PdfName.Info);
                 if (info == null) reader.Trailer.Put(PdfName.Info, info = new PdfDictionary());
                 info.Put(PdfName.Producer, new PdfString(DocInfo.Producer, PdfObject.TEXT_UNICODE));
@@ -64,7 +67,28 @@ namespace Gnostice.PDFOne
                 stamper.SetFullCompression();
             }
             stamper.Close();
-            File.WriteAllBytes(fileName, ms.ToArray());
+            var bytes = ms.ToArray();
+            if (DocInfo.Producer != null && !encrypted) PutProducer(bytes, DocInfo.Producer);
+            File.WriteAllBytes(fileName, bytes);
+        }
+
+        // The Producer string iTextSharp wrote is put back to the one asked for, followed by spaces up to its length, so that no
+        // offset in the file moves. (In an encrypted file the string is encrypted: there it stays as iTextSharp wrote it.)
+        static void PutProducer(byte[] pdf, string producer)
+        {
+            byte[] Literal(string s, string encoding) { var o = new MemoryStream(); new PdfString(s, encoding).ToPdf(null, o); return o.ToArray(); }
+            string written;
+            using (var r = new PdfReader(pdf)) written = r.Info.TryGetValue("Producer", out var p) ? p : null;
+            if (written == null || written == producer) return;
+            bool plain = PdfEncodings.ConvertToString(PdfEncodings.ConvertToBytes(producer, PdfObject.TEXT_PDFDOCENCODING), PdfObject.TEXT_PDFDOCENCODING) == producer;
+            byte[] from = Literal(written, PdfObject.TEXT_PDFDOCENCODING), to = Literal(producer, plain ? PdfObject.TEXT_PDFDOCENCODING : PdfObject.TEXT_UNICODE);
+            for (int at = pdf.Length - from.Length; at >= 0 && to.Length <= from.Length; at--)
+                if (pdf[at] == from[0] && pdf.Skip(at).Take(from.Length).SequenceEqual(from))
+                {
+                    Array.Copy(to, 0, pdf, at, to.Length);
+                    for (int i = at + to.Length; i < at + from.Length; i++) pdf[i] = (byte)' ';
+                    return;
+                }
         }
 
         public void Close()

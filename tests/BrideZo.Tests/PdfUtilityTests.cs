@@ -1,5 +1,10 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using Aspose.Pdf.Text;
+using DocumentFormat.OpenXml.Packaging;
+using SkiaSharp;
 using UglyToad.PdfPig;
 using Xunit;
 
@@ -52,6 +57,55 @@ namespace BrideZo.Tests
             Assert.Equal(1, PDFUtility.getTotalPagesFromPDF(Path.Combine(folder, "a.pdf")));
             Assert.Equal(2, PDFUtility.getTotalPagesFromPDF(Path.Combine(folder, "*.pdf")));
             Assert.Equal(99999, PDFUtility.getTotalPagesFromPDF(Path.Combine(folder, "missing.pdf")));
+        }
+
+        /// <summary>
+        /// PDFConverter's per-format steps, which convertPDFsToFormat runs after preprocessPDF (WPF).
+        /// </summary>
+        [Fact]
+        public void ConversionWritesAWordDocumentAndAPageImageHoldingThePdfText()
+        {
+            var pdf = TestFiles.WritePdf(folder);
+            if (Environment.GetEnvironmentVariable("TEMP") == null) Environment.SetEnvironmentVariable("TEMP", Path.GetTempPath());
+            var converter = new PDFConverter();
+            string Convert(string step) => (string)typeof(PDFConverter).GetMethod(step, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(converter, new object[] { pdf, folder, "" });
+
+            using (var word = WordprocessingDocument.Open(Convert("convertPDFToWord"), false))
+                Assert.Contains("Hello BrideZo", word.MainDocumentPart.Document.Body.InnerText);
+            using (var jpg = SKBitmap.Decode(Convert("convertPDFToJpg")))
+                Assert.Contains(jpg.Pixels, pixel => pixel.Red < 100);
+        }
+
+        /// <summary>
+        /// Redaction as PDFUtility.FindReplaceRedactInPDF does it (which can't run here: preprocessPDF is WPF):
+        /// each found fragment becomes X's on a box of the redaction colour, and the words are gone from the file.
+        /// </summary>
+        [Fact]
+        public void RedactedWordsAreGoneFromTheText()
+        {
+            var pdf = TestFiles.WritePdf(folder, text: "Pay Alice 500 today");
+            var output = Path.Combine(folder, "redacted.pdf");
+            using (var document = new Aspose.Pdf.Document(pdf, ""))
+            {
+                var absorber = new TextFragmentAbsorber("Alice|500") { TextSearchOptions = { IsRegularExpressionUsed = true } };
+                document.Pages.Accept(absorber);
+                foreach (TextFragment fragment in absorber.TextFragments)
+                {
+                    fragment.Text = new string('X', fragment.Text.Length);
+                    fragment.TextState.BackgroundColor = Aspose.Pdf.Color.Black;
+                    fragment.TextState.ForegroundColor = Aspose.Pdf.Color.Black;
+                }
+                document.Save(output);
+            }
+
+            using (var redacted = PdfDocument.Open(output))
+            {
+                var text = redacted.GetPage(1).Text;
+                Assert.DoesNotContain("Alice", text);
+                Assert.DoesNotContain("500", text);
+                Assert.Contains("Pay", text);
+                Assert.Contains("today", text);
+            }
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Threading;
 using BrideZo.Data_Access;
+using DocumentFormat.OpenXml.Packaging;
 using Xunit;
 
 namespace BrideZo.Tests
@@ -109,7 +110,11 @@ namespace BrideZo.Tests
         {
             var pdf = Drop(job => { });
 
-            Assert.True(WaitFor(() => File.ReadAllText(Path.Combine(folder, "out", "sample.docx")).Contains("Hello BrideZo")));
+            Assert.True(WaitFor(() =>
+            {
+                using (var word = WordprocessingDocument.Open(Path.Combine(folder, "out", "sample.docx"), false))
+                    return word.MainDocumentPart.Document.Body.InnerText.Contains("Hello BrideZo");
+            }));
             Assert.True(File.Exists(pdf));
         }
     }
