@@ -5,6 +5,8 @@ internal abstract partial class StreamBase : IDisposable {
     public abstract void SetPosition(Int64 cPosition);
     public abstract Int64 Seek2(Int64 cPosition, int cSeekFlags);
     public abstract void SetPosition2(Int64 cPosition);
+    public abstract int Read(byte[] buffer, int offset, int count);
+    public abstract void Write(byte[] buffer, int offset, int count);
     protected StreamBase() {}
 	/// <summary>
 	/// Dispose routes through here, so overriding Close changes both paths; finalization is

@@ -18,12 +18,12 @@ internal sealed class TransformAdapter : BlockTransform
         this.transform.Dispose();
     }
 
-    public override bool CanReuseTransform()
+    public bool CanReuseTransform()
     {
         return this.transform.CanReuseTransform;
     }
 
-    public override int InputBlockSize()
+    public int InputBlockSize()
     {
         return this.transform.InputBlockSize;
     }
