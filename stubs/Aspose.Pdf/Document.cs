@@ -29,7 +29,6 @@ namespace Aspose.Pdf
         public double LLY { get; }
         public double URX { get; }
         public double URY { get; }
-        internal bool Contains(double x, double y) => x >= Math.Min(LLX, URX) && x <= Math.Max(LLX, URX) && y >= Math.Min(LLY, URY) && y <= Math.Max(LLY, URY);
     }
 
     public class Color

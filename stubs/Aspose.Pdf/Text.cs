@@ -134,8 +134,6 @@ namespace Aspose.Pdf.Text
     public class TextSearchOptions
     {
         public bool IsRegularExpressionUsed { get; set; }
-        public bool LimitToPageBounds { get; set; }
-        public Rectangle Rectangle { get; set; }
     }
 
     public abstract class Absorber
@@ -166,14 +164,11 @@ namespace Aspose.Pdf.Text
             var o = TextSearchOptions;
             var pattern = phrase == null ? @"\S+" : o.IsRegularExpressionUsed ? phrase : Regex.Escape(phrase);
             if (pattern.Length == 0) return;
-            var bounds = page.Rect;
             foreach (Match m in Regex.Matches(text.Text, pattern))
             {
                 var letters = text.Map.Skip(m.Index).Take(m.Length).Where(l => l != null).Distinct().ToList();
                 if (letters.Count == 0) continue;
                 var f = new TextFragment(page, m.Value, letters, text);
-                var c = f.Centre;
-                if (o.Rectangle != null && !o.Rectangle.Contains(c.X, c.Y) || o.LimitToPageBounds && !bounds.Contains(c.X, c.Y)) continue;
                 TextFragments.Add(f);
             }
         }
