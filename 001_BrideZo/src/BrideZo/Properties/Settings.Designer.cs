@@ -18,11 +18,6 @@ namespace BrideZo.Properties
             }
         }
 
-        public static Settings GetInstance()
-        {
-            return defaultInstance;
-        }
-
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("False")]
         public bool IsDarkMode
