@@ -54,13 +54,11 @@ namespace BrideZo.Data_Access
         }
 
         /// <summary>
-        /// Runs sql, with args (a dictionary, or an object's properties) as its @parameters, and
-        /// gives the rows it returns.
+        /// Runs sql and gives the rows it returns.
         /// </summary>
         public Task<DataTable> WriteToDatabaseAsync(string sql, object args = null)
         {
-            var values = args as IDictionary<string, object> ?? args?.GetType().GetProperties().ToDictionary(p => p.Name, p => p.GetValue(args));
-            return Task.FromResult(Run(sql, values, c =>
+            return Task.FromResult(Run(sql, null, c =>
             {
                 var table = new DataTable();
                 using (var reader = c.ExecuteReader())
