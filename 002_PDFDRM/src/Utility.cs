@@ -43,11 +43,11 @@ namespace PDFDRM
         /// Asks the update server for the latest build number; true, with that number, when it is
         /// above the build of the running program. An unreachable server means no update.
         /// </summary>
-        public async Task<Tuple<bool, string>> isUpdateAvailable(string versionUrl = "https://updates.example/version.xml")
+        public async Task<Tuple<bool, string>> isUpdateAvailable()
         {
             try
             {
-                var response = await new RestClient(versionUrl).ExecuteAsync(new RestRequest(Method.GET));
+                var response = await new RestClient("https://updates.example/version.xml").ExecuteAsync(new RestRequest(Method.GET));
                 int.TryParse(response.Content, out int latest);
                 var current = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version.Build;
                 return Tuple.Create(latest > current, response.Content);
