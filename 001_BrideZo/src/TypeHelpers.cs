@@ -196,13 +196,13 @@ internal static class TypeHelpers
         return 13;
     }
 
+    /// <summary>A type suffix: kind code in RowIndex, array rank in ColumnIndex.</summary>
+    internal struct Position { public int RowIndex; public int ColumnIndex; }
+
     /// <summary>
     /// Only exact types match here. Derived types, enums and nullables fall through to the checks
     /// in GetTypeCode.
     /// </summary>
-    /// <summary>A type suffix: kind code in RowIndex, array rank in ColumnIndex.</summary>
-    internal struct Position { public int RowIndex; public int ColumnIndex; }
-
     private static class TypeCodeMap
     {
         public static readonly Dictionary<Type, int> TypeCodes = new Dictionary<Type, int>

@@ -228,7 +228,7 @@ namespace BrideZo
             });
 
             if (unlocked)
-            await DialogHost.Show(new SampleMessageDialog { Message = { Text = "PDF protection removed successfully!" } }, "RootDialog");
+                await DialogHost.Show(new SampleMessageDialog { Message = { Text = "PDF protection removed successfully!" } }, "RootDialog");
 
             this.IsProcessing = false;
         }

@@ -315,9 +315,9 @@ namespace BrideZo
             //show dialog if successful
             if (!String.IsNullOrEmpty(newFile))
             {
-            var view = new MaterialDesignColors.WpfExample.Domain.SampleMessageDialog();
-            view.Message.Text = "PDF protected successfully!";
-            await DialogHost.Show(view, "RootDialog");
+                var view = new MaterialDesignColors.WpfExample.Domain.SampleMessageDialog();
+                view.Message.Text = "PDF protected successfully!";
+                await DialogHost.Show(view, "RootDialog");
             }
 
             // DialogHost.Show is awaited, so IsProcessing stays true until the dialog is
