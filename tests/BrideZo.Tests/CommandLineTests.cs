@@ -1,36 +1,35 @@
+using System.Collections.Generic;
+using System.IO;
 using BrideZo.CommandLineInterface;
-using Newtonsoft.Json;
 using Xunit;
 
 namespace BrideZo.Tests
 {
     /// <summary>
-    /// The job format of /findreplace and /findreplacewjsonfile: a job file, or the JSON a parent
-    /// passes to its /findreplace children, read into the payload the controller runs.
+    /// /findreplacewjsonfile: App.Main hands the job file's JSON to PreProcessFindReplaceJsonCommand,
+    /// which names MessageBox (a WPF type) and so can't run under Mono; the test enters at the step it
+    /// runs for each file, ProcessFindReplaceCommand(model). The find and replace after it fails under
+    /// Mono (PDFUtility.preprocessPDF names WPF types); the pairs are read in before it.
     /// </summary>
     public class CommandLineTests
     {
         [Fact]
-        public void JobJsonReadsIntoThePayloadTheControllerRuns()
+        public void PairsFileAddsItsPairsToTheJobsOwnWhichWin()
         {
-            var job = @"{""fileName"":""C:\\Docs\\*.pdf"",""findReplacePairs"":{""2023"":""2024""},""useRegex"":true,
-                ""pageRange"":""1-3"",""underline"":true,""outputFolder"":""C:\\Out"",""findReplacePairsFile"":""C:\\Jobs\\pairs.txt"",
-                ""showResult"":true,""fileNameSuffix"":""v{{##}}""}";
+            var folder = TestFiles.NewFolder();
+            var pairsFile = Path.Combine(folder, "pairs.txt");
+            File.WriteAllLines(pairsFile, new[] { "2023 => 1999", " Draft=>Final ", "a => b => c", "no arrow" });
+            // A wildcard job's files all share the job's pairs, so they see what the file added.
+            var pairs = new Dictionary<string, string> { { "2023", "2024" } };
 
-            var model = JsonConvert.DeserializeObject<CommandLineController.FindReplacePayloadModel>(job);
+            new CommandLineController().ProcessFindReplaceCommand(new CommandLineController.FindReplacePayloadModel
+            {
+                fileName = TestFiles.WritePdf(folder),
+                findReplacePairs = pairs,
+                findReplacePairsFile = pairsFile
+            });
 
-            Assert.Equal(@"C:\Docs\*.pdf", model.fileName);
-            Assert.Equal("2024", model.findReplacePairs["2023"]);
-            Assert.True(model.useRegex && model.underline && model.showResult);
-            Assert.False(model.strikethrough);
-            Assert.Equal("1-3", model.pageRange);
-            Assert.Equal(@"C:\Out", model.outputFolder);
-            Assert.Equal(@"C:\Jobs\pairs.txt", model.findReplacePairsFile);
-            Assert.Equal("v{{##}}", model.fileNameSuffix);
-
-            var child = JsonConvert.DeserializeObject<CommandLineController.ResultModel>(@"{""Success"":false,""ErrorMessage"":""locked""}");
-            Assert.False(child.Success);
-            Assert.Equal("locked", child.ErrorMessage);
+            Assert.Equal(new Dictionary<string, string> { { "2023", "2024" }, { "Draft", "Final" }, { "a", "b" } }, pairs);
         }
     }
 }
