@@ -46,23 +46,13 @@ namespace BrideZo.Tests
 
             AssertSameJob(job, controller.GetSettings(job.Id).Result);
             AssertSameJob(job, Assert.Single(controller.GetAllSettingsForFolder(job.folderToWatch).Result));
+            // Saving it again replaces its row.
+            job.convertToJPG = job.deleteOriginal = true;
+            controller.SaveSettings(job).Wait();
             AssertSameJob(job, Assert.Single(controller.GetAllSettings().Result));
             Assert.True(controller.DeleteSetting(job.Id).Result);
             Assert.Null(controller.GetSettings(job.Id).Result);
             Assert.Empty(controller.GetAllSettings().Result);
-        }
-
-        [Fact]
-        public void SavingAJobAgainReplacesIt()
-        {
-            var controller = new WatchFolderSettingsController();
-            var job = Job(@"C:\Scans\");
-            controller.SaveSettings(job).Wait();
-
-            job.convertToJPG = job.deleteOriginal = true;
-            controller.SaveSettings(job).Wait();
-
-            AssertSameJob(job, Assert.Single(controller.GetAllSettings().Result));
         }
 
         /// <summary>
