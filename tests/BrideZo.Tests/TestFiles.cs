@@ -9,8 +9,8 @@ namespace BrideZo.Tests
     static class TestFiles
     {
         /// <summary>
-        /// Mono's settings provider does not read a library's applicationSettings from the host's
-        /// config, as .NET Framework does; hand PDFDRM the archive key that this project's config holds.
+        /// Mono reads a library's applicationSettings from the config of the exe that hosts it, but
+        /// not under the test runner; hand PDFDRM the archive key that this project's config holds.
         /// </summary>
         public static void LoadArchiveKey()
         {
