@@ -82,18 +82,8 @@ namespace Aspose.Pdf.Text
             return (s, Math.Atan2(dy, dx) * 180 / Math.PI, Math.Sqrt(dx * dx + dy * dy), g.Max(l => l.PointSize));
         });
 
-        internal PdfPoint Centre
-        {
-            get
-            {
-                var (s, a, len, size) = Lines.First();
-                double c = Math.Cos(a * Math.PI / 180), n = Math.Sin(a * Math.PI / 180);
-                return new PdfPoint(s.X + c * len / 2 - n * size * 0.35, s.Y + n * len / 2 + c * size * 0.35);
-            }
-        }
-
-        // Takes the changed fragments' letters out of each page, then draws them: cover each line (background colour, else white) from below the baseline to
-        // above the letters, then the new text on the first line's baseline, turned with the text.
+        // Takes the changed fragments' letters out of each page, then draws them: cover each line (background colour, else
+        // white) from below the baseline to above the letters, then the new text on the first line's baseline, turned with the text.
         internal static void Apply(Document doc)
         {
             foreach (var page in doc.Edits.GroupBy(f => f.Page.Number))
