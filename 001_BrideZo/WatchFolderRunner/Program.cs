@@ -8,6 +8,9 @@ static class Program
 {
     static void Main()
     {
+        // Settings and edition as BrideZo.App.Main reads them, so the trial quota applies here too.
+        BrideZo.App.gApplicationSettings = BrideZo.Settings.SettingsController.InitializeSettings();
+        BrideZo.App.ReadEdition();
         new FolderWatcherService().StartWatching();
         Thread.Sleep(Timeout.Infinite);
     }

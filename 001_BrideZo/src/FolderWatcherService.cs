@@ -158,7 +158,11 @@ public sealed partial class FolderWatcherService
 					continue;
 				Tuple<bool, string> result = converter.convertPDFsToFormat(format, new List<string> { file }, job.outputFolder);
 				// A file refused before converting (by the monthly quota, say) also reports success, with no output.
-				converted &= result.Item1 && File.Exists(result.Item2);
+				bool done = result.Item1 && File.Exists(result.Item2);
+				converted &= done;
+				// Each converted file counts towards the monthly usage, as on the convert screen.
+				if (done)
+					new MonthlyUsageController().UpdateMonthlyUsage(1);
 			}
 			if (job.deleteOriginal && converted)
 				File.Delete(file);

@@ -223,7 +223,7 @@ namespace BrideZo
         /// <summary>
         /// Reads the licence edition from the settings, which must be loaded first.
         /// </summary>
-        static void ReadEdition()
+        public static void ReadEdition()
         {
             // The installed-day count is read only for trial editions; other editions keep 0.
             App.gApplicationEdition = licenseController.getApplicationEdition();
