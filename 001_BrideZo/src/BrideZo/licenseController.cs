@@ -135,7 +135,7 @@ namespace BrideZo
                 content.Add("Fingerprint", fingerPrintController.getRawMachineFingerPrint());
                 content.Add("AccountStatus", "false");
                 var res = Utility.MakePostAPICall(URL, APIName, content);
-                if (res == null) return true;
+                if (res == null) return !IsActivating;
                 dynamic data = JsonConvert.DeserializeObject(res);
                 if (data.AccountStatus == true)
                 {
