@@ -23,12 +23,14 @@ namespace BrideZo.Viewer
 
         public override void Print()
         {
+            // Counted before printing, so the per-page check sees this print in the count.
+            if (CanPrint && payload?.ExtendedProp != null)
+            {
+                payload.ExtendedProp.PrintCount++;
+                if (File.Exists(PDFeFile) && File.Exists(PDFFile))
+                    new PayLoadController().ProtectPDF(PDFFile, payload, PDFeFile);
+            }
             base.Print();
-            if (!CanPrint || payload?.ExtendedProp == null)
-                return;
-            payload.ExtendedProp.PrintCount++;
-            if (File.Exists(PDFeFile) && File.Exists(PDFFile))
-                new PayLoadController().ProtectPDF(PDFFile, payload, PDFeFile);
         }
 
         protected override bool CanSaveAs()
