@@ -50,9 +50,9 @@ namespace PDFDRM
             using (var zip = new ZipFile(Output))
             {
                 zip.Password = EncryptionPassword;
+                zip.Encryption = EncryptionAlgorithm.WinZipAes256;
                 zip.AddFile(file, "");
                 zip.AddFile(path, "");
-                zip.Encryption = EncryptionAlgorithm.WinZipAes256;
                 zip.CompressionLevel = CompressionLevel.BestCompression;
                 zip.Save();
             }

@@ -45,6 +45,15 @@ namespace BrideZo.Tests
         }
 
         [Fact]
+        public void ProtectedPdfEntriesAreAesEncrypted()
+        {
+            var pdfe = Protect(Payload(PayLoadController.DateToEpoch(DateTime.Now.AddDays(1))));
+
+            using (var zip = new Ionic.Zip.ZipFile(pdfe))
+                Assert.All(zip.Entries, entry => Assert.Equal(Ionic.Zip.EncryptionAlgorithm.WinZipAes256, entry.Encryption));
+        }
+
+        [Fact]
         public void ExpiredDocumentIsRefusedWithItsMessage()
         {
             var pdfe = Protect(Payload(PayLoadController.DateToEpoch(DateTime.Now.AddDays(-1))));
