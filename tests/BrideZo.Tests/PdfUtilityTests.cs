@@ -119,5 +119,25 @@ namespace BrideZo.Tests
             Assert.Matches("^copy-[0-9]{3}-[a-z][A-Z]$", PDFUtility.GenerateReplacementStringFrom("copy-{{###}}-{{aA}}"));
             Assert.Equal("plain", PDFUtility.GenerateReplacementStringFrom("plain"));
         }
+
+        [Fact]
+        public void DeletePagesFormNeedsARangeUnlessBlankPagesAreDeleted()
+        {
+            var type = typeof(Utility).Assembly.GetType("BrideZo.PDFDeletePagesViewModel");
+            var form = System.Activator.CreateInstance(type, true);
+            void Set(string name, object value) => type.GetProperty(name).SetValue(form, value);
+            bool Valid()
+            {
+                // The form validates as WPF asks it for a bound field's error.
+                type.GetProperty("Item").GetValue(form, new object[] { "pageRanges" });
+                return (bool)type.GetProperty("areFieldsValid").GetValue(form);
+            }
+            Set("selectedFile", TestFiles.WritePdf(folder));
+            Set("pageRanges", "");
+
+            Assert.False(Valid());
+            Set("deleteBlankPages", true);
+            Assert.True(Valid());
+        }
     }
 }

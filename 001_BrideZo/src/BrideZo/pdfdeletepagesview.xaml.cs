@@ -125,7 +125,7 @@ namespace BrideZo
 
         /// <summary>
         /// Recomputes areFieldsValid from every field and stops at the first failure. It keeps the
-        /// same rules as the indexer, where disablePageRange is the inverse of deleteBlankPages.
+        /// same rules as the indexer.
         /// </summary>
         void validateAll()
         {
@@ -135,13 +135,13 @@ namespace BrideZo
                 return;
             }    
 
-            if (String.IsNullOrEmpty(pageRanges) && !disablePageRange)
+            if (String.IsNullOrEmpty(pageRanges) && !deleteBlankPages)
             {
                 areFieldsValid = false;
                 return;
             }
                
-            if (!disablePageRange && !Utility.isPageRangeValid(pageRanges, _totalPages))
+            if (!deleteBlankPages && !Utility.isPageRangeValid(pageRanges, _totalPages))
             {
                 areFieldsValid = false;
                 return;
