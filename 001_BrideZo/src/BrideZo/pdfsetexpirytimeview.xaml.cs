@@ -360,15 +360,11 @@ namespace BrideZo
             IsProcessing = true;
             PDFUtility utility = new PDFUtility(false);
 
-            // An empty message is replaced with a default before escaping.
+            // An empty message is replaced with a default.
             if (String.IsNullOrEmpty(expiryMessage))
             {
                 expiryMessage = "This document is no longer valid.  Please contact the author";
             }
-
-            // Each ' becomes \'. The escaped text is written back into expiryMessage, so a second
-            // run escapes it again: it's becomes it\'s and then it\\'s.
-            expiryMessage = expiryMessage.Replace("'", @"\'");
 
             bool rvalSetExpiry = false;
             String output = "";
