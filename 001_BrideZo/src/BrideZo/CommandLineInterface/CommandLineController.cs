@@ -169,12 +169,12 @@ namespace BrideZo.CommandLineInterface
             {
                 string json = JsonConvert.SerializeObject(model);
 
-                // The child is this same executable with the /findreplace switch, and the whole
-                // JSON payload is passed as one quoted argument.
+                // The child is this same executable with the /findreplace switch, and the JSON
+                // payload is passed as it is: the child cuts it from its raw command line.
                 ProcessStartInfo infox = new ProcessStartInfo()
                 {
                     FileName = Assembly.GetExecutingAssembly().Location,
-                    Arguments = "/findreplace " + QuoteArgument(json),
+                    Arguments = "/findreplace " + json,
                     CreateNoWindow = true,
                     UseShellExecute = false,
                     RedirectStandardOutput = true
