@@ -19,5 +19,10 @@ namespace BrideZo
             InitializeComponent();
             this.DataContext = new PDFUnlockViewModel();
         }
+
+        private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((PDFUnlockViewModel)this.DataContext).ownerPassword = PasswordBox.Password;
+        }
     }
 }
