@@ -18,6 +18,7 @@ using ProtectionSettings = PdfProtectionSettings;
 using HtmlMessage = HtmlFragment;
 using AttachmentsWindow = App.Windows.AttachmentsWindow;
 using InputPromptWindow = App.Windows.InputPromptWindow;
+using MessageControl = App.Windows.MessageControl;
 
 namespace BrideZo
 {
@@ -762,9 +763,9 @@ namespace BrideZo
 
             if (res1)
             {
-                await DialogHost.Show(new MaterialDesignColors.WpfExample.Domain.SampleMessageDialog
+                await DialogHost.Show(new MessageControl
                 {
-                    Message =
+                    MessageText =
                     {
                         Text = "Signing you in.."
                     }
@@ -1119,7 +1120,9 @@ namespace BrideZo
             PasswordExpander.IsExpanded = true;
             if (String.IsNullOrWhiteSpace(OwnerPasswordBox.Password))
             {
-                new CustomMessageBoxView().Show("BrideZo", "You must specify an owner password since this will be used to encrypt the PDF file. Click the generate password button on the right to generate one.", CustomMessageBoxView.MessageTypeEnum.INFO);
+                InputPromptWindow prompt = new InputPromptWindow();
+                prompt.SetInputText("You must specify an owner password since this will be used to encrypt the PDF file. Click the generate password button on the right to generate one.");
+                prompt.ShowMessage();
                 OwnerPasswordBox.Focus();
             }
         }

@@ -320,6 +320,8 @@ namespace BrideZo
 
                 _fontDetailsString = value;
                 OnPropertyChanged("fontDetailsString");
+                // Raises a second name so bindings that use fontDetails also refresh.
+                OnPropertyChanged("fontDetails");
             }
 
             get
