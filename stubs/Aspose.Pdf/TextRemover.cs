@@ -71,23 +71,23 @@ namespace Aspose.Pdf.Text
                         case "Tc": state.CharSpacing = args[0].Number; break;
                         case "Tw": state.WordSpacing = args[0].Number; break;
                         case "Do":
+                            // The form is read for its text-showing operations either way; a changed one is drawn from a copy.
                             var form = Form(resources, args);
-                            int count = Shows(form, resources, 0);
-                            if (count > 0 && depth < 20 && Removed.Any(r => r.Item1 > Number && r.Item1 <= Number + count))
-                            {
-                                var inner = state.Copy();
-                                var matrix = form.Elements.GetArray("/Matrix");
-                                if (matrix != null) inner.Ctm = Multiply(Enumerable.Range(0, 6).Select(i => matrix.Elements.GetReal(i)).ToArray(), state.Ctm);
-                                var copy = form.Clone();
-                                copy.Stream.Value = Rewrite(form.Stream.UnfilteredValue, form.Elements.GetDictionary("/Resources") ?? resources, inner, depth + 1);
-                                copy.Elements.Remove("/Filter");
-                                copy.Elements.Remove("/DecodeParms");
-                                Owner.Internals.AddObject(copy);
-                                var name = args.Last().Text + "_" + Guid.NewGuid().ToString("N");
-                                resources.Elements.GetDictionary("/XObject").Elements.SetReference(name, copy);
-                                text = name + " Do";
-                            }
-                            else Number += count;
+                            if (form == null || depth >= 20) break;
+                            var inner = state.Copy();
+                            var matrix = form.Elements.GetArray("/Matrix");
+                            if (matrix != null) inner.Ctm = Multiply(Enumerable.Range(0, 6).Select(i => matrix.Elements.GetReal(i)).ToArray(), state.Ctm);
+                            int done = Done;
+                            var changed = Rewrite(form.Stream.UnfilteredValue, form.Elements.GetDictionary("/Resources") ?? resources, inner, depth + 1);
+                            if (Done == done) break;
+                            var copy = form.Clone();
+                            copy.Stream.Value = changed;
+                            copy.Elements.Remove("/Filter");
+                            copy.Elements.Remove("/DecodeParms");
+                            Owner.Internals.AddObject(copy);
+                            var name = args.Last().Text + "_" + Guid.NewGuid().ToString("N");
+                            resources.Elements.GetDictionary("/XObject").Elements.SetReference(name, copy);
+                            text = name + " Do";
                             break;
                         case "Tj":
                         case "TJ":
@@ -155,15 +155,6 @@ namespace Aspose.Pdf.Text
         {
             var x = resources?.Elements.GetDictionary("/XObject")?.Elements.GetDictionary(args.LastOrDefault()?.Text ?? "");
             return x?.Elements.GetName("/Subtype") == "/Form" && x.Stream != null ? x : null;
-        }
-
-        // How many text-showing operations a form runs, those of the forms it draws included.
-        static int Shows(PdfDictionary form, PdfDictionary resources, int depth)
-        {
-            if (form == null || depth > 20) return 0;
-            resources = form.Elements.GetDictionary("/Resources") ?? resources;
-            return Operations(form.Stream.UnfilteredValue).Sum(o => o.op == "Tj" || o.op == "TJ" || o.op == "'" || o.op == "\"" ? 1
-                : o.op == "Do" ? Shows(Form(resources, o.args), resources, depth + 1) : 0);
         }
 
         // Each operator with its operands and where they stand; an inline image (BI ... ID data EI) is one operation.

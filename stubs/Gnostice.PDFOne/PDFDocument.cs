@@ -45,12 +45,12 @@ namespace Gnostice.PDFOne
         {
             var ms = new MemoryStream();
             var stamper = new PdfStamper(reader, ms);
-            if (reader.IsEncrypted()) // keep the input's protection
+            bool encrypted = reader.IsEncrypted();
+            if (encrypted) // keep the input's protection
                 stamper.SetEncryption(reader.ComputeUserPassword(), pwd, reader.Permissions, reader.GetCryptoMode());
             if (openJs != null)
                 stamper.Writer.SetOpenAction(PdfAction.JavaScript(openJs, stamper.Writer));
             if (DocInfo.Creator != null) stamper.MoreInfo = new NullValueDictionary<string, string> { ["Creator"] = DocInfo.Creator };
-            bool encrypted = reader.IsEncrypted();
             if (DocInfo.Producer != null)
             {
                 // iTextSharp ignores a Producer in MoreInfo but keeps the input's, adding "; modified using iTextSharp..." (see PutProducer)
