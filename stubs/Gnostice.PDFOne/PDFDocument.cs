@@ -83,7 +83,7 @@ namespace Gnostice.PDFOne
             bool plain = PdfEncodings.ConvertToString(PdfEncodings.ConvertToBytes(producer, PdfObject.TEXT_PDFDOCENCODING), PdfObject.TEXT_PDFDOCENCODING) == producer;
             byte[] from = Literal(written, PdfObject.TEXT_PDFDOCENCODING), to = Literal(producer, plain ? PdfObject.TEXT_PDFDOCENCODING : PdfObject.TEXT_UNICODE);
             for (int at = pdf.Length - from.Length; at >= 0 && to.Length <= from.Length; at--)
-                if (pdf[at] == from[0] && pdf.Skip(at).Take(from.Length).SequenceEqual(from))
+                if (pdf[at] == from[0] && new ArraySegment<byte>(pdf, at, from.Length).SequenceEqual(from))
                 {
                     Array.Copy(to, 0, pdf, at, to.Length);
                     for (int i = at + to.Length; i < at + from.Length; i++) pdf[i] = (byte)' ';
