@@ -68,11 +68,23 @@ namespace App.Windows
         {
             // Only the first dropped file is used and any others are ignored. It becomes both the
             // preview and the stored setting.
-            string backgroundImage = ((string[])e.Data.GetData(System.Windows.DataFormats.FileDrop))[0];
+            string[] droppedFiles = e.Data.GetData(System.Windows.DataFormats.FileDrop) as string[];
+            if (droppedFiles == null || droppedFiles.Length == 0)
+            {
+                return;
+            }
+            string backgroundImage = droppedFiles[0];
             System.Windows.Media.Imaging.BitmapImage bitmapImage = new System.Windows.Media.Imaging.BitmapImage();
-            bitmapImage.BeginInit();
-            bitmapImage.UriSource = new Uri(backgroundImage);
-            bitmapImage.EndInit();
+            try
+            {
+                bitmapImage.BeginInit();
+                bitmapImage.UriSource = new Uri(backgroundImage);
+                bitmapImage.EndInit();
+            }
+            catch (Exception)
+            {
+                return;
+            }
             backgroundImageView.Source = bitmapImage;
             ((SettingsViewModel)base.DataContext).backgroundImage = backgroundImage;
         }
