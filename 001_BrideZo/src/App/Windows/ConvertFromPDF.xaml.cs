@@ -168,9 +168,9 @@ MessageText = { Text = StringTable.biy(276893857) }}, StringTable.biy(276899294)
             ((ProcessingState)DataContext).isJPGProcessing = true;
             format = BrideZo.PDFConverter.FORMAT_ENUM.JPG;
         }
-        // The text box is read here on the UI thread, because the delegate below runs on the
-        // thread pool.
-        var outputName = OutputNameBox.Text;
+        // Only the folder of the name chosen in the save dialog is used, as in PDFConvertView. It
+        // is read here on the UI thread, because the delegate below runs on the thread pool.
+        var outputName = Path.GetDirectoryName(saveDialog.FileName);
         // The delegate reads the pendingFiles field when it runs, not a copy taken at click time.
         var result = await global::System.Threading.Tasks.Task.Run(delegate() {
             return converter.dqt(pendingFiles, format, outputName);
