@@ -103,7 +103,7 @@ namespace App.Windows
         }
 
         /// <summary>
-        /// In restricted mode the save prompt on close is answered with Cancel, so the viewer never
+        /// In restricted mode the save prompt on close is answered with No, so the viewer never
         /// writes the document out. The file at documentPath is then deleted, and a failed delete
         /// is ignored.
         /// </summary>
@@ -111,7 +111,7 @@ namespace App.Windows
           DependencyObject sender,
          DocumentClosingEventArgs e)
         {
-            e.SaveDialogResult = MessageBoxResult.Cancel;
+            e.SaveDialogResult = MessageBoxResult.No;
             e.Handled = true;
 
             // In restricted mode documentPath holds the extracted result file, not the file the
@@ -209,7 +209,9 @@ namespace App.Windows
                             // Restricted mode is switched on before the document opens. This way
                             // printing is already blocked, and the DocumentLoaded handler sees the
                             // flag set, so it keeps the path out of the recent list and shows only
-                            // the file name in the title.
+                            // the file name in the title. The previous document is closed first,
+                            // while its own mode still applies.
+                            PdfViewer.CloseDocumentCommand.Execute(null);
                             SetThumbnailsHidden(true);
 
                             PdfViewer.OpenDocument(extractionResult.ResultFile);
@@ -334,8 +336,10 @@ namespace App.Windows
             object sender,
             RoutedEventArgs e)
         {
-            // A document must be loaded with a page selected, otherwise the cast fails. Changing
-            // SelectedItem also sets CurrentPageNumber through PageComboBox_SelectionChanged.
+            // Nothing happens without a selected page. Changing SelectedItem also sets
+            // CurrentPageNumber through PageComboBox_SelectionChanged.
+            if (PageComboBox.SelectedItem == null)
+                return;
             if ((int)PageComboBox.SelectedItem > 1)
             {
                 PdfViewer.PreviousPageCommand.Execute(null);
@@ -354,6 +358,8 @@ namespace App.Windows
         {
             // The upper bound is the live page count, so the Next button turns off on the last
             // page.
+            if (PageComboBox.SelectedItem == null)
+                return;
             if ((int)PageComboBox.SelectedItem < PdfViewer.Document.Pages.Count())
             {
                 PdfViewer.NextPageCommand.Execute(null);
@@ -506,6 +512,8 @@ namespace App.Windows
             }
 
             PdfViewer.OpenDocument(text);
+            SetThumbnailsHidden(false);
+            documentPath = text;
             SetDocumentControlsEnabled(true);
 
             RecentFilesExpander.IsExpanded = false;
