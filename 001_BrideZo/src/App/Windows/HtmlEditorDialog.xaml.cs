@@ -33,6 +33,7 @@ namespace App.Windows
             {
                 htmlEditor.ContentHtml = html;
             }
+            cancelled = true;
             ShowDialog();
             if (cancelled)
             {
