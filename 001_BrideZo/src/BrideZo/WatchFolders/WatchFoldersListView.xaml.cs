@@ -35,7 +35,12 @@ namespace BrideZo.WatchFolders
 		private async void EditMenuItem_Click(object sender, RoutedEventArgs e)
 		{
 			// Row is the first selected cell of the grid that opened the menu.
-			FolderWatchJob job = (FolderWatchJob)((DataGrid)((ContextMenu)((MenuItem)sender).Parent).PlacementTarget).SelectedCells[0].Item;
+			DataGrid grid = (DataGrid)((ContextMenu)((MenuItem)sender).Parent).PlacementTarget;
+			if (grid.SelectedCells.Count == 0)
+			{
+				return;
+			}
+			FolderWatchJob job = (FolderWatchJob)grid.SelectedCells[0].Item;
 			if (new EntryDialog().Edit(job))
 			{
 				await ((WatchFolderViewModel)DataContext).loadSettings();
@@ -44,7 +49,12 @@ namespace BrideZo.WatchFolders
 
 		private async void DeleteMenuItem_Click(object sender, RoutedEventArgs e)
 		{
-			FolderWatchJob job = (FolderWatchJob)((DataGrid)((ContextMenu)((MenuItem)sender).Parent).PlacementTarget).SelectedCells[0].Item;
+			DataGrid grid = (DataGrid)((ContextMenu)((MenuItem)sender).Parent).PlacementTarget;
+			if (grid.SelectedCells.Count == 0)
+			{
+				return;
+			}
+			FolderWatchJob job = (FolderWatchJob)grid.SelectedCells[0].Item;
 			if (await new WatchFolderSettingsController().DeleteSetting(job.Id))
 			{
 				await ((WatchFolderViewModel)DataContext).loadSettings();
