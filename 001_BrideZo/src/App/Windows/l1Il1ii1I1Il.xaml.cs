@@ -157,7 +157,7 @@ namespace App.Windows
                 if (ChipList.Items.Count > 0)
                 {
                     MessageBoxResult clearDialogRes = MessageBox.Show("Click Yes, to replace existing items.\nOr Click No, to append. \nClick Cancel to exit", "Question", MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
-                    if (clearDialogRes == MessageBoxResult.No)
+                    if (clearDialogRes == MessageBoxResult.Yes)
                     {
                         ChipList.Items.Clear();
                         ds.FindReplaceDict.Clear();
