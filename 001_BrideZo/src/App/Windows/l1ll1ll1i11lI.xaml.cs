@@ -28,7 +28,7 @@ namespace App.Windows
         PdfDocumentPosition selectionEndPosition;
         string tempPath;
         public SelectionBounds Selection;
-        bool isCancelPressed;
+        bool isCancelPressed = true;
         bool isMouseButtonPressed;
 
         public PdfSelectionWindow()
@@ -79,7 +79,7 @@ namespace App.Windows
             isMouseButtonPressed = false;
             PdfDocumentPosition _endPositon;
             PdfDocumentPosition _selPosition = selectionStartPosition;
-            _endPositon = selectionEndPosition;
+            _endPositon = selectionEndPosition ?? _selPosition;
             // A drag that ends on another page is moved onto the start page. Y is set to 0 when
             // the end Y is larger than the start Y, and X is set to 0 otherwise.
             if (_endPositon.PageNumber != _selPosition.PageNumber)
@@ -187,8 +187,7 @@ namespace App.Windows
             });
 
             System.Windows.Application.Current.Dispatcher.Invoke(OutputAction);
-            // Only Cancel sets the flag to true. Closing any other way leaves it as it was, and OK
-            // is reported.
+            // Only OK clears the flag, so closing any other way reports Cancel.
             if (isCancelPressed)
             {
                 return System.Windows.Forms.DialogResult.Cancel;
