@@ -431,9 +431,9 @@ public sealed class AppUtilities
     public static string RandomLetters(int count)
     {
         int first = 'a';
-        int last = 'z';
+        int last = 'z' + 1;
         var letters = new List<char>();
-        for (int i = 0; i <= count; i++)
+        for (int i = 0; i < count && i < last - first; i++)
         {
             var random = new Random();
             int code = random.Next(first, last);
