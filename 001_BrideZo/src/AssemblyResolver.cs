@@ -30,7 +30,7 @@ internal static class AssemblyResolver
     /// Maps a lookup key to a manifest resource name; Add throws on a duplicate key, so each key
     /// may appear only once.
     /// </summary>
-    private static Dictionary<string, string> assemblies = new Dictionary<string, string>();
+    private static Dictionary<string, string> assemblies = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
     static AssemblyResolver()
     {
@@ -161,15 +161,15 @@ internal static class AssemblyResolver
     }
 
     /// <summary>
-    /// The key is the lower-cased simple name, prefixed by the culture name and a dot for a
-    /// culture-specific request. For example, "Foo.Resources" with culture "uk" gives
-    /// "uk.foo.resources". Returns null when no resource is mapped.
+    /// The key is the lower-cased simple name with ".dll" appended; a culture-specific request puts
+    /// the culture name before ".resources.dll". For example, "Foo.Resources" with culture "uk"
+    /// gives "foo.uk.resources.dll". Returns null when no resource is mapped.
     /// </summary>
     static Assembly SeekForAssembly(Dictionary<string, string> assembliesDictionary, Dictionary<string, string> fontsDictionary, AssemblyName assemblyName)
     {
-        string key = assemblyName.Name.ToLowerInvariant();
+        string key = assemblyName.Name.ToLowerInvariant() + ".dll";
         if (assemblyName.CultureInfo != null && !string.IsNullOrEmpty(assemblyName.CultureInfo.Name))
-            key = assemblyName.CultureInfo.Name + "." + key;
+            key = key.Replace(".resources.dll", "." + assemblyName.CultureInfo.Name + ".resources.dll");
         byte[] assemblyBytes;
         // The assembly stream is disposed before the second lookup is made.
         using (Stream stream = GetAssemblyStreamByKey(assembliesDictionary, key))
