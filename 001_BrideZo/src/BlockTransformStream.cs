@@ -77,7 +77,7 @@ internal sealed class BlockTransformStream : BufferedCipherStream
             throw new ArgumentException(StringTable.biy(276897933));
         }
 
-        int blockSize = __n433a6eac7a1c8e7eba7723dd();
+        int blockSize = inner.__ne03a5ca4eb4d36dfd9cb4ee4();
         int outLength = Decrypt(length);
         // The space check uses the update size rather than the padded size, since no padding is
         // written here.
