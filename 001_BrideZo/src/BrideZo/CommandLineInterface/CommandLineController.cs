@@ -63,11 +63,14 @@ namespace BrideZo.CommandLineInterface
         {
             try
             {
-                foreach (Thread thr in threads)
+                lock (tasks)
                 {
-                    if (!thr.IsAlive && tasks.Contains(thr.Name))
+                    foreach (Thread thr in threads)
                     {
-                        tasks.Remove(thr.Name);
+                        if (!thr.IsAlive && tasks.Contains(thr.Name))
+                        {
+                            tasks.Remove(thr.Name);
+                        }
                     }
                 }
             }
@@ -122,7 +125,10 @@ namespace BrideZo.CommandLineInterface
                 thread.Name = thread_Id;
                 thread.Start(state);
 
-                tasks.Add(thread_Id);
+                lock (tasks)
+                {
+                    tasks.Add(thread_Id);
+                }
                 threads.Add(thread);
 
 
@@ -136,20 +142,23 @@ namespace BrideZo.CommandLineInterface
             // Polls every two seconds until every worker has removed its id.
             while (tasks.Count > 0)
             {
-                var tasksRemove = new List<int>();
-                int count = 0;
-                foreach (var _task in tasks)
+                lock (tasks)
                 {
-                    if (String.IsNullOrEmpty(_task))
+                    var tasksRemove = new List<int>();
+                    int count = 0;
+                    foreach (var _task in tasks)
                     {
-                        tasksRemove.Add(count);
+                        if (String.IsNullOrEmpty(_task))
+                        {
+                            tasksRemove.Add(count);
+                        }
+                        count++;
                     }
-                    count++;
-                }
 
-                foreach (var index in tasksRemove)
-                {
-                    tasks.RemoveAt(index);
+                    foreach (var index in tasksRemove)
+                    {
+                        tasks.RemoveAt(index);
+                    }
                 }
                 serviceStatus.WaitOne(2000);
 
@@ -194,18 +203,27 @@ namespace BrideZo.CommandLineInterface
 
                 if (!resultInfo.Success)
                 {
-                    errorCollection.Add(model.fileName, resultInfo);
+                    lock (errorCollection)
+                    {
+                        errorCollection[model.fileName] = resultInfo;
+                    }
                 }
             }
             catch (Exception ex)
             {
-                errorCollection.Add(model.fileName, new ResultModel() { ErrorMessage = ex.ToString(), Success = false });
+                lock (errorCollection)
+                {
+                    errorCollection[model.fileName] = new ResultModel() { ErrorMessage = ex.ToString(), Success = false };
+                }
             }
             finally
             {
                 // Runs on success and on failure, so the wait loops in invokeExternalProcess can
                 // end.
-                tasks.Remove(taskId);
+                lock (tasks)
+                {
+                    tasks.Remove(taskId);
+                }
             }
         }
 
@@ -365,9 +383,13 @@ namespace BrideZo.CommandLineInterface
                                 if (model.findReplacePairs == null)
                                     model.findReplacePairs = new Dictionary<string, string>();
                                 // Pairs already in the payload take precedence over the same key
-                                // in the file.
-                                if (!model.findReplacePairs.ContainsKey(Find))
-                                    model.findReplacePairs.Add(Find, Rep);
+                                // in the file. A wildcard job's files share the job's pairs, and
+                                // each adds under a lock.
+                                lock (model.findReplacePairs)
+                                {
+                                    if (!model.findReplacePairs.ContainsKey(Find))
+                                        model.findReplacePairs.Add(Find, Rep);
+                                }
                             }
                         }
                     }
