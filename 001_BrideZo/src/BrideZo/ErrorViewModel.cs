@@ -114,6 +114,10 @@ namespace BrideZo
             try
             {
                 isEmailSending = false;
+                if (e.Error != null || e.Cancelled)
+                {
+                    return;
+                }
                 errorNotReported = false;
                 await DialogHost.Show(new SampleMessageDialog { Message = { Text = "Error reported successfully!" } }, "ErrorDialog");
             }
