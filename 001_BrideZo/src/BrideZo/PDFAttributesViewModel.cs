@@ -277,6 +277,7 @@ namespace BrideZo
                 keywords = keywords
             };
             string outputFile = "";
+            bool succeeded = false;
             if (selectedFile.Contains("*") || selectedFile.Contains("?"))
             {//multiple files with wildcards
 
@@ -292,33 +293,47 @@ namespace BrideZo
                 // Only the file-name part is used as the search pattern, and the search covers
                 // that one folder only. For example, C:\docs\*.pdf searches C:\docs with the
                 // pattern *.pdf.
-                string folder = Path.GetDirectoryName(selectedFile);
-                await System.Threading.Tasks.Task.Run(() =>
+                try
                 {
-                    bool result = false;
-                    var files = Directory.GetFiles(folder, Path.GetFileName(selectedFile));
-                    foreach (string currFile in files)
+                    string folder = Path.GetDirectoryName(selectedFile);
+                    succeeded = await System.Threading.Tasks.Task.Run(() =>
                     {
-                        // outputFile and result are overwritten for each file, so after the loop
-                        // they hold the last file's values.
-                        result = utility.modifyPDFAttributes(currFile, attributes, ref outputFile);
+                        var files = Directory.GetFiles(folder, Path.GetFileName(selectedFile));
+                        bool result = files.Length > 0;
+                        foreach (string currFile in files)
+                        {
+                            // outputFile is overwritten for each file, so after the loop it holds
+                            // the last file's value. result is true only if every file succeeded.
+                            result = utility.modifyPDFAttributes(currFile, attributes, ref outputFile) && result;
 
-                    }
-                    return result;
-                });
+                        }
+                        return result;
+                    });
+                }
+                catch (Exception)
+                {
+                    succeeded = false;
+                }
             }
             else
             {//one file selected
-                await System.Threading.Tasks.Task.Run(() =>
+                try
                 {
-                    return utility.modifyPDFAttributes(selectedFile, attributes, ref outputFile);
-                });
+                    succeeded = await System.Threading.Tasks.Task.Run(() =>
+                    {
+                        return utility.modifyPDFAttributes(selectedFile, attributes, ref outputFile);
+                    });
+                }
+                catch (Exception)
+                {
+                    succeeded = false;
+                }
             }
 
 
             // Opens in the DialogHost named RootDialog. IsProcessing stays true until the dialog
             // is closed.
-            await DialogHost.Show(new SampleMessageDialog { Message = { Text = "PDF Attributes set successfully!" } }, "RootDialog");
+            await DialogHost.Show(new SampleMessageDialog { Message = { Text = succeeded ? "PDF Attributes set successfully!" : "PDF Attributes could not be set." } }, "RootDialog");
             IsProcessing = false;
         }
         private bool FuncToEvaluate(object context)
