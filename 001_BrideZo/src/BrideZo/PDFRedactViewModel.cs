@@ -337,6 +337,8 @@ namespace BrideZo
                 }
 
                 // Get all files which are specified by the wild cards
+                try
+                {
                 string folder = Path.GetDirectoryName(SelectedFile);
 
                 processedOk = await Task.Run(() =>
@@ -356,28 +358,42 @@ namespace BrideZo
                     // is passed by ref, so the call can replace it.
                     string Output = Utility.GetNewFileNameFromExisting(file, "redacted", "");
 
-                    success = util.FindReplaceRedactInPDF(file, ref Output, SearchStrings,
+                    int instances;
+                    bool fileOk = util.FindReplaceRedactInPDF(file, ref Output, SearchStrings,
                                                           "",
                                                           UseRegex,
                                                           true,
                                                           RedactionColor,
                                                           _totalPages,
-                                                          out totalInstances,
+                                                          out instances,
                                                           PageRanges,
                                                           false,
                                                           false
                                                           );
 
+                    lock (fileArray)
+                    {
+                        if (!fileOk)
+                            success = false;
+                        totalInstances += instances;
+                    }
                 });
 
                     return success;
                 });
+                }
+                catch (Exception)
+                {
+                    processedOk = false;
+                }
             }
             else
             {
                 // For a single file, the output name is fixed before the worker task starts.
                 string Output = Utility.GetNewFileNameFromExisting(SelectedFile, "redacted", "");
 
+                try
+                {
                 processedOk = await Task.Run(() =>
                 {
                     return util.FindReplaceRedactInPDF(SelectedFile, ref Output, SearchStrings,
@@ -392,6 +408,11 @@ namespace BrideZo
                                                        false
                                                        );
                 });
+                }
+                catch (Exception)
+                {
+                    processedOk = false;
+                }
             }
 
             if (processedOk)
