@@ -502,7 +502,7 @@ namespace BrideZo
                     return;
                 }
 
-                if (pagenumber > _totalPages || pagenumber < 0)
+                if (pagenumber > _totalPages || pagenumber < 1)
                 {
                     this.areFieldsValid = false;
                     return;
@@ -662,14 +662,17 @@ namespace BrideZo
             // This is the folder plus the name the user typed. Each mode derives its output names
             // from it.
             var finalFile = Path.Combine(this.saveFolderLocation, this.saveFileName);
+            var splitSucceeded = true;
 
             if (this.splitByPageRange)
             {
                 if (this.pageRanges != "")
                 {
-                    // ForEach does not await the async lambda. Each range starts its own
-                    // extraction, and splitPDF carries on past the loop without waiting for them.
-                    this.pageRanges.Split(',').ToList().ForEach(async range =>
+                    // Each range starts its own extraction, and splitPDF waits for all of them
+                    // before carrying on past the loop.
+                    try
+                    {
+                    await Task.WhenAll(this.pageRanges.Split(',').Select(async range =>
                     {
                         // The range text becomes part of the name. For example, saveFileName
                         // "Invoice" and range "1-3" give "Invoice_1-3.pdf" in the save folder.
@@ -705,13 +708,13 @@ namespace BrideZo
 
                                     var result = false;
                                     // The file-name part of the path is the search pattern. Every
-                                    // match writes to the same newFile, and result holds only the
-                                    // last call's value.
+                                    // match writes to newFile with its own name appended, and result
+                                    // holds only the last call's value.
                                     var files = Directory.GetFiles(directory, Path.GetFileName(this.fileToSplit));
 
                                     foreach(var file in files)
                                     {
-                                        result = utility.extractPages(file, newFile, startPage, endPage, this.pdfPassword);
+                                        result = utility.extractPages(file, getBatchOutputFile(newFile, file), startPage, endPage, this.pdfPassword);
                                     }
 
                                     return result;
@@ -747,7 +750,7 @@ namespace BrideZo
 
                                         foreach (var file in files)
                                         {
-                                            result = utility.extractPages(file, newFile, page, page, this.pdfPassword);
+                                            result = utility.extractPages(file, getBatchOutputFile(newFile, file), page, page, this.pdfPassword);
                                         }
 
                                         return result;
@@ -759,7 +762,14 @@ namespace BrideZo
                                 });
                             }
                         }
-                    });
+                    }));
+                    }
+                    catch (Exception x)
+                    {
+                        IsProcessing = false;
+                        System.Windows.Forms.MessageBox.Show(x.ToString());
+                        return;
+                    }
                 }
             }
             else if (this.splitByPattern) //search for pattern and organize the pdf into groups using that pattern
@@ -780,8 +790,8 @@ namespace BrideZo
                 }
 
                 //extract pages based on pattern
-                await Task.Run(() => util.SplitPDFByTextPositionAndPattern(this.fileToSplit, finalFile, this.selectedCordinates, 
-                                                            this.textPattern, matchCase:true, this.useSelectionAsFileName));
+                splitSucceeded = (await Task.Run(() => util.SplitPDFByTextPositionAndPattern(this.fileToSplit, finalFile, this.selectedCordinates, 
+                                                            this.textPattern, matchCase:true, this.useSelectionAsFileName))).Count > 0;
             }
             else
             {
@@ -789,7 +799,10 @@ namespace BrideZo
                 //check if the nth page selection is a valid option
                 int intValue = 1;
                 if (!int.TryParse(this.selectedNthPage, out intValue))
+                {
+                    IsProcessing = false;
                     return;
+                }
 
 
                 // Nth-page mode needs an area only when names come from the selection.
@@ -806,7 +819,7 @@ namespace BrideZo
                     return;
                 }
 
-                await Task.Run(() =>
+                splitSucceeded = await Task.Run(() =>
                 {
                     // This stays empty unless naming from the selection, in which case it is the
                     // typed name without extension.
@@ -817,8 +830,20 @@ namespace BrideZo
                     }
 
                     return util.extractEveryNthPage(intValue, this.fileToSplit, finalFile, _totalPages, 
-                        this.useSelectionAsFileName, this.selectedCordinates, actionFileName, this.pdfPassword);
+                        this.useSelectionAsFileName, this.selectedCordinates, actionFileName, this.pdfPassword).Item1;
                 });
+            }
+
+            if (!splitSucceeded)
+            {
+                await MaterialDesignThemes.Wpf.DialogHost.Show(new SampleMessageDialog
+                {
+                    Message = { Text = "The PDF file could not be split" }
+                }, "RootDialog");
+
+                IsProcessing = false;
+
+                return;
             }
 
             await MaterialDesignThemes.Wpf.DialogHost.Show(new SampleMessageDialog
@@ -846,6 +871,11 @@ namespace BrideZo
         }
 
         private bool FuncToEvaluate(object context) => true;
+
+        private static string getBatchOutputFile(string newFile, string sourceFile)
+        {
+            return Path.Combine(Path.GetDirectoryName(newFile), Path.GetFileNameWithoutExtension(newFile) + "_" + Path.GetFileNameWithoutExtension(sourceFile) + ".pdf");
+        }
 
 
     }
