@@ -505,7 +505,7 @@ namespace BrideZo
                     // temp keeps only the result of the last file processed. If no file matches,
                     // it stays false and no success dialog is shown.
                     bool temp = false;
-                    string[] fileNames = Directory.GetFiles(folder, Path.GetFileName(this.fileToStamp));
+                    string[] fileNames = Directory.Exists(folder) ? Directory.GetFiles(folder, Path.GetFileName(this.fileToStamp)) : new string[0];
                     foreach (var fileName in fileNames)
                     {
                        // Every matched file gets the same caption, image, position, angle, font
