@@ -332,7 +332,11 @@ namespace BrideZo
                 int currentToc = 2;
                 foreach (var pdfFile in pdfFiles)
                 {
-                    int numPages = new PdfFileInfo(pdfFile).NumberOfPages;
+                    int numPages;
+                    using (PdfFileInfo pdfInfo = new PdfFileInfo(pdfFile, pdfPasswordDictionary[pdfFile]))
+                    {
+                        numPages = pdfInfo.NumberOfPages;
+                    }
                     toc.Add(Path.GetFileNameWithoutExtension(pdfFile), currentToc);
                     currentToc += numPages;
                 }
@@ -816,7 +820,9 @@ namespace BrideZo
                 if (!string.IsNullOrEmpty(userPassword) || !string.IsNullOrEmpty(ownerPassword))
                 {
                     PDFPermissions perms = new PDFPermissions() { canCopy = false, canFill = true, canModifyAnnotations = false, canModifyContent = false, canPrint = false, canScreenReaders = true };
-                    protectPDF(outFile, userPassword, ownerPassword, perms);
+                    var protectedPath = protectPDF(outFile, userPassword, ownerPassword, perms);
+                    File.Delete(outFile);
+                    File.Move(protectedPath, outFile);
                 }
 
                 postprocessPDF(outFile, "", false);
@@ -999,6 +1005,7 @@ namespace BrideZo
                     }
 
                     addImageWatermarkToFile(sFile, imageFile, isOverlay, stampAngle, verticalPos, horizontalPos, out errInfo, pdfPassword);
+                    outputFile = IOPath.Combine(Path.GetDirectoryName(sFile), IOPath.GetFileNameWithoutExtension(sFile) + "_watermarked.pdf");
 
                     break;
             }
@@ -1290,7 +1297,7 @@ namespace BrideZo
             }
             else
             {
-                Aspose.Pdf.Document p = new Aspose.Pdf.Document(pdfFile);
+                Aspose.Pdf.Document p = new Aspose.Pdf.Document(pdfFile, password);
 
                 List<int> pagesToDelete = new List<int>();
 
