@@ -11,7 +11,7 @@ namespace BrideZo
     public partial class PasswordPromptView : Window
     {
         public string password = "";
-        private bool isCancel = false;
+        private bool isCancel = true;
 
         public PasswordPromptView()
         {
@@ -41,6 +41,7 @@ namespace BrideZo
 
         private void BtnOK_Click(object sender, RoutedEventArgs e)
         {
+            isCancel = false;
             Close();
         }
     }
