@@ -118,13 +118,13 @@ namespace BrideZo.Viewer
         }
 
         /// <summary>
-        /// The viewer's save prompt is answered with Cancel and the event is marked handled. The
+        /// The viewer's save prompt is answered with No and the event is marked handled. The
         /// path deleted is the extracted copy held in FileToOpen, not the package. Delete failures
         /// are swallowed so closing still proceeds.
         /// </summary>
         private void PDFViewer_DocumentClosing(DependencyObject d, DocumentClosingEventArgs e)
         {
-            e.SaveDialogResult = MessageBoxResult.Cancel;
+            e.SaveDialogResult = MessageBoxResult.No;
             e.Handled = true;
             if (PdfeReader)
             {
@@ -228,8 +228,8 @@ namespace BrideZo.Viewer
                         // they were.
                         if (extracted.Success)
                         {
-                            PdfeReader = true;
                             this.PDFViewer.OpenDocument(extracted.ResultFile);
+                            PdfeReader = true;
                             FileToOpen = extracted.ResultFile;
                         }
                         else
@@ -354,6 +354,8 @@ namespace BrideZo.Viewer
         /// </summary>
         private void BtnPrevPage_Click(object sender, RoutedEventArgs e)
         {
+            if (cmbPages.SelectedItem == null)
+                return;
             if ((int)cmbPages.SelectedItem > 1)
             {
                 this.PDFViewer.PreviousPageCommand.Execute(null);
@@ -374,6 +376,8 @@ namespace BrideZo.Viewer
         private void BtnNextPage_Click(object sender, RoutedEventArgs e)
         {
 
+            if (cmbPages.SelectedItem == null)
+                return;
             // Count() enumerates the page collection on each call.
             if ((int)cmbPages.SelectedItem < this.PDFViewer.Document.Pages.Count())
             {
@@ -561,6 +565,9 @@ namespace BrideZo.Viewer
                 return;
             }
             this.PDFViewer.OpenDocument(path);
+            this.PDFViewer.CanPrint = true;
+            PdfeReader = false;
+            FileToOpen = path;
             ChangeButtonStatusOnDocStatusChange();
             recentFilesExpander.IsExpanded = false;
         }
