@@ -51,9 +51,9 @@ namespace BrideZo.Viewer
         private ViewerModeEnum ViewerMode;
         /// <summary>
         /// Only the two buttons set this. Closing the window any other way leaves the previous
-        /// value, which starts false, so GetDocumentSelectionArea reports OK.
+        /// value, which starts true, so GetDocumentSelectionArea reports Cancel.
         /// </summary>
-        private bool cancel = false;
+        private bool cancel = true;
         private bool mouseButtonPressed = false;
 
         private List<string> TextToRedact;
@@ -99,6 +99,8 @@ namespace BrideZo.Viewer
 
             PdfDocumentPosition startPosition = start;
             PdfDocumentPosition endPosition = end;
+            if (startPosition == null || endPosition == null)
+                return;
 
             // A drag ending on another page is pulled back onto the start page, keeping X when the
             // end is above the start and Y otherwise.
