@@ -90,9 +90,16 @@ namespace BrideZo
             var filePath = droppedFiles[0];
 
             BitmapImage mybitmap = new BitmapImage();
-            mybitmap.BeginInit();
-            mybitmap.UriSource = new Uri(filePath);
-            mybitmap.EndInit();
+            try
+            {
+                mybitmap.BeginInit();
+                mybitmap.UriSource = new Uri(filePath);
+                mybitmap.EndInit();
+            }
+            catch (Exception)
+            {
+                return;
+            }
 
             this.imgDropZone.Source = mybitmap;
 
