@@ -31,7 +31,7 @@ public static class ConsoleManager
 
     /// <summary>
     /// Console keeps cached writers. After AllocConsole, clearing its private _out and _error
-    /// fields and calling EnsureInitialized rebuilds them on the new console. This depends on those
+    /// fields and calling InitializeStdOutError rebuilds them on the new console. This depends on those
     /// private members existing in .NET Framework's Console.
     /// </summary>
     public static void ShowConsole()
@@ -76,7 +76,7 @@ public static class ConsoleManager
 
         var _out = type.GetField("_out", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
         var _error = type.GetField("_error", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-        var initializeStdOutError = type.GetMethod("EnsureInitialized", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+        var initializeStdOutError = type.GetMethod("InitializeStdOutError", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
 
         _out.SetValue(null, null);
         _error.SetValue(null, null);
