@@ -123,13 +123,15 @@ internal sealed class ErrorReportModel : INotifyPropertyChanged
 
     /// <summary>
     /// This is an async void handler, so every exception must be caught inside it. It clears
-    /// isEmailSending and sets errorNotReported to false.
+    /// isEmailSending and, only when the send succeeded, sets errorNotReported to false.
     /// </summary>
     private async void smtp_SendCompleted(object sender, AsyncCompletedEventArgs e)
     {
         try
         {
             isEmailSending = false;
+            if (e.Error != null || e.Cancelled)
+                return;
             errorNotReported = false;
             // "RootDialog" must match an open DialogHost. DialogHost.Show throws when no such host
             // exists, and the catch then falls back to a Windows Forms box.
