@@ -14,6 +14,7 @@ internal sealed class FallbackDeriveBytes : DeriveBytes
     private readonly byte[] password;
     private readonly byte[] salt;
     private readonly int iterations;
+    private int position;
     public FallbackDeriveBytes(byte[] password, byte[] salt, int iterations)
     {
         this.password = password;
@@ -59,11 +60,13 @@ internal sealed class FallbackDeriveBytes : DeriveBytes
         }
         else
         {
-            // A new deriver is built for each call on this path, so each call gives output from
-            // the start of the stream.
+            // A new deriver is built for each call on this path and runs from the start of the
+            // stream, so the bytes this instance has already given are skipped.
             this.inner = new Pbkdf2DeriveBytes(this.password, this.salt, this.iterations);
-            result = this.inner.GetBytes(count);
+            result = new byte[count];
+            Buffer.BlockCopy(this.inner.GetBytes(this.position + count), this.position, result, 0, count);
         }
+        this.position += count;
         return result;
     }
 
