@@ -34,9 +34,9 @@ internal sealed class NativeUIntSlot : ValueBase {
                 SetNativeValue(((NativeUIntSlot)cCopyFrom).GetNativeValue());
                 break;
             case 23:
-                // The uint step keeps only the low 32 bits, since the default context is
+                // The ulong step keeps all 64 bits, since the default context is
                 // unchecked.
-                SetNativeValue((UIntPtr)(uint)((LongValue)cCopyFrom).GetValue());
+                SetNativeValue((UIntPtr)(ulong)((LongValue)cCopyFrom).GetValue());
                 break;
             case 12:
                 SetNativeValue((UIntPtr)(ulong)((UIntValue)cCopyFrom).GetValue());
