@@ -35,21 +35,24 @@ public sealed partial class PdfBatchProcessor
 	}
 	private void updateThreads()
 	{
-		try
+		lock (this.threadList)
 		{
-			foreach (Thread current in this.activeThreads)
+			try
 			{
-				// Only entries of threads that have ended are dropped. Exceptions are swallowed so
-				// the drain loop keeps polling.
-				bool flag = !current.IsAlive && this.threadList.Contains(current.Name);
-				if (flag)
+				foreach (Thread current in this.activeThreads)
 				{
-					this.threadList.Remove(current.Name);
+					// Only entries of threads that have ended are dropped. Exceptions are swallowed so
+					// the drain loop keeps polling.
+					bool flag = !current.IsAlive && this.threadList.Contains(current.Name);
+					if (flag)
+					{
+						this.threadList.Remove(current.Name);
+					}
 				}
 			}
-		}
-		catch (Exception)
-		{
+			catch (Exception)
+			{
+			}
 		}
 	}
 	/// <summary>
@@ -89,7 +92,10 @@ public sealed partial class PdfBatchProcessor
 			Thread thread = new Thread(new ParameterizedThreadStart(this.processFileReplacingStrings));
 			thread.Name = text;
 			thread.Start(par);
-			this.threadList.Add(text);
+			lock (this.threadList)
+			{
+				this.threadList.Add(text);
+			}
 			this.activeThreads.Add(thread);
 			// Throttle: after each start, wait in 500 ms steps while more than the configured
 			// number of jobs are live. The event is never set in this class, so WaitOne only acts
@@ -101,20 +107,23 @@ public sealed partial class PdfBatchProcessor
 		}
 		while (this.threadList.Count > 0)
 		{
-			List<int> list = new List<int>();
-			int num = 0;
-			foreach (string item2 in this.threadList)
+			lock (this.threadList)
 			{
-				bool flag = string.IsNullOrEmpty(item2);
-				if (flag)
+				List<int> list = new List<int>();
+				int num = 0;
+				foreach (string item2 in this.threadList)
 				{
-					list.Add(num);
+					bool flag = string.IsNullOrEmpty(item2);
+					if (flag)
+					{
+						list.Add(num);
+					}
+					num++;
 				}
-				num++;
-			}
-			foreach (int index in list)
-			{
-				this.threadList.RemoveAt(index);
+				foreach (int index in list)
+				{
+					this.threadList.RemoveAt(index);
+				}
 			}
 			autoResetEvent.WaitOne(2000);
 			this.updateThreads();
@@ -209,7 +218,7 @@ public sealed partial class PdfBatchProcessor
 	/// <summary>
 	/// Worker thread body. It runs this same executable with the request as JSON and expects
 	/// standard output to hold one OperationResult JSON, the shape ProcessJsonToConsole writes.
-	/// Only failures are recorded. Dictionary.Add throws if the same file name is already present.
+	/// Only failures are recorded. A later failure for the same file name replaces the earlier one.
 	/// </summary>
 	private void processFileReplacingStrings(object obj)
 	{
@@ -238,22 +247,31 @@ public sealed partial class PdfBatchProcessor
 			bool flag = !result.Success;
 			if (flag)
 			{
-				this.FileResults.Add(processIo.fileName, result);
+				lock (this.FileResults)
+				{
+					this.FileResults[processIo.fileName] = result;
+				}
 			}
 		}
 		catch (Exception ex)
 		{
-			this.FileResults.Add(processIo.fileName, new PdfBatchProcessor.OperationResult
+			lock (this.FileResults)
 			{
-				ErrorMessage = ex.ToString(),
-				Success = false
-			});
+				this.FileResults[processIo.fileName] = new PdfBatchProcessor.OperationResult
+				{
+					ErrorMessage = ex.ToString(),
+					Success = false
+				};
+			}
 		}
 		finally
 		{
 			// The id is removed in finally, so the throttle and drain loops in ProcessBatch still
 			// move on when the child fails to start or returns unreadable output.
-			this.threadList.Remove(id);
+			lock (this.threadList)
+			{
+				this.threadList.Remove(id);
+			}
 		}
 	}
 	private void processMultipleFileReplacingStringsParallel(object obj)
@@ -267,10 +285,10 @@ public sealed partial class PdfBatchProcessor
 		context.Settings = JsonConvert.DeserializeObject<DocumentProtectionOptions>(jFileString);
 		context.Settings.ExpiryDate = RelativeDateParser.ResolveRelativeDate(context.Settings.ExpiryDate);
 		context.Settings.ExpiryTime = RelativeDateParser.ResolveRelativeDate(context.Settings.ExpiryTime);
-		// Both values first go through ResolveRelativeDate and must then match exactly. "hh" takes
-		// hours 01 to 12, so "09:30" parses and "13:00" throws.
+		// Both values first go through ResolveRelativeDate and must then match exactly. "HH" takes
+		// hours 00 to 23, so "09:30" and "13:00" both parse.
 		context.ExpiryDate = DateTime.ParseExact(context.Settings.ExpiryDate, "dd/MM/yyyy", invariantCulture);
-		context.ExpiryTime = DateTime.ParseExact(context.Settings.ExpiryTime, "hh:mm", invariantCulture);
+		context.ExpiryTime = DateTime.ParseExact(context.Settings.ExpiryTime, "HH:mm", invariantCulture);
 		List<string> list = new List<string>();
 		bool flag = context.Settings.FileToProcess.Contains("*") | context.Settings.FileToProcess.Contains("?");
 		if (flag)
@@ -300,9 +318,9 @@ public sealed partial class PdfBatchProcessor
 		context.Settings.ExpiryDate = RelativeDateParser.ResolveRelativeDate(context.Settings.ExpiryDate);
 		context.Settings.ExpiryTime = RelativeDateParser.ResolveRelativeDate(context.Settings.ExpiryTime);
 		context.ExpiryDate = DateTime.ParseExact(context.Settings.ExpiryDate, "dd/MM/yyyy", invariantCulture);
-		// The parsed value is discarded. This call only checks that ExpiryTime matches "hh:mm" and
+		// The parsed value is discarded. This call only checks that ExpiryTime matches "HH:mm" and
 		// throws FormatException before any file is touched if it does not.
-		DateTime.ParseExact(context.Settings.ExpiryTime, "hh:mm", invariantCulture);
+		DateTime.ParseExact(context.Settings.ExpiryTime, "HH:mm", invariantCulture);
 		bool flag = context.Settings.AllowedCountries != null;
 		if (flag)
 		{
@@ -370,10 +388,11 @@ public sealed partial class PdfBatchProcessor
 				text = Path.Combine(context.Settings.OutputFolder, Path.GetFileNameWithoutExtension(context.Settings.FileToProcess) + ".pdf");
 			}
 			int num = 1;
+			string text2 = text;
 			while (File.Exists(text))
 			{
-				string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(text);
-				text = Path.Combine(Path.GetDirectoryName(context.Settings.FileToProcess), string.Format("{0} ({1})", fileNameWithoutExtension, num));
+				string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(text2);
+				text = Path.Combine(Path.GetDirectoryName(text2), string.Format("{0} ({1})", fileNameWithoutExtension, num) + ".pdf");
 				num++;
 			}
 			processor.ProtectPdfDrm(context.Settings.FileToProcess, text, context.Settings.SetPDFToExpire, context.Settings.LockPDFToCountries, context.Settings.LockToIPAddresses, context.Settings.ExpireOnDate, context.ExpiryDate, context.Settings.ExpireAfterXdays, context.Settings.Xdays, context.Countries, context.AllowedIpAddresses, context.Settings.UseCloudValidation, context.Settings.PDFUserPassword, context.Settings.PDFOwnerPassword, context.Settings.AllowPrinting, context.Settings.MaximumNumberOfPrints, context.Settings.ExpiryMessage, context.Settings.LockToXDevices, context.Settings.MaxDevices, context.LockToEmails, context.AllowedEmailList, true, string.Empty, string.Empty);
@@ -490,10 +509,13 @@ public sealed partial class PdfBatchProcessor
 							// by every holder of that dictionary.
 							printSettings.findReplacePairs = new Dictionary<string, string>();
 						}
-						bool flag4 = !printSettings.findReplacePairs.ContainsKey(text);
-						if (flag4)
+						lock (printSettings.findReplacePairs)
 						{
-							printSettings.findReplacePairs.Add(text, value);
+							bool flag4 = !printSettings.findReplacePairs.ContainsKey(text);
+							if (flag4)
+							{
+								printSettings.findReplacePairs.Add(text, value);
+							}
 						}
 					}
 				}
