@@ -374,8 +374,8 @@ internal sealed class PdfMetadataViewModel : INotifyPropertyChanged, IDataErrorI
 
             return;
         }
-        // Set before the background work so bound controls can react. It is cleared only after the
-        // confirmation dialog closes.
+        // Set before the background work so bound controls can react. It is cleared after the
+        // confirmation dialog closes, or after a failure is reported.
         IsProcessing = true;
 
         PdfProcessor _pdfInfoExtractor = new PdfProcessor(false);
@@ -397,24 +397,34 @@ internal sealed class PdfMetadataViewModel : INotifyPropertyChanged, IDataErrorI
             editTitle = editTitle
         };
         string errors = string.Empty;
-        // This applies the same extension test as the validator but without the existence check.
-        // Anything without ".pdf" or ".PDF" sends selectedFolder, not selectedFile, to the batch
-        // edit.
-        if (selectedFile.Contains(".pdf") || selectedFile.Contains(".PDF"))
+        try
         {
-            string folderPath = Path.GetDirectoryName(selectedFile);
-            // Task.Run keeps the file work off the UI thread. The await resumes on the UI thread,
-            // which the dialog below needs.
-            await Task.Run(() => _pdfInfoExtractor.ChangePdfInfo(selectedFile, infoToEdit));
+            // This applies the same extension test as the validator but without the existence check.
+            // Anything without ".pdf" or ".PDF" sends selectedFolder, not selectedFile, to the batch
+            // edit.
+            if (selectedFile.Contains(".pdf") || selectedFile.Contains(".PDF"))
+            {
+                string folderPath = Path.GetDirectoryName(selectedFile);
+                // Task.Run keeps the file work off the UI thread. The await resumes on the UI thread,
+                // which the dialog below needs.
+                await Task.Run(() => _pdfInfoExtractor.ChangePdfInfo(selectedFile, infoToEdit));
+            }
+            else
+            {
+                await Task.Run(() => PdfProcessor.BatchEditPdfInfo(selectedFolder, infoToEdit));
+            }
+            // Completes only when the user closes the message. The second argument is the DialogHost
+            // identifier.
+            var didSaveSucessfully = await DialogHost.Show(new MessageControl() { MessageText = { Text = "Successfully saved!" } }, StringTable.biy(276899294));
         }
-        else
+        catch (Exception ex)
         {
-            await Task.Run(() => PdfProcessor.BatchEditPdfInfo(selectedFolder, infoToEdit));
+            System.Windows.MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
         }
-        // Completes only when the user closes the message. The second argument is the DialogHost
-        // identifier.
-        var didSaveSucessfully = await DialogHost.Show(new MessageControl() { MessageText = { Text = "Successfully saved!" } }, StringTable.biy(276899294));
-        IsProcessing = false;
+        finally
+        {
+            IsProcessing = false;
+        }
     }
     bool BrowseButtonClickCanExecute(object parameter)
     {
