@@ -359,7 +359,7 @@ internal sealed class PdfSettingsViewModel : INotifyPropertyChanged, IDataErrorI
             // turns relative off again, and if both are false, relative ends up on.
             UseRelativeDate = json.ExpiresDaysAfter;
             UseStaticDate = json.ExpiresOnDate;
-            expiryDate = Convert.ToDateTime(json.ExpiryDate);
+            expiryDate = Convert.ToDateTime(json.ExpiryDate, culture);
             expiryMessage = json.ExpiryMessage;
             ExpiryTime = Convert.ToDateTime(json.ExpiryTime);
             selectedFile = json.FileToProcess;
@@ -393,9 +393,9 @@ internal sealed class PdfSettingsViewModel : INotifyPropertyChanged, IDataErrorI
             json.DaysAfter = ExpiryAfterDays;
             json.ExpiresDaysAfter = UseRelativeDate;
             json.ExpiresOnDate = UseStaticDate;
-            // Month comes first, and "/" is written as the current culture's date separator.
-            // Loading reads the value back with Convert.ToDateTime under the current culture.
-            json.ExpiryDate = expiryDate.ToString("MM/dd/yyyy");
+            // Month comes first, and "/" is written as the invariant culture's date separator.
+            // Loading reads the value back with Convert.ToDateTime under the invariant culture.
+            json.ExpiryDate = expiryDate.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
             json.ExpiryMessage = expiryMessage;
             json.ExpiryTime = ExpiryTime.ToString("HH:mm:ss");
             json.FileToProcess = selectedFile;
@@ -455,6 +455,8 @@ internal sealed class PdfSettingsViewModel : INotifyPropertyChanged, IDataErrorI
         {
         }
 
+        try
+        {
         var processor = new PdfProcessor(false);
 
         if (string.IsNullOrEmpty(expiryMessage))
@@ -462,7 +464,7 @@ internal sealed class PdfSettingsViewModel : INotifyPropertyChanged, IDataErrorI
             expiryMessage = "This document cannot be opened as it has reached its pre-determined expiry date.";
         }
 
-        expiryMessage = expiryMessage.Replace('\'', '\'');
+        expiryMessage = expiryMessage.Replace('\'', '\u2019');
         var result = false;
         var outputMessage = string.Empty;
         var localFile = string.Empty;
@@ -481,10 +483,10 @@ internal sealed class PdfSettingsViewModel : INotifyPropertyChanged, IDataErrorI
         // mode is selected.
         if (selectedFile.Contains("http") || selectedFile.Contains("www."))
         {
-            localFile = Path.GetDirectoryName(selectedFile);
+            localFile = selectedFile;
 
             result = await Task.Run(() =>
-                processor.ProtectWithScriptExpiry(Path.Combine(localFile, Path.GetFileName(selectedFile)), expiry,
+                processor.ProtectWithScriptExpiry(localFile, expiry,
                     expiryMessage, UseInternetTime, userPassword, ownerPassword, ref outputMessage, Perms));
         }
         else
@@ -509,8 +511,8 @@ internal sealed class PdfSettingsViewModel : INotifyPropertyChanged, IDataErrorI
             }
         }
 
-        // Only success is reported. On a false result no dialog is shown, and IsProcessing is
-        // cleared either way once any dialog closes.
+        // Success and failure are both reported. IsProcessing is cleared either way once any
+        // dialog closes.
         if (result)
         {
             var dialog = await DialogHost.Show(new MessageControl
@@ -522,8 +524,29 @@ internal sealed class PdfSettingsViewModel : INotifyPropertyChanged, IDataErrorI
                 },
             }, "MyDIalogHost");
         }
-
-        IsProcessing = false;
+        else
+        {
+            var dialog = await DialogHost.Show(new MessageControl
+            {
+                MessageText =
+                {
+                    Text = string.IsNullOrEmpty(outputMessage)
+                        ? "Document expiry could not be enabled."
+                        : outputMessage,
+                },
+            }, "MyDIalogHost");
+        }
+        }
+        catch (Exception ex)
+        {
+            System.Windows.Forms.MessageBox.Show("Error setting expiry. {ERR: " + ex.Message,
+                System.Windows.Forms.Application.ProductName,
+                System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+        }
+        finally
+        {
+            IsProcessing = false;
+        }
     }
 
     public ICommand browseButtonClicked
