@@ -32,6 +32,7 @@ public sealed partial class PdfTextExtractor
 		TextAbsorber pageAbsorber = new TextAbsorber();
 		for (pageNumber = firstPage; pageNumber <= lastPage; pageNumber++)
 		{
+			pageAbsorber = new TextAbsorber();
 			document.Pages[pageNumber].Accept(pageAbsorber);
 			string item = pageAbsorber.Text;
 			pageTexts.Add(item);
@@ -165,7 +166,7 @@ public sealed partial class PdfTextExtractor
 
 	private string CleanResponse(string text)
 	{
-		for (int i = 0; i < text.Length; text = text.Remove(i, 1), i++)
+		for (int i = 0; i < text.Length; text = text.Remove(i, 1))
 		{
 			char c = text[i];
 			if (IsInvalidToken(string.Format(StringTable.Get(276892687), c)))
