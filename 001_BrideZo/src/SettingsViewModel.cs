@@ -184,9 +184,12 @@ internal sealed class SettingsViewModel : INotifyPropertyChanged
         {
             BrideZo.Properties.Settings.GetInstance().Save();
             PropertyChanged(this, new PropertyChangedEventArgs(info));
-            // This re-enters OnPropertyChanged through the showSnackbar setter. The nested set is
-            // a no-op once the flag is already true, which ends the recursion.
-            showSnackbar = true;
+            // This re-enters OnPropertyChanged through the showSnackbar setter. A change to
+            // showSnackbar itself does not set the flag again, which ends the recursion.
+            if (info != StringTable.biy(276919371))
+            {
+                showSnackbar = true;
+            }
         }
     }
 
