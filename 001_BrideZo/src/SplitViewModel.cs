@@ -36,7 +36,7 @@ sealed class SplitViewModel : INotifyPropertyChanged, IDataErrorInfo {
         }
     }
     
-    public SplitViewModel(string fileToSplit) => this.fileToSplit = fileToSplit;
+    public SplitViewModel(string fileToSplit) : this() => this.fileToSplit = fileToSplit;
     #endregion
 
     #region Properties
@@ -160,7 +160,7 @@ sealed class SplitViewModel : INotifyPropertyChanged, IDataErrorInfo {
                 {
                     // This strips the known placeholder texts and trims the result, so
                     // "report_{page-number}" goes back to "report".
-                    saveFileName = saveFileName.Replace("-{0} {1}.pdf", string.Empty).Replace("_{page-number}", string.Empty).Replace("-part_{number}", string.Empty).Replace(@"{page-ranges}", string.Empty).Trim();
+                    saveFileName = saveFileName.Replace("-{0} {1}.pdf", string.Empty).Replace("_{page-number}", string.Empty).Replace("-part_{number}", string.Empty).Replace(@"{page-ranges}", string.Empty).Replace("___", string.Empty).Trim();
                     splitHint = "{page-ranges}";
                 }
                 RaisePropertyChanged(nameof(useSelectionAsFileName));
@@ -507,7 +507,7 @@ sealed class SplitViewModel : INotifyPropertyChanged, IDataErrorInfo {
             }
             else
             {
-                if (pg > numberOfPagesInFileToSplit || pg < 0)
+                if (pg > numberOfPagesInFileToSplit || pg < 1)
                 {
                     areFieldsValid = false;
                     return;
@@ -668,7 +668,9 @@ sealed class SplitViewModel : INotifyPropertyChanged, IDataErrorInfo {
                 {
                     // Each comma-separated piece becomes its own file. For out.pdf with "1-3,5",
                     // the outputs are out-part_1-3.pdf and out-part_5.pdf.
-                    pageRanges.Split(',').ToList().ForEach(async (pageRange) =>
+                    try
+                    {
+                    await Task.WhenAll(pageRanges.Split(',').Select(async (pageRange) =>
                     {
                         string newFileName = Path.Combine(Path.GetDirectoryName(saveFile), Path.GetFileNameWithoutExtension(saveFile) + "-part_" + pageRange + ".pdf");
 
@@ -699,7 +701,14 @@ sealed class SplitViewModel : INotifyPropertyChanged, IDataErrorInfo {
                             }
                         }
 
-                    });
+                    }));
+                    }
+                    catch (Exception ex)
+                    {
+                        IsProcessing = false;
+                        System.Windows.Forms.MessageBox.Show(ex.ToString());
+                        return;
+                    }
                 }
             }
             else if (splitByPattern)
@@ -731,6 +740,7 @@ sealed class SplitViewModel : INotifyPropertyChanged, IDataErrorInfo {
                 // No split runs when selectedNthPage isn't an integer.
                 if (!int.TryParse(selectedNthPage, out selectedPage))
                 {
+                    IsProcessing = false;
                     return;
                 }
 
