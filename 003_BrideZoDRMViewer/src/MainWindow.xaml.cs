@@ -151,16 +151,19 @@ namespace BrideZo_DRM_Viewer
                 // Yes runs the same path as the toolbar Save; the window closes either way.
                 if (System.Windows.Forms.MessageBox.Show("Would you like to save your changes?", "BrideZo", System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question) == System.Windows.Forms.DialogResult.Yes)
                 {
-                    btnSave_ItemClick(null, null);
+                    if (btnSave.IsEnabled)
+                    {
+                        btnSave_ItemClick(null, null);
+                    }
                 }
             }
         }
 
         private void PDFViewer_DocumentClosing(DependencyObject d, DocumentClosingEventArgs e)
         {
-            // Answering Cancel ourselves keeps the viewer from showing its own save prompt;
+            // Answering No ourselves keeps the viewer from showing its own save prompt;
             // MainWindow_Closing asks instead.
-            e.SaveDialogResult = MessageBoxResult.Cancel;
+            e.SaveDialogResult = MessageBoxResult.No;
             e.Handled = true;
         }
 
@@ -327,10 +330,17 @@ namespace BrideZo_DRM_Viewer
                 tempfile = Path.ChangeExtension(tempfile, "pdf");
                 PDFViewer.SaveDocument(tempfile);
 
-                if (SaveFile.ShowDialog() == true)
+                try
                 {
-                    payload.FileNameV2 = Path.GetFileName(tempfile);
-                    plc.ProtectPDF(tempfile, payload, SaveFile.FileName);
+                    if (SaveFile.ShowDialog() == true)
+                    {
+                        payload.FileNameV2 = Path.GetFileName(tempfile);
+                        plc.ProtectPDF(tempfile, payload, SaveFile.FileName);
+                    }
+                }
+                finally
+                {
+                    File.Delete(tempfile);
                 }
             }
         }
