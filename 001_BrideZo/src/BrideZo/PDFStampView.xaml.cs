@@ -124,9 +124,16 @@ namespace BrideZo
 			// Only the first dropped file is used; any others are ignored.
 			var file = data[0].ToString();
 			BitmapImage bitmapImage = new BitmapImage();
-			bitmapImage.BeginInit();
-			bitmapImage.UriSource = new Uri(file);
-			bitmapImage.EndInit();
+			try
+			{
+				bitmapImage.BeginInit();
+				bitmapImage.UriSource = new Uri(file);
+				bitmapImage.EndInit();
+			}
+			catch (Exception)
+			{
+				return;
+			}
 			this.imgDropZone.Source = bitmapImage;
 			((PDFStampViewModel)DataContext).imageFile = file;
 		}
