@@ -112,11 +112,23 @@ namespace App.Windows
         {
             // Only the first dropped file is used. Its path is kept as imageFile beside the
             // preview.
-            string text = ((string[])e.Data.GetData(System.Windows.DataFormats.FileDrop))[0];
+            string[] droppedFiles = e.Data.GetData(System.Windows.DataFormats.FileDrop) as string[];
+            if (droppedFiles == null || droppedFiles.Length == 0)
+            {
+                return;
+            }
+            string text = droppedFiles[0];
             System.Windows.Media.Imaging.BitmapImage bitmapImage = new System.Windows.Media.Imaging.BitmapImage();
-            bitmapImage.BeginInit();
-            bitmapImage.UriSource = new Uri(text);
-            bitmapImage.EndInit();
+            try
+            {
+                bitmapImage.BeginInit();
+                bitmapImage.UriSource = new Uri(text);
+                bitmapImage.EndInit();
+            }
+            catch (Exception)
+            {
+                return;
+            }
             imageView.Source = bitmapImage;
             ((StampViewModel)base.DataContext).imageFile = text;
         }
