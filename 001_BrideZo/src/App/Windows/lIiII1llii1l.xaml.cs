@@ -38,11 +38,18 @@ namespace App.Windows
             }
             String path = url[0];
             BitmapImage src = new BitmapImage();
-            src.BeginInit();
-            src.UriSource = new Uri(path);
-            src.EndInit();
+            try
+            {
+                src.BeginInit();
+                src.UriSource = new Uri(path);
+                src.EndInit();
+            }
+            catch (Exception)
+            {
+                return;
+            }
             PreviewImage.Source = src;
-            // The path is assigned last, so an exception above leaves the earlier path.
+            // The path is assigned last, so an image that fails to load above leaves the earlier path.
             imgPath = path;
         }
     }
