@@ -6,7 +6,7 @@ namespace App.Windows
 {
     public sealed partial class CredentialDialog : Window
     {
-        bool userCancelled;
+        bool userCancelled = true;
 
         KeyValuePair<string, string> credentials;
 
@@ -26,8 +26,8 @@ namespace App.Windows
         }
 
         /// <summary>
-        /// Blocks until the window closes; returns Cancel only after the Cancel button, otherwise
-        /// OK.
+        /// Blocks until the window closes; returns OK only after the OK button, otherwise
+        /// Cancel.
         /// </summary>
         public System.Windows.Forms.DialogResult Prompt(string message, string defaultValue, string title)
         {
@@ -54,6 +54,7 @@ namespace App.Windows
                 MessageBox.Show("The username or password can't be empty, please enter valid credentials.", "Warning", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 return;
             }
+            this.userCancelled = false;
             base.Close();
         }
 
