@@ -629,10 +629,10 @@ namespace BrideZo
                     }
                     else
                     {
+                        string fileName = Path.GetFileNameWithoutExtension(threadParameters.OutputPath);
+                        string filePath = Path.GetDirectoryName(threadParameters.OutputPath);
                         while (File.Exists(threadParameters.OutputPath))
                         {
-                            string fileName = Path.GetFileNameWithoutExtension(threadParameters.OutputPath);
-                            string filePath = Path.GetDirectoryName(threadParameters.OutputPath);
                             threadParameters.OutputPath = Path.Combine(filePath, string.Format("{0}({1}).pdfe", fileName, theCount));
                             theCount += 1;
                         }
