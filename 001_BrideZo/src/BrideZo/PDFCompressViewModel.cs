@@ -273,7 +273,7 @@ namespace BrideZo
                    string fileToReturn = "";
                    // Each call overwrites newSize and fileToReturn, so the returned path is the
                    // last file's result.
-                   var files = Directory.GetFiles(folder, Path.GetFileName(selectedFile));
+                   var files = Directory.Exists(folder) ? Directory.GetFiles(folder, Path.GetFileName(selectedFile)) : new string[0];
                    foreach (string currFile in files)
                    {
                        fileToReturn = util.compressPDF(currFile, linkDuplicateStreams, removedUnusedObject, removeUnusedStreams, compressImages, imageQuality, out newSize, pdfPassword);
