@@ -435,7 +435,7 @@ namespace BrideZo
                 string FolderPath = System.IO.Path.GetDirectoryName(SelectedFile);
                 // The pattern applies only to the file name part and searches only the top folder.
                 // For example, in\*.pdf matches every .pdf directly inside in.
-                var files = Directory.GetFiles(FolderPath, System.IO.Path.GetFileName(SelectedFile));
+                var files = Directory.Exists(FolderPath) ? Directory.GetFiles(FolderPath, System.IO.Path.GetFileName(SelectedFile)) : new string[0];
 
                 int totalErrors=0;
                 if (!_useExternalProcess)
