@@ -357,7 +357,7 @@ namespace BrideZo
                 string folder = Path.GetDirectoryName(selectedFile);
                 string filespec = Path.GetFileName(selectedFile);
 
-                string[] matchingFiles = Directory.GetFiles(folder, filespec);
+                string[] matchingFiles = Directory.Exists(folder) ? Directory.GetFiles(folder, filespec) : new string[0];
                 foreach (string file in matchingFiles)
                 {
                     files.Add(file);
