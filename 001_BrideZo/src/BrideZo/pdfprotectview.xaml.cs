@@ -296,7 +296,7 @@ namespace BrideZo
                     String returnVal2 = "";
                     // Each iteration overwrites returnVal2, so newFile ends as the result for the
                     // last matching file. It is empty when nothing matches.
-                    foreach (String filepath in System.IO.Directory.GetFiles(folder, Path.GetFileName(selectedFile)))
+                    foreach (String filepath in System.IO.Directory.Exists(folder) ? System.IO.Directory.GetFiles(folder, Path.GetFileName(selectedFile)) : new string[0])
                     {
                         returnVal2 = utility.protectPDF(filepath, pdfPassword, ownerPassword, perms);
                     }
