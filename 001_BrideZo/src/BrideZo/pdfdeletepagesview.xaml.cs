@@ -289,7 +289,7 @@ namespace BrideZo
                     bool returnVal2 = false;
                     // Each iteration overwrites returnVal2, so rval is the result for the last
                     // matching file. When nothing matches it stays false and no dialog is shown.
-                    foreach (String filepath in System.IO.Directory.GetFiles(folder, Path.GetFileName(selectedFile)))
+                    foreach (String filepath in System.IO.Directory.Exists(folder) ? System.IO.Directory.GetFiles(folder, Path.GetFileName(selectedFile)) : new string[0])
                     {
                         returnVal2 = util.deletePagesFromPDF(filepath, pageRanges, password, ref outputFile, deleteBlankPages);
                     }
