@@ -387,11 +387,13 @@ namespace BrideZo
                 }
                 // The pattern is split into a folder and a file-name pattern, so C:\docs\*.pdf
                 // searches C:\docs for *.pdf.
+                try
+                {
                 string folder = Path.GetDirectoryName(selectedFile);
                 rvalSetExpiry = await Task.Run(() =>
                 {
                     bool returnVal2 = false;
-                    foreach (String filepath in System.IO.Directory.GetFiles(folder, Path.GetFileName(selectedFile)))
+                    foreach (String filepath in System.IO.Directory.Exists(folder) ? System.IO.Directory.GetFiles(folder, Path.GetFileName(selectedFile)) : new string[0])
                     {
                         // The JavaScript engine takes either the fixed moment or the day count,
                         // depending on UseStaticDate. The DRM call receives both the moment and
@@ -422,9 +424,16 @@ namespace BrideZo
                     // matches, so no dialog is shown.
                     return returnVal2;
                 });
+                }
+                catch (Exception x)
+                {
+                    MessageBox.Show(x.Message);
+                }
             }
             else
             {
+                try
+                {
                 if (UseJavaScriptEngine)
                 {
                     featureLogger.logFeature(featureLogger.setExpiry);
@@ -449,6 +458,11 @@ namespace BrideZo
                 {
                     featureLogger.logFeature(featureLogger.appSetExpiryDRM);
                     rvalSetExpiry = utility.setPDFExpiryWithDRM(selectedFile, finalExpiryDate, expiryMessage, UseInternetTime, UseRelativeDate, ExpiryAfterDays, userPassword, ownerPassword, ref output);
+                }
+                }
+                catch (Exception x)
+                {
+                    MessageBox.Show(x.Message);
                 }
             }
 
