@@ -309,6 +309,8 @@ public sealed partial class PdfSearchViewModel : System.ComponentModel.INotifyPr
 		}
 		// Paths with either marker are scanned as a folder, using only the directory part of the
 		// path. Any other path is processed as a single file to a derived output path.
+		try
+		{
 		if (this.SelectedFile.Contains(StringTable.Get(276898554)) || this.SelectedFile.Contains(StringTable.Get(276903872)))
 		{
 			result = await System.Threading.Tasks.Task.Run(new System.Func<bool>(new DirectoryScanContext {
@@ -322,6 +324,11 @@ public sealed partial class PdfSearchViewModel : System.ComponentModel.INotifyPr
 				Search = context,
 				OutputPath = AppUtilities.BuildOutputPath(this.SelectedFile, StringTable.Get(276917912), string.Empty, string.Empty)
 			}.Run));
+		}
+		}
+		catch (System.Exception)
+		{
+			result = false;
 		}
 		if (result)
 		{
