@@ -65,7 +65,7 @@ namespace App.Windows
     }
 
     /// <summary>
-    /// Interaction logic for MessageBox1.xaml
+    /// Interaction logic for LoginWindow.xaml
     /// </summary>
     public sealed partial class LoginWindow : Window
     {

@@ -6,7 +6,7 @@ using System.Windows.Media.Imaging;
 namespace App.Windows
 {
     /// <summary>
-    /// Interaction logic for lIiII1llii1l.xaml
+    /// Interaction logic for ImageDropControl.xaml
     /// </summary>
     public sealed partial class ImageDropControl : UserControl
     {

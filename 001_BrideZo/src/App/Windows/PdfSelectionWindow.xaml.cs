@@ -13,7 +13,7 @@ using System.Windows.Media.Imaging;
 namespace App.Windows
 {
     /// <summary>
-    /// Interaction logic for l1ll1ll1i11lI.xaml
+    /// Interaction logic for PdfSelectionWindow.xaml
     /// </summary>
     public sealed partial class PdfSelectionWindow : Window
     {

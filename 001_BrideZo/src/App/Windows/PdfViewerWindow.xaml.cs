@@ -19,7 +19,7 @@ using DevExpress.Xpf.PdfViewer;
 namespace App.Windows
 {
     /// <summary>
-    /// Interaction logic for GEDIT.xaml
+    /// Interaction logic for PdfViewerWindow.xaml
     /// </summary>
     public sealed partial class PdfViewerWindow : System.Windows.Window
     {

@@ -5,7 +5,7 @@ using System.Windows;
 namespace App.Windows
 {
     /// <summary>
-    /// Interaction logic for lIiI1I1l1i1l.xaml
+    /// Interaction logic for InputPromptWindow.xaml
     /// </summary>
     public sealed partial class InputPromptWindow : Window
     {

@@ -12,7 +12,7 @@ using System.Windows.Media;
 namespace App.Windows
 {
     /// <summary>
-    /// Interaction logic for l1Il1ii1I1Il.xaml
+    /// Interaction logic for FindReplaceWindow.xaml
     /// </summary>
     public sealed partial class FindReplaceWindow : Window
     {
