@@ -6,7 +6,7 @@ public sealed partial class EmailViewModel
 		/// <summary>
 		/// One comma-separated piece, as typed, becomes a recipient address with no display name.
 		/// </summary>
-		public void auh(string address)
+		public void AddAddress(string address)
 		{
 			Addresses.Add(new TextPair(string.Empty, address));
 		}

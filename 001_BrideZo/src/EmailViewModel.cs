@@ -253,7 +253,7 @@ public sealed partial class EmailViewModel : INotifyPropertyChanged, IDataErrorI
 		collector.Addresses = new List<TextPair>();
 		// Only commas separate addresses, and empty pieces are dropped; surrounding spaces are
 		// kept. The result starts empty, so an input of only commas yields an empty list.
-		addresses.Split(separators, StringSplitOptions.RemoveEmptyEntries).ToList<string>().ForEach(new Action<string>(collector.auh));
+		addresses.Split(separators, StringSplitOptions.RemoveEmptyEntries).ToList<string>().ForEach(new Action<string>(collector.AddAddress));
 		return collector.Addresses;
 	}
 
