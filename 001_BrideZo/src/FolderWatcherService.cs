@@ -92,7 +92,7 @@ public sealed partial class FolderWatcherService
 				directoryName += StringTable.biy(276891425);
 			}
 			List<FolderWatchJob> jobs = await settingsController.GetAllSettingsForFolder(directoryName);
-			jobs.ForEach(context.amn);
+			jobs.ForEach(context.ConvertForJob);
 		}
 		catch (Exception ex)
 		{
@@ -134,7 +134,7 @@ public sealed partial class FolderWatcherService
 		/// deletes the original if the job says so and every conversion succeeded. An output that
 		/// is already there is kept unless the job overwrites.
 		/// </summary>
-		public void amn(FolderWatchJob job)
+		public void ConvertForJob(FolderWatchJob job)
 		{
 			string file = FileEvent.FullPath, name = Path.GetFileNameWithoutExtension(file);
 			// Created is raised as the file appears: wait until its writer has let go of it.
