@@ -85,7 +85,7 @@ B = 255});
         var prompt = new InputDialog();
         // An empty or cancelled answer leaves the chip unchanged. Only the chip's path changes;
         // nothing on disk is renamed here.
-        string newName = prompt.dqy(StringTable.biy(276895389), StringTable.biy(276895422), chip.Content.ToString());
+        string newName = prompt.Prompt(StringTable.biy(276895389), StringTable.biy(276895422), chip.Content.ToString());
         if (!string.IsNullOrEmpty(newName)) {
             // The new name stays in the same directory as the current path.
             string newPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(chip.Tag.ToString()), newName);
@@ -148,23 +148,23 @@ MessageText = { Text = StringTable.biy(276893857) }}, StringTable.biy(276899294)
         // MSWORD and no flag is set.
         string buttonText = button.Content as string;
         if (buttonText == StringTable.biy(276895545)) {
-            Analytics.css(Analytics.csa);
+            Analytics.TrackEvent(Analytics.Word);
             ((ProcessingState)DataContext).isWordProcessing = true;
             format = BrideZo.PDFConverter.FORMAT_ENUM.MSWORD;
         } else if (buttonText == StringTable.biy(276895527)) {
-            Analytics.css(Analytics.csb);
+            Analytics.TrackEvent(Analytics.Excel);
             ((ProcessingState)DataContext).isExcelProcessing = true;
             format = BrideZo.PDFConverter.FORMAT_ENUM.MSEXCEL;
         } else if (buttonText == StringTable.biy(276895702)) {
-            Analytics.css(Analytics.csd);
+            Analytics.TrackEvent(Analytics.PowerPoint);
             ((ProcessingState)DataContext).isPowerPointProcessing = true;
             format = BrideZo.PDFConverter.FORMAT_ENUM.POWERPOINT;
         } else if (buttonText == StringTable.biy(276895687)) {
-            Analytics.css(Analytics.csc);
+            Analytics.TrackEvent(Analytics.Html);
             ((ProcessingState)DataContext).isHTMLProcessing = true;
             format = BrideZo.PDFConverter.FORMAT_ENUM.HTML;
         } else if (buttonText == StringTable.biy(276895730)) {
-            Analytics.css(Analytics.cse);
+            Analytics.TrackEvent(Analytics.Jpg);
             ((ProcessingState)DataContext).isJPGProcessing = true;
             format = BrideZo.PDFConverter.FORMAT_ENUM.JPG;
         }
@@ -173,7 +173,7 @@ MessageText = { Text = StringTable.biy(276893857) }}, StringTable.biy(276899294)
         var outputName = Path.GetDirectoryName(saveDialog.FileName);
         // The delegate reads the pendingFiles field when it runs, not a copy taken at click time.
         var result = await global::System.Threading.Tasks.Task.Run(delegate() {
-            return converter.dqt(pendingFiles, format, outputName);
+            return converter.ConvertToFormat(pendingFiles, format, outputName);
         });
         // Clears the flag for the same format that was set above, after the conversion finishes,
         // whether it succeeded or not.
