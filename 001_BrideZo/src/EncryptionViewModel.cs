@@ -223,7 +223,7 @@ internal sealed partial class EncryptionViewModel : INotifyPropertyChanged, IDat
 		context.OutputPath = string.Empty;
 		// The work runs off the UI thread; IsProcessing stays true until the completion dialog is
 		// closed.
-		await Task.Run(new Action(context.atl));
+		await Task.Run(new Action(context.Run));
 		await DialogHost.Show(new MessageControl
 		{
 			MessageText =

@@ -28,14 +28,14 @@ public sealed partial class FolderWatcherService
 			// remaining jobs and is logged.
 			settingsController.GetAllSettings().GetAwaiter().GetResult().ForEach(new Action<FolderWatchJob>(WatchFolder));
 		}
-		catch (Exception obj)
+		catch (Exception ex)
 		{
 			// Both failure paths use the same log, source and event id 101.
 			EventLog eventLog = new EventLog(StringTable.biy(276907235));
 			try
 			{
 				eventLog.Source = StringTable.biy(276907157);
-				eventLog.WriteEntry(StringTable.biy(276907192) + obj, EventLogEntryType.Error, 101, 1);
+				eventLog.WriteEntry(StringTable.biy(276907192) + ex, EventLogEntryType.Error, 101, 1);
 			}
 			finally
 			{

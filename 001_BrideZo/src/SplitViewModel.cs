@@ -632,12 +632,12 @@ sealed class SplitViewModel : INotifyPropertyChanged, IDataErrorInfo {
         }
     }
 
-    private void Button_MouseUp(object aua)
+    private void Button_MouseUp(object parameter)
     {
         saveFolderLocation = AppUtilities.SelectFolder("Select Folder to Save the Splitted File");
     }
 
-    private async void splitButtonHandler(object aua)
+    private async void splitButtonHandler(object parameter)
     {
         // For the licence values tested here, the split never runs. The user is offered the
         // pricing page instead, and the handler returns.

@@ -694,25 +694,25 @@ namespace BrideZo
                 {
 
 
-                    FileScanContext ofg = new FileScanContext();
-                    ofg.Context = threadParameters;
+                    FileScanContext scanContext = new FileScanContext();
+                    scanContext.Context = threadParameters;
                     List<string> fileNames = new List<string>();
-                    ofg.Scanned = new Dictionary<string, bool>();
+                    scanContext.Scanned = new Dictionary<string, bool>();
                     foreach (string fileName in Directory.GetFiles(Path.GetDirectoryName(PdfPathBox.Text), filtName))
                     {
                         fileNames.Add(fileName);
                     }
-                    fileNames.ForEach(ofg.ProcessMultipleFile);
-                    outputFiles = ofg.Context.ResultPaths;
+                    fileNames.ForEach(scanContext.ProcessMultipleFile);
+                    outputFiles = scanContext.Context.ResultPaths;
 
 
-                    List<KeyValuePair<string, bool>> whyfiles = ofg.Scanned.Where(DelegateCache.CachedKeyValueFilter ?? (DelegateCache.CachedKeyValueFilter = DelegateCache.Instance.IsRejected)).ToList();
+                    List<KeyValuePair<string, bool>> rejectedFiles = scanContext.Scanned.Where(DelegateCache.CachedKeyValueFilter ?? (DelegateCache.CachedKeyValueFilter = DelegateCache.Instance.IsRejected)).ToList();
 
-                    if (whyfiles.Count > 0)
+                    if (rejectedFiles.Count > 0)
                     {
                         ErrorCollector collector = new ErrorCollector();
                         collector.Errors = new List<string>();
-                        whyfiles.ForEach(collector.CollectName);
+                        rejectedFiles.ForEach(collector.CollectName);
 
                         MessageBox.Show("Sorry, you cannot process the following files because the are already unlocked.\n" + string.Join("\n", collector.Errors.ToArray()), StringResources.Get(276904255), MessageBoxButton.OK, MessageBoxImage.Error);
 
@@ -720,7 +720,7 @@ namespace BrideZo
                     }
                     else
                     {
-                        ofg.Context.Log.Write("Successfully processed all PDFe", true);
+                        scanContext.Context.Log.Write("Successfully processed all PDFe", true);
                         return true;
                     }
                 }
@@ -821,7 +821,7 @@ namespace BrideZo
                     DeviceLockCheck.IsChecked = false;
                 }
 
-                var aj = new ProtectionSettings
+                var settings = new ProtectionSettings
                 {
                     FileToProcess = PdfPathBox.Text,
                     SetPDFToExpire = ExpiryCheck.IsChecked.GetValueOrDefault(),
@@ -848,7 +848,7 @@ namespace BrideZo
                     EmbedinHTML = EmbedHtmlCheck.IsChecked.GetValueOrDefault()
                 };
 
-                string jsonConfigData = JsonConvert.SerializeObject(aj);
+                string jsonConfigData = JsonConvert.SerializeObject(settings);
                 System.Windows.Forms.SaveFileDialog saveFileDialog1 = new System.Windows.Forms.SaveFileDialog();
                 saveFileDialog1.Title = "Save Configuration File";
                 saveFileDialog1.Filter = "CONFIG files|*.config";
@@ -872,34 +872,34 @@ namespace BrideZo
             try
             {
                 CultureInfo invariantCulture = CultureInfo.InvariantCulture;
-                var choiceImage = new System.Windows.Forms.OpenFileDialog { Title = "Select a CONFIG file", Filter = "CONFIG files|*.config" };
-                if (choiceImage.ShowDialog() != System.Windows.Forms.DialogResult.Cancel)
+                var openDialog = new System.Windows.Forms.OpenFileDialog { Title = "Select a CONFIG file", Filter = "CONFIG files|*.config" };
+                if (openDialog.ShowDialog() != System.Windows.Forms.DialogResult.Cancel)
                 {
-                    ProtectionSettings aj = JsonConvert.DeserializeObject<ProtectionSettings>(File.ReadAllText(choiceImage.FileName));
-                    PdfPathBox.Text = aj.FileToProcess;
-                    ExpiryCheck.IsChecked = aj.SetPDFToExpire;
-                    ExpireOnDateRadio.IsChecked = aj.ExpireOnDate;
-                    ExpireAfterDaysRadio.IsChecked = aj.ExpireAfterXdays;
-                    ExpiryDatePicker.SelectedDate = DateTime.ParseExact(aj.ExpiryDate, "yyyy-MM-dd", invariantCulture);
-                    ExpiryTimePicker.SelectedTime = DateTime.ParseExact(aj.ExpiryTime, "hh:mm:ss", invariantCulture);
-                    ExpiryMessageBox.Text = aj.ExpiryMessage;
-                    ExpireDaysBox.Text = string.Format("{0}", aj.Xdays);
-                    GeoLockCheck.IsChecked = aj.LockPDFToCountries;
-                    DomainLockCheck.IsChecked = aj.LockToIPAddresses;
+                    ProtectionSettings settings = JsonConvert.DeserializeObject<ProtectionSettings>(File.ReadAllText(openDialog.FileName));
+                    PdfPathBox.Text = settings.FileToProcess;
+                    ExpiryCheck.IsChecked = settings.SetPDFToExpire;
+                    ExpireOnDateRadio.IsChecked = settings.ExpireOnDate;
+                    ExpireAfterDaysRadio.IsChecked = settings.ExpireAfterXdays;
+                    ExpiryDatePicker.SelectedDate = DateTime.ParseExact(settings.ExpiryDate, "yyyy-MM-dd", invariantCulture);
+                    ExpiryTimePicker.SelectedTime = DateTime.ParseExact(settings.ExpiryTime, "hh:mm:ss", invariantCulture);
+                    ExpiryMessageBox.Text = settings.ExpiryMessage;
+                    ExpireDaysBox.Text = string.Format("{0}", settings.Xdays);
+                    GeoLockCheck.IsChecked = settings.LockPDFToCountries;
+                    DomainLockCheck.IsChecked = settings.LockToIPAddresses;
 
-                    PrintLimitCheck.IsChecked = aj.AllowPrinting;
-                    MaxPrintsBox.Text = string.Format("{0}", aj.MaximumNumberOfPrints);
-                    OwnerPasswordBox.Password = aj.PDFOwnerPassword;
-                    UserPasswordBox.Password = aj.PDFUserPassword;
+                    PrintLimitCheck.IsChecked = settings.AllowPrinting;
+                    MaxPrintsBox.Text = string.Format("{0}", settings.MaximumNumberOfPrints);
+                    OwnerPasswordBox.Password = settings.PDFOwnerPassword;
+                    UserPasswordBox.Password = settings.PDFUserPassword;
 
-                    UseCloudValidationCheck.IsChecked = aj.UseCloudValidation;
-                    OutputFolderBox.Text = aj.OutputFolder;
-                    EmailLockCheck.IsChecked = aj.LockToEmails;
-                    EmbedHtmlCheck.IsChecked = aj.EmbedinHTML;
+                    UseCloudValidationCheck.IsChecked = settings.UseCloudValidation;
+                    OutputFolderBox.Text = settings.OutputFolder;
+                    EmailLockCheck.IsChecked = settings.LockToEmails;
+                    EmbedHtmlCheck.IsChecked = settings.EmbedinHTML;
 
                     //list of Countries
                     CountryChipsPanel.Items.Clear();
-                    foreach(var cString in aj.AllowedCountries)
+                    foreach(var cString in settings.AllowedCountries)
                     {
 
                         var chip1 = new Chip
@@ -917,7 +917,7 @@ namespace BrideZo
                     }
 
                     DomainChipsPanel.Items.Clear();
-                    foreach(var cString in aj.AllowedIPAddresses)
+                    foreach(var cString in settings.AllowedIPAddresses)
                     {
                         var chip3 = new Chip
                         {
@@ -932,7 +932,7 @@ namespace BrideZo
                     }
 
                     EmailChipsPanel.Items.Clear();
-                    foreach (var cString in aj.AllowedEmails)
+                    foreach (var cString in settings.AllowedEmails)
                     {
                         var chip2 = new Chip
                         {
@@ -948,8 +948,8 @@ namespace BrideZo
 
                     try
                     {
-                        DeviceLockCheck.IsChecked = aj.LockToXDevices;
-                        MaxDevicesBox.Text = aj.MaxDevices.ToString();
+                        DeviceLockCheck.IsChecked = settings.LockToXDevices;
+                        MaxDevicesBox.Text = settings.MaxDevices.ToString();
                     }
                     catch (Exception)
                     {
