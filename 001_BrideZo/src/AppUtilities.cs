@@ -247,8 +247,8 @@ public sealed class AppUtilities
         {
             // Returns the first capability value. Any failure falls back to 96.
             IntPtr hdc = Graphics.FromHwnd(IntPtr.Zero).GetHdc();
-            int dpi = GetDeviceCaps(hdc, 88);
-            GetDeviceCaps(hdc, 90);
+            int dpi = GetDeviceCaps(hdc, (int)BrideZo.Utility.DeviceCap.LOGPIXELSX);
+            GetDeviceCaps(hdc, (int)BrideZo.Utility.DeviceCap.LOGPIXELSY);
             return dpi;
         }
         catch (Exception)

@@ -67,7 +67,7 @@ internal static class Ascii85Codec
 		}
 		finally
 		{
-			((IDisposable)output).Dispose();
+			output.Dispose();
 		}
 	}
 

@@ -39,7 +39,7 @@ public sealed partial class FolderWatcherService
 			}
 			finally
 			{
-				((IDisposable)eventLog).Dispose();
+				eventLog.Dispose();
 			}
 		}
 	}
@@ -104,7 +104,7 @@ public sealed partial class FolderWatcherService
 			}
 			finally
 			{
-				((IDisposable)eventLog).Dispose();
+				eventLog.Dispose();
 			}
 		}
 	}

@@ -51,7 +51,7 @@ public sealed partial class PdfSearchViewModel : System.ComponentModel.INotifyPr
         {
             // Reference comparison. Changing the current list in place raises nothing; assign a
             // new list to notify.
-            if ((object)this.searchStrings == (object)value)
+            if (this.searchStrings == value)
             {
                 return;
             }

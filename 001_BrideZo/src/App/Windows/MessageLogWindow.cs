@@ -13,7 +13,7 @@ namespace App.Windows
         public void AddMessage(string text)
         {
             // Each call appends at the end, so messages keep arrival order.
-            MessageList.Items.Add((object)text);
+            MessageList.Items.Add(text);
         }
     }
 }
