@@ -117,7 +117,7 @@ public struct AtomicInt
     {
         // Every instance locks the same shared object, so operations on different AtomicInts wait
         // on each other. GetValue and SetValue skip this lock.
-        lock (LockGlobally._MyLockType)
+        lock (LockGlobally.LockObject)
         {
             // At int.MaxValue this wraps to int.MinValue in the default unchecked context.
             Int32 r = IntegerInvoker.InvokeNullable(_value) + 1;
@@ -128,7 +128,7 @@ public struct AtomicInt
 
     public Int32 Decrement()
     {
-        lock (LockGlobally._MyLockType)
+        lock (LockGlobally.LockObject)
         {
             Int32 result = IntegerInvoker.InvokeNullable(_value) - 1;
             _value = IntegerInvoker.InvokeInteger(result);
@@ -138,7 +138,7 @@ public struct AtomicInt
 
     public Int32 Add(Int32 value)
     {
-        lock (LockGlobally._MyLockType)
+        lock (LockGlobally.LockObject)
         {
             // Returns the sum after adding, the same as Interlocked.Add.
             Int32 _oldValue = IntegerInvoker.InvokeNullable(_value) + value;
@@ -150,7 +150,7 @@ public struct AtomicInt
     // A normal interlocked method:
     public Int32 Exchange(Int32 value)
     {
-        lock (LockGlobally._MyLockType)
+        lock (LockGlobally.LockObject)
         {
             Int32 result = IntegerInvoker.InvokeNullable(_value);
             _value = IntegerInvoker.InvokeInteger(value);
@@ -161,7 +161,7 @@ public struct AtomicInt
     // A normal compare exchange interlocked method:
     public Int32 CompareExchange(Int32 value, Int32 comparand)
     {
-        lock (LockGlobally._MyLockType)
+        lock (LockGlobally.LockObject)
         {
             // Returns the previous value. The swap happened only if the result equals comparand.
             Int32 result = IntegerInvoker.InvokeNullable(_value);
@@ -177,5 +177,5 @@ public struct AtomicInt
 /// <summary>The one lock object shared by every AtomicInt's interlocked methods.</summary>
 internal static class LockGlobally
 {
-    public static readonly object _MyLockType = new object();
+    public static readonly object LockObject = new object();
 }

@@ -5,7 +5,7 @@ using System.Reflection;
 internal static class TypeHelpers
 {
     /// <summary>
-    /// These kind codes go in Position.RowIndex. For arrays, ColumnIndex carries the rank.
+    /// These kind codes go in Position.Kind. For arrays, Rank carries the rank.
     /// </summary>
     private const int ByRefKind = 0;
     private const int ArrayKind = 1;
@@ -58,15 +58,15 @@ internal static class TypeHelpers
         {
             if (current.IsArray)
             {
-                suffixes.Push(new Position { RowIndex = ArrayKind, ColumnIndex = current.GetArrayRank() });
+                suffixes.Push(new Position { Kind = ArrayKind, Rank = current.GetArrayRank() });
             }
             else if (current.IsByRef)
             {
-                suffixes.Push(new Position { RowIndex = ByRefKind });
+                suffixes.Push(new Position { Kind = ByRefKind });
             }
             else if (current.IsPointer)
             {
-                suffixes.Push(new Position { RowIndex = PointerKind });
+                suffixes.Push(new Position { Kind = PointerKind });
             }
             else
             {
@@ -89,17 +89,17 @@ internal static class TypeHelpers
         {
             if (name.EndsWith(StringTable.Get(276898546), StringComparison.Ordinal))
             {
-                suffixes.Push(new Position { RowIndex = ByRefKind });
+                suffixes.Push(new Position { Kind = ByRefKind });
                 name = name.Substring(0, name.Length - 1);
             }
             else if (name.EndsWith(StringTable.Get(276898554), StringComparison.Ordinal))
             {
-                suffixes.Push(new Position { RowIndex = PointerKind });
+                suffixes.Push(new Position { Kind = PointerKind });
                 name = name.Substring(0, name.Length - 1);
             }
             else if (name.EndsWith(StringTable.Get(276898530), StringComparison.Ordinal))
             {
-                suffixes.Push(new Position { RowIndex = ArrayKind, ColumnIndex = 1 });
+                suffixes.Push(new Position { Kind = ArrayKind, Rank = 1 });
                 name = name.Substring(0, name.Length - 2);
             }
             else if (name.EndsWith(StringTable.Get(276898539), StringComparison.Ordinal))
@@ -131,7 +131,7 @@ internal static class TypeHelpers
                     throw new InvalidOperationException(StringTable.Get(276898434));
                 }
                 name = name.Substring(0, start);
-                suffixes.Push(new Position { RowIndex = ArrayKind, ColumnIndex = rank });
+                suffixes.Push(new Position { Kind = ArrayKind, Rank = rank });
             }
             else
             {
@@ -148,12 +148,12 @@ internal static class TypeHelpers
         while (suffixes.Count > 0)
         {
             Position suffix = suffixes.Pop();
-            switch (suffix.RowIndex)
+            switch (suffix.Kind)
             {
                 case ArrayKind:
                     // Rank 1 must use MakeArrayType() to get a vector type. MakeArrayType(1)
                     // builds a separate multidimensional rank-1 type.
-                    result = suffix.ColumnIndex == 1 ? result.MakeArrayType() : result.MakeArrayType(suffix.ColumnIndex);
+                    result = suffix.Rank == 1 ? result.MakeArrayType() : result.MakeArrayType(suffix.Rank);
                     break;
                 case ByRefKind:
                     result = result.MakeByRefType();
@@ -196,8 +196,8 @@ internal static class TypeHelpers
         return 13;
     }
 
-    /// <summary>A type suffix: kind code in RowIndex, array rank in ColumnIndex.</summary>
-    internal struct Position { public int RowIndex; public int ColumnIndex; }
+    /// <summary>A type suffix: kind code in Kind, array rank in Rank.</summary>
+    internal struct Position { public int Kind; public int Rank; }
 
     /// <summary>
     /// Only exact types match here. Derived types, enums and nullables fall through to the checks
