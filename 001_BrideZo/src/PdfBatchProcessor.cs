@@ -43,8 +43,7 @@ public sealed partial class PdfBatchProcessor
 				{
 					// Only entries of threads that have ended are dropped. Exceptions are swallowed so
 					// the drain loop keeps polling.
-					bool flag = !current.IsAlive && this.threadList.Contains(current.Name);
-					if (flag)
+					if (!current.IsAlive && this.threadList.Contains(current.Name))
 					{
 						this.threadList.Remove(current.Name);
 					}
@@ -113,8 +112,7 @@ public sealed partial class PdfBatchProcessor
 				int num = 0;
 				foreach (string item2 in this.threadList)
 				{
-					bool flag = string.IsNullOrEmpty(item2);
-					if (flag)
+					if (string.IsNullOrEmpty(item2))
 					{
 						list.Add(num);
 					}
@@ -140,8 +138,7 @@ public sealed partial class PdfBatchProcessor
 		string text5 = request.titleSuffix ?? string.Empty;
 		// Wildcards are looked for only in the file-name part. Directory.GetFiles matches in that
 		// one directory, not in subdirectories.
-		bool flag = text.Contains("*") || text.Contains("?");
-		if (flag)
+		if (text.Contains("*") || text.Contains("?"))
 		{
 			string[] files = Directory.GetFiles(Path.GetDirectoryName(request.FileToProcess), text);
 			string[] array = files;
@@ -156,11 +153,9 @@ public sealed partial class PdfBatchProcessor
 				request.fileNamePrefix = PdfProcessor.ReplaceMaskTokens(request.fileNamePrefix ?? string.Empty);
 				request.titlePrefix = PdfProcessor.ReplaceMaskTokens(request.titlePrefix ?? string.Empty);
 				request.titleSuffix = PdfProcessor.ReplaceMaskTokens(request.titleSuffix ?? string.Empty);
-				bool flag2 = string.IsNullOrEmpty(request.OutputFolder);
-				if (flag2)
+				if (string.IsNullOrEmpty(request.OutputFolder))
 				{
-					bool flag3 = string.IsNullOrEmpty(request.fileNameSuffix);
-					if (flag3)
+					if (string.IsNullOrEmpty(request.fileNameSuffix))
 					{
 						request.fileNameSuffix = "@Process";
 					}
@@ -191,11 +186,9 @@ public sealed partial class PdfBatchProcessor
 			// In this branch the title prefix and suffix are passed on without token replacement.
 			request.fileNameSuffix = PdfProcessor.ReplaceMaskTokens(request.fileNameSuffix);
 			request.fileNamePrefix = PdfProcessor.ReplaceMaskTokens(request.fileNamePrefix);
-			bool flag4 = string.IsNullOrEmpty(request.OutputFolder);
-			if (flag4)
+			if (string.IsNullOrEmpty(request.OutputFolder))
 			{
-				bool flag5 = string.IsNullOrEmpty(request.fileNameSuffix);
-				if (flag5)
+				if (string.IsNullOrEmpty(request.fileNameSuffix))
 				{
 					request.fileNameSuffix = "@Process";
 				}
@@ -244,8 +237,7 @@ public sealed partial class PdfBatchProcessor
 			string text = process.StandardOutput.ReadToEnd();
 			process.WaitForExit();
 			PdfBatchProcessor.OperationResult result = JsonConvert.DeserializeObject<PdfBatchProcessor.OperationResult>(text);
-			bool flag = !result.Success;
-			if (flag)
+			if (!result.Success)
 			{
 				lock (this.FileResults)
 				{
@@ -290,8 +282,7 @@ public sealed partial class PdfBatchProcessor
 		context.ExpiryDate = DateTime.ParseExact(context.Settings.ExpiryDate, "dd/MM/yyyy", invariantCulture);
 		context.ExpiryTime = DateTime.ParseExact(context.Settings.ExpiryTime, "HH:mm", invariantCulture);
 		List<string> list = new List<string>();
-		bool flag = context.Settings.FileToProcess.Contains("*") | context.Settings.FileToProcess.Contains("?");
-		if (flag)
+		if (context.Settings.FileToProcess.Contains("*") | context.Settings.FileToProcess.Contains("?"))
 		{
 			string directoryName = Path.GetDirectoryName(context.Settings.FileToProcess);
 			string searchPattern = Path.GetFileName(context.Settings.FileToProcess);
@@ -321,8 +312,7 @@ public sealed partial class PdfBatchProcessor
 		// The parsed value is discarded. This call only checks that ExpiryTime matches "HH:mm" and
 		// throws FormatException before any file is touched if it does not.
 		DateTime.ParseExact(context.Settings.ExpiryTime, "HH:mm", invariantCulture);
-		bool flag = context.Settings.AllowedCountries != null;
-		if (flag)
+		if (context.Settings.AllowedCountries != null)
 		{
 			foreach (KeyValuePair<string, string> current in context.Settings.AllowedCountries)
 			{
@@ -335,8 +325,7 @@ public sealed partial class PdfBatchProcessor
 				context.Countries.Add(countryEntry);
 			}
 		}
-		bool flag2 = context.Settings.AllowedIPAddresses != null;
-		if (flag2)
+		if (context.Settings.AllowedIPAddresses != null)
 		{
 			foreach (string current2 in context.Settings.AllowedIPAddresses)
 			{
@@ -344,8 +333,7 @@ public sealed partial class PdfBatchProcessor
 			}
 		}
 		context.AllowedEmailList = new List<string>();
-		bool flag3 = context.Settings.AllowedEmails != null;
-		if (flag3)
+		if (context.Settings.AllowedEmails != null)
 		{
 			foreach (string current3 in context.Settings.AllowedEmails)
 			{
@@ -360,8 +348,7 @@ public sealed partial class PdfBatchProcessor
 		catch (Exception)
 		{
 		}
-		bool flag4 = context.Settings.FileToProcess.Contains("*") | context.Settings.FileToProcess.Contains("?");
-		if (flag4)
+		if (context.Settings.FileToProcess.Contains("*") | context.Settings.FileToProcess.Contains("?"))
 		{
 			string directoryName = Path.GetDirectoryName(context.Settings.FileToProcess);
 			string searchPattern = Path.GetFileName(context.Settings.FileToProcess);
@@ -378,8 +365,7 @@ public sealed partial class PdfBatchProcessor
 			string text = string.Empty;
 			// An output folder that is empty or does not exist is ignored, and the output goes
 			// beside the input with a .pdf extension.
-			bool flag5 = string.IsNullOrEmpty(context.Settings.OutputFolder) | !Directory.Exists(context.Settings.OutputFolder);
-			if (flag5)
+			if (string.IsNullOrEmpty(context.Settings.OutputFolder) | !Directory.Exists(context.Settings.OutputFolder))
 			{
 				text = Path.ChangeExtension(context.Settings.FileToProcess, ".pdf");
 			}
@@ -407,8 +393,7 @@ public sealed partial class PdfBatchProcessor
 		PdfBatchProcessor.BatchContext context = new PdfBatchProcessor.BatchContext();
 		context.Owner = this;
 		context.Request = JsonConvert.DeserializeObject<PdfBatchProcessor.RedactionRequest>(parameters);
-		bool flag = context.Request.fileName.Contains("*") | context.Request.fileName.Contains("?");
-		if (flag)
+		if (context.Request.fileName.Contains("*") | context.Request.fileName.Contains("?"))
 		{
 			string directoryName = Path.GetDirectoryName(context.Request.fileName);
 			string searchPattern = Path.GetFileName(context.Request.fileName);
@@ -419,8 +404,7 @@ public sealed partial class PdfBatchProcessor
 			{
 				MaxDegreeOfParallelism = 10
 			}, new Action<string>(context.ProcessFile));
-			bool flag2 = context.Results.Count > 0;
-			if (flag2)
+			if (context.Results.Count > 0)
 			{
 				bool showResult = context.Request.showResult;
 				if (showResult)
@@ -478,8 +462,7 @@ public sealed partial class PdfBatchProcessor
 		PdfBatchProcessor.OperationResult result;
 		try
 		{
-			bool flag = !string.IsNullOrEmpty(printSettings.findReplacePairsFile) && File.Exists(printSettings.findReplacePairsFile);
-			if (flag)
+			if (!string.IsNullOrEmpty(printSettings.findReplacePairsFile) && File.Exists(printSettings.findReplacePairsFile))
 			{
 				// Each line reads "find => replace". Text before the first "=>" is the key and
 				// text between the first and second "=>" is the value, both trimmed. Anything
@@ -490,8 +473,7 @@ public sealed partial class PdfBatchProcessor
 				for (int i = 0; i < array.Length; i++)
 				{
 					string line = array[i];
-					bool flag2 = line.Contains("=>");
-					if (flag2)
+					if (line.Contains("=>"))
 					{
 						string text = line.Split(new string[]
 						{
@@ -501,8 +483,7 @@ public sealed partial class PdfBatchProcessor
 						{
 							"=>"
 						}, StringSplitOptions.None)[1].Trim();
-						bool flag3 = printSettings.findReplacePairs == null;
-						if (flag3)
+						if (printSettings.findReplacePairs == null)
 						{
 							// RedactionRequest is a struct, so a dictionary created here stays in
 							// this copy. Pairs added to a dictionary that already existed are seen
@@ -511,8 +492,7 @@ public sealed partial class PdfBatchProcessor
 						}
 						lock (printSettings.findReplacePairs)
 						{
-							bool flag4 = !printSettings.findReplacePairs.ContainsKey(text);
-							if (flag4)
+							if (!printSettings.findReplacePairs.ContainsKey(text))
 							{
 								printSettings.findReplacePairs.Add(text, value);
 							}
@@ -526,22 +506,19 @@ public sealed partial class PdfBatchProcessor
 			string text2 = printSettings.outputFolder;
 			string text3 = string.Empty;
 			string fileNamePrefix = string.Empty;
-			bool flag5 = string.IsNullOrEmpty(text2);
-			if (flag5)
+			if (string.IsNullOrEmpty(text2))
 			{
 				// Without an output folder and without a suffix, "@Replaced " (trailing space
 				// kept) is used and any prefix is ignored. This keeps the output name different
 				// from the input in the same folder.
-				bool flag6 = string.IsNullOrEmpty(printSettings.fileNameSuffix);
-				if (flag6)
+				if (string.IsNullOrEmpty(printSettings.fileNameSuffix))
 				{
 					text3 = "@Replaced ";
 				}
 				else
 				{
 					text3 = PdfProcessor.ReplaceMaskTokens(printSettings.fileNameSuffix);
-					bool flag7 = !string.IsNullOrEmpty(printSettings.fileNamePrefix);
-					if (flag7)
+					if (!string.IsNullOrEmpty(printSettings.fileNamePrefix))
 					{
 						fileNamePrefix = PdfProcessor.ReplaceMaskTokens(printSettings.fileNamePrefix);
 					}
@@ -550,8 +527,7 @@ public sealed partial class PdfBatchProcessor
 			else
 			{
 				text3 = PdfProcessor.ReplaceMaskTokens(printSettings.fileNameSuffix);
-				bool flag8 = !string.IsNullOrEmpty(printSettings.fileNamePrefix);
-				if (flag8)
+				if (!string.IsNullOrEmpty(printSettings.fileNamePrefix))
 				{
 					fileNamePrefix = PdfProcessor.ReplaceMaskTokens(printSettings.fileNamePrefix);
 				}
@@ -579,15 +555,13 @@ public sealed partial class PdfBatchProcessor
 		try
 		{
 			PdfBatchProcessor.RedactionRequest printSettings = JsonConvert.DeserializeObject<PdfBatchProcessor.RedactionRequest>(findReplacePairsJSON);
-			bool flag = !string.IsNullOrEmpty(printSettings.findReplacePairsFile) && File.Exists(printSettings.findReplacePairsFile);
-			if (flag)
+			if (!string.IsNullOrEmpty(printSettings.findReplacePairsFile) && File.Exists(printSettings.findReplacePairsFile))
 			{
 				string[] array = File.ReadAllLines(printSettings.findReplacePairsFile);
 				for (int i = 0; i < array.Length; i++)
 				{
 					string text = array[i];
-					bool flag2 = text.Contains("=>");
-					if (flag2)
+					if (text.Contains("=>"))
 					{
 						string text2 = text.Split(new string[]
 						{
@@ -597,13 +571,11 @@ public sealed partial class PdfBatchProcessor
 						{
 							"=>"
 						}, StringSplitOptions.None)[1].Trim();
-						bool flag3 = printSettings.findReplacePairs == null;
-						if (flag3)
+						if (printSettings.findReplacePairs == null)
 						{
 							printSettings.findReplacePairs = new Dictionary<string, string>();
 						}
-						bool flag4 = !printSettings.findReplacePairs.ContainsKey(text2);
-						if (flag4)
+						if (!printSettings.findReplacePairs.ContainsKey(text2))
 						{
 							printSettings.findReplacePairs.Add(text2, value);
 						}
