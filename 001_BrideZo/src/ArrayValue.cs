@@ -33,7 +33,7 @@ internal sealed class ArrayValue : ValueBase
     /// <summary>
     /// Accepts only kind 4, whose node value must be an Array, or kind 10; any other kind throws.
     /// </summary>
-    public override ValueBase __n66d7df92ca7cf2fabf4a9c82(ValueBase other)
+    public override ValueBase AssignFrom(ValueBase other)
     {
         base.cjb(other.ema());
         int kind = other.cjb();
@@ -52,12 +52,12 @@ internal sealed class ArrayValue : ValueBase
         return this;
     }
 
-    public override object __n66d7df92ca7cf2fabf4a9c82()
+    public override object GetBoxedValue()
     {
         return this.GetItems();
     }
 
-    public override void __n66d7df92ca7cf2fabf4a9c82(object value)
+    public override void SetBoxedValue(object value)
     {
         this.SetItems((Array)value);
     }

@@ -10,13 +10,13 @@ internal sealed class BooleanSetting : ValueBase {
         public void SetFlag(bool value) {
 		flagValue = value;
 	}
-        public override object __n66d7df92ca7cf2fabf4a9c82() {
+        public override object GetBoxedValue() {
 		return GetFlag();
 	}
-        public override void __n66d7df92ca7cf2fabf4a9c82(object value) {
+        public override void SetBoxedValue(object value) {
 		SetFlag(Convert.ToBoolean(value));
 	}
-        public override ValueBase __n66d7df92ca7cf2fabf4a9c82(ValueBase other) {
+        public override ValueBase AssignFrom(ValueBase other) {
 		cjb(other.ema());
 		switch (other.cjb()) {
 		case 5:

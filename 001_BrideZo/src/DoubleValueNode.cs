@@ -22,12 +22,12 @@ internal sealed class DoubleValueNode : ValueBase
 		doubleValue = value;
 	}
 
-	public override object __n66d7df92ca7cf2fabf4a9c82()
+	public override object GetBoxedValue()
 	{
 		return GetDoubleValue();
 	}
 
-	public override void __n66d7df92ca7cf2fabf4a9c82(object value)
+	public override void SetBoxedValue(object value)
 	{
 		SetDoubleValue(Convert.ToDouble(value));
 	}
@@ -41,7 +41,7 @@ internal sealed class DoubleValueNode : ValueBase
 		return copy;
 	}
 
-	public override ValueBase __n66d7df92ca7cf2fabf4a9c82(ValueBase source)
+	public override ValueBase AssignFrom(ValueBase source)
 	{
 		// Copied before the switch, so it changes even when an unsupported type code throws.
 		cjb(source.ema());

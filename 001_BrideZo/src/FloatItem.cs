@@ -37,13 +37,13 @@ internal sealed class FloatItem : ValueBase
     #region Accessors
 
     [System.Runtime.CompilerServices.SpecialName]
-    public override object __n66d7df92ca7cf2fabf4a9c82()
+    public override object GetBoxedValue()
     {
         return GetValue();
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public override void __n66d7df92ca7cf2fabf4a9c82(object value)
+    public override void SetBoxedValue(object value)
     {
         // Convert.ToSingle accepts any IConvertible and turns null into 0.
         SetValue(System.Convert.ToSingle(value));
@@ -61,7 +61,7 @@ internal sealed class FloatItem : ValueBase
         return floatItem;
     }
 
-    public override ValueBase __n66d7df92ca7cf2fabf4a9c82(ValueBase other)
+    public override ValueBase AssignFrom(ValueBase other)
     {
         // This runs before the switch, so an unsupported type code throws after it has already
         // been applied.

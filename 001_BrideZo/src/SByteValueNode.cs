@@ -22,12 +22,12 @@ internal sealed class SByteValueNode : ValueBase
 		sbyteValue = value;
 	}
 
-	public override object __n66d7df92ca7cf2fabf4a9c82()
+	public override object GetBoxedValue()
 	{
 		return GetSByteValue();
 	}
 
-	public override void __n66d7df92ca7cf2fabf4a9c82(object value)
+	public override void SetBoxedValue(object value)
 	{
 		// Known numeric types use unchecked casts that wrap: int 200 becomes -56, and 3.9
 		// truncates to 3.
@@ -89,7 +89,7 @@ internal sealed class SByteValueNode : ValueBase
 		return copy;
 	}
 
-	public override ValueBase __n66d7df92ca7cf2fabf4a9c82(ValueBase source)
+	public override ValueBase AssignFrom(ValueBase source)
 	{
 		// Copied before the switch, so it changes even when an unsupported type code throws.
 		cjb(source.ema());

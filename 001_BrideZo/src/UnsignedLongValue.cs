@@ -20,7 +20,7 @@ internal sealed class UnsignedLongValue : ValueBase
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public override System.Object __n66d7df92ca7cf2fabf4a9c82()
+    public override System.Object GetBoxedValue()
     {
         return this.Value();
     }
@@ -31,7 +31,7 @@ internal sealed class UnsignedLongValue : ValueBase
     /// Convert.ToUInt64, which throws OverflowException on negatives instead of wrapping.
     /// </summary>
     [System.Runtime.CompilerServices.SpecialName]
-    public override void __n66d7df92ca7cf2fabf4a9c82(object value)
+    public override void SetBoxedValue(object value)
     {
         if (value is short)
         {
@@ -68,7 +68,7 @@ internal sealed class UnsignedLongValue : ValueBase
         return copy;
     }
 
-    public override ValueBase __n66d7df92ca7cf2fabf4a9c82(ValueBase source)
+    public override ValueBase AssignFrom(ValueBase source)
     {
         // This runs before the switch, so a source with an unsupported code has already changed
         // this instance when the exception is thrown.
