@@ -1,5 +1,5 @@
 /// <summary>
-/// CopyFrom and Clone copy the stored reference and kind, not the object itself.
+/// CopyFrom and Clone copy the stored reference and tag, not the object itself.
 /// </summary>
 internal sealed class ValueNode : ValueBase
 {
@@ -32,7 +32,7 @@ internal sealed class ValueNode : ValueBase
 
 	public override ValueBase CopyFrom(ValueBase other)
 	{
-		SetKind(other.GetKind());
+		SetTag(other.GetTag());
 		SetValue(other.GetBoxedValue());
 		return this;
 	}
@@ -41,7 +41,7 @@ internal sealed class ValueNode : ValueBase
 	{
 		ValueNode clone = new ValueNode();
 		clone.SetValue(storedValue);
-		clone.SetKind(GetKind());
+		clone.SetTag(GetTag());
 		return clone;
 	}
 }
