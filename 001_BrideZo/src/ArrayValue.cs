@@ -26,7 +26,7 @@ internal sealed class ArrayValue : ValueBase
         // Shallow copy: the clone shares the same Array instance.
         ArrayValue copy = new ArrayValue();
         copy.SetItems(this.items);
-        copy.cjb(base.ema());
+        copy.SetTag(base.GetTag());
         return copy;
     }
 
@@ -35,8 +35,8 @@ internal sealed class ArrayValue : ValueBase
     /// </summary>
     public override ValueBase AssignFrom(ValueBase other)
     {
-        base.cjb(other.ema());
-        int kind = other.cjb();
+        base.SetTag(other.GetTag());
+        int kind = other.GetKind();
         if (kind != 4)
         {
             if (kind != 10)

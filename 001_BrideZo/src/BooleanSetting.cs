@@ -17,8 +17,8 @@ internal sealed class BooleanSetting : ValueBase {
 		SetFlag(Convert.ToBoolean(value));
 	}
         public override ValueBase AssignFrom(ValueBase other) {
-		cjb(other.ema());
-		switch (other.cjb()) {
+		SetTag(other.GetTag());
+		switch (other.GetKind()) {
 		case 5:
 			SetFlag(((BooleanSetting)other).GetFlag());
 			break;
@@ -66,7 +66,7 @@ internal sealed class BooleanSetting : ValueBase {
         public override ValueBase Clone() {
 		BooleanSetting copy = new BooleanSetting();
 		copy.SetFlag(flagValue);
-		copy.cjb(ema());
+		copy.SetTag(GetTag());
 		return copy;
 	}
 }

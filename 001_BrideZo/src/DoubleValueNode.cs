@@ -36,17 +36,17 @@ internal sealed class DoubleValueNode : ValueBase
 	{
 		DoubleValueNode copy = new DoubleValueNode();
 		copy.SetDoubleValue(doubleValue);
-		// The clone also copies whatever ema() returns.
-		copy.cjb(ema());
+		// The clone also copies whatever GetTag() returns.
+		copy.SetTag(GetTag());
 		return copy;
 	}
 
 	public override ValueBase AssignFrom(ValueBase source)
 	{
 		// Copied before the switch, so it changes even when an unsupported type code throws.
-		cjb(source.ema());
+		SetTag(source.GetTag());
 		// Only the listed type codes convert. Long and ulong sources lose precision above 2^53.
-		switch (source.cjb())
+		switch (source.GetKind())
 		{
 		case 14:
 			SetDoubleValue(((DoubleValueNode)source).GetDoubleValue());

@@ -57,7 +57,7 @@ internal sealed class FloatItem : ValueBase
     {
         FloatItem floatItem = new FloatItem();
         floatItem.SetValue(singleValue);
-        floatItem.cjb(ema());
+        floatItem.SetTag(GetTag());
         return floatItem;
     }
 
@@ -65,8 +65,8 @@ internal sealed class FloatItem : ValueBase
     {
         // This runs before the switch, so an unsupported type code throws after it has already
         // been applied.
-        cjb(other.ema());
-        switch (other.cjb())
+        SetTag(other.GetTag());
+        switch (other.GetKind())
         {
             case 3:
                 singleValue = ((FloatItem)other).GetValue();

@@ -85,15 +85,15 @@ internal sealed class SByteValueNode : ValueBase
 	{
 		SByteValueNode copy = new SByteValueNode();
 		copy.SetSByteValue(sbyteValue);
-		copy.cjb(ema());
+		copy.SetTag(GetTag());
 		return copy;
 	}
 
 	public override ValueBase AssignFrom(ValueBase source)
 	{
 		// Copied before the switch, so it changes even when an unsupported type code throws.
-		cjb(source.ema());
-		switch (source.cjb())
+		SetTag(source.GetTag());
+		switch (source.GetKind())
 		{
 		case 5:
 			// A boolean becomes 1 or 0.

@@ -63,8 +63,8 @@ internal sealed class UnsignedLongValue : ValueBase
     {
         UnsignedLongValue copy = new UnsignedLongValue();
         copy.Value(this.storedValue);
-        // The copy also carries the state passed through cjb, not only the number.
-        copy.cjb(ema());
+        // The copy also carries the state passed through SetTag, not only the number.
+        copy.SetTag(GetTag());
         return copy;
     }
 
@@ -72,8 +72,8 @@ internal sealed class UnsignedLongValue : ValueBase
     {
         // This runs before the switch, so a source with an unsupported code has already changed
         // this instance when the exception is thrown.
-        this.cjb(source.ema());
-        switch (source.cjb())
+        this.SetTag(source.GetTag());
+        switch (source.GetKind())
         {
             case 5:
                 // A boolean becomes 0 or 1.
