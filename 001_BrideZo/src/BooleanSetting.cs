@@ -23,7 +23,7 @@ internal sealed class BooleanSetting : ValueBase {
 			SetFlag(((BooleanSetting)other).GetFlag());
 			break;
 		case 12:
-			SetFlag(Convert.ToBoolean(((UIntValue)other).btm()));
+			SetFlag(Convert.ToBoolean(((UIntValue)other).GetValue()));
 			break;
 		case 6:
 			SetFlag(Convert.ToBoolean(((LongValue2)other).GetValue()));
@@ -32,7 +32,7 @@ internal sealed class BooleanSetting : ValueBase {
 			SetFlag(Convert.ToBoolean(((ShortDataValue)other).Value()));
 			break;
 		case 9:
-			SetFlag(Convert.ToBoolean(((ByteValue)other).clc()));
+			SetFlag(Convert.ToBoolean(((ByteValue)other).GetValue()));
 			break;
 		case 8:
 			SetFlag(Convert.ToBoolean(((UnsignedLongValue)other).Value()));
@@ -41,7 +41,7 @@ internal sealed class BooleanSetting : ValueBase {
 			SetFlag(Convert.ToBoolean(((UInt16Value)other).GetValue()));
 			break;
 		case 11:
-			SetFlag(Convert.ToBoolean(((IntPtrValue)other).cll()));
+			SetFlag(Convert.ToBoolean(((IntPtrValue)other).GetValue()));
 			break;
 		case 17:
 			SetFlag(Convert.ToBoolean(((NativeUIntSlot)other).GetNativeValue()));
@@ -53,7 +53,7 @@ internal sealed class BooleanSetting : ValueBase {
 			SetFlag(Convert.ToBoolean(((SByteValueNode)other).GetSByteValue()));
 			break;
 		case 23:
-			SetFlag(Convert.ToBoolean(((LongValue)other).cjy()));
+			SetFlag(Convert.ToBoolean(((LongValue)other).GetValue()));
 			break;
 		case 2:
 			SetFlag(Convert.ToBoolean(((EnumValueNode)other).GetEnum()));

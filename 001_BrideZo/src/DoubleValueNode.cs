@@ -55,13 +55,13 @@ internal sealed class DoubleValueNode : ValueBase
 			SetDoubleValue(((FloatItem)source).GetValue());
 			break;
 		case 23:
-			SetDoubleValue(((LongValue)source).cjy());
+			SetDoubleValue(((LongValue)source).GetValue());
 			break;
 		case 18:
 			SetDoubleValue(((ShortDataValue)source).Value());
 			break;
 		case 12:
-			SetDoubleValue(((UIntValue)source).btm());
+			SetDoubleValue(((UIntValue)source).GetValue());
 			break;
 		case 6:
 			SetDoubleValue(((LongValue2)source).GetValue());
@@ -73,7 +73,7 @@ internal sealed class DoubleValueNode : ValueBase
 			SetDoubleValue(((UInt16Value)source).GetValue());
 			break;
 		case 9:
-			SetDoubleValue(((ByteValue)source).clc());
+			SetDoubleValue(((ByteValue)source).GetValue());
 			break;
 		case 8:
 			SetDoubleValue(((UnsignedLongValue)source).Value());

@@ -73,13 +73,13 @@ internal sealed class FloatItem : ValueBase
                 break;
             case 23:
                 // Casting to float can lose precision for large 64-bit integers and for doubles.
-                singleValue = (float)((LongValue)other).cjy();
+                singleValue = (float)((LongValue)other).GetValue();
                 break;
             case 18:
                 singleValue = (float)((ShortDataValue)other).Value();
                 break;
             case 12:
-                singleValue = (float)((UIntValue)other).btm();
+                singleValue = (float)((UIntValue)other).GetValue();
                 break;
             case 6:
                 singleValue = (float)((LongValue2)other).GetValue();
@@ -91,7 +91,7 @@ internal sealed class FloatItem : ValueBase
                 singleValue = (float)((UInt16Value)other).GetValue();
                 break;
             case 9:
-                singleValue = (float)((ByteValue)other).clc();
+                singleValue = (float)((ByteValue)other).GetValue();
                 break;
             case 8:
                 singleValue = (float)((UnsignedLongValue)other).Value();

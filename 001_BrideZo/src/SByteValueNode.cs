@@ -108,19 +108,19 @@ internal sealed class SByteValueNode : ValueBase
 			SetSByteValue(Convert.ToSByte((object)((EnumValueNode)source).GetEnum()));
 			break;
 		case 23:
-			SetSByteValue((sbyte)((LongValue)source).cjy());
+			SetSByteValue((sbyte)((LongValue)source).GetValue());
 			break;
 		case 18:
 			SetSByteValue((sbyte)((ShortDataValue)source).Value());
 			break;
 		case 12:
-			SetSByteValue((sbyte)((UIntValue)source).btm());
+			SetSByteValue((sbyte)((UIntValue)source).GetValue());
 			break;
 		case 25:
 			SetSByteValue((sbyte)((UInt16Value)source).GetValue());
 			break;
 		case 9:
-			SetSByteValue((sbyte)((ByteValue)source).clc());
+			SetSByteValue((sbyte)((ByteValue)source).GetValue());
 			break;
 		case 6:
 			SetSByteValue((sbyte)((LongValue2)source).GetValue());
@@ -133,7 +133,7 @@ internal sealed class SByteValueNode : ValueBase
 			break;
 		case 11:
 			// Narrowed to int first, then wrapped to sbyte.
-			SetSByteValue((sbyte)(int)((IntPtrValue)source).cll());
+			SetSByteValue((sbyte)(int)((IntPtrValue)source).GetValue());
 			break;
 		case 3:
 			SetSByteValue((sbyte)((FloatItem)source).GetValue());

@@ -80,13 +80,13 @@ internal sealed class UnsignedLongValue : ValueBase
                 this.Value(System.Convert.ToByte(((BooleanSetting)source).GetFlag()));
                 break;
             case 23:
-                this.Value((ulong)((LongValue)source).cjy());
+                this.Value((ulong)((LongValue)source).GetValue());
                 break;
             case 18:
                 this.Value((ulong)((ShortDataValue)source).Value());
                 break;
             case 12:
-                this.Value((ulong)((UIntValue)source).btm());
+                this.Value((ulong)((UIntValue)source).GetValue());
                 break;
             case 19:
                 this.Value((ulong)((SByteValueNode)source).GetSByteValue());
@@ -95,7 +95,7 @@ internal sealed class UnsignedLongValue : ValueBase
                 this.Value((ulong)((UInt16Value)source).GetValue());
                 break;
             case 9:
-                this.Value((ulong)((ByteValue)source).clc());
+                this.Value((ulong)((ByteValue)source).GetValue());
                 break;
             case 6:
                 this.Value((ulong)((LongValue2)source).GetValue());
@@ -112,7 +112,7 @@ internal sealed class UnsignedLongValue : ValueBase
             case 11:
                 // The value goes through long first, so on a 32-bit process high addresses
                 // sign-extend before wrapping to ulong.
-                this.Value((ulong)(long)(IntPtr)((IntPtrValue)source).cll());
+                this.Value((ulong)(long)(IntPtr)((IntPtrValue)source).GetValue());
                 break;
             case 17:
                 this.Value((ulong)(UIntPtr)((NativeUIntSlot)source).GetNativeValue());
