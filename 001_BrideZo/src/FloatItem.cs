@@ -53,7 +53,7 @@ internal sealed class FloatItem : ValueBase
 
     #region Other
 
-    public override ValueBase CreateCopy()
+    public override ValueBase Clone()
     {
         FloatItem floatItem = new FloatItem();
         floatItem.SetValue(singleValue);
