@@ -72,35 +72,35 @@ internal sealed class FloatItem : ValueBase
                 singleValue = ((FloatItem)other).GetValue();
                 break;
             case 23:
-                // Casting to float can lose precision for large 64-bit integers and for doubles.
-                singleValue = (float)((LongValue)other).GetValue();
+                // Converting to float can lose precision for large 64-bit integers and for doubles.
+                singleValue = ((LongValue)other).GetValue();
                 break;
             case 18:
-                singleValue = (float)((ShortDataValue)other).Value();
+                singleValue = ((ShortDataValue)other).Value();
                 break;
             case 12:
-                singleValue = (float)((UIntValue)other).GetValue();
+                singleValue = ((UIntValue)other).GetValue();
                 break;
             case 6:
-                singleValue = (float)((LongValue2)other).GetValue();
+                singleValue = ((LongValue2)other).GetValue();
                 break;
             case 19:
-                singleValue = (float)((SByteValueNode)other).GetSByteValue();
+                singleValue = ((SByteValueNode)other).GetSByteValue();
                 break;
             case 25:
-                singleValue = (float)((UInt16Value)other).GetValue();
+                singleValue = ((UInt16Value)other).GetValue();
                 break;
             case 9:
-                singleValue = (float)((ByteValue)other).GetValue();
+                singleValue = ((ByteValue)other).GetValue();
                 break;
             case 8:
-                singleValue = (float)((UnsignedLongValue)other).Value();
+                singleValue = ((UnsignedLongValue)other).Value();
                 break;
             case 14:
                 singleValue = (float)((DoubleValueNode)other).GetDoubleValue();
                 break;
             case 2:
-                singleValue = Convert.ToSingle((object)((EnumValueNode)other).GetEnum());
+                singleValue = Convert.ToSingle(((EnumValueNode)other).GetEnum());
                 break;
             case 4:
                 singleValue = (float)((ValueNode)other).GetValue();

@@ -105,7 +105,7 @@ internal sealed class SByteValueNode : ValueBase
 		case 2:
 			// The enum and ValueNode paths use Convert and throw on overflow. The integer casts
 			// below wrap instead.
-			SetSByteValue(Convert.ToSByte((object)((EnumValueNode)source).GetEnum()));
+			SetSByteValue(Convert.ToSByte(((EnumValueNode)source).GetEnum()));
 			break;
 		case 23:
 			SetSByteValue((sbyte)((LongValue)source).GetValue());
