@@ -115,7 +115,7 @@ internal sealed class UnsignedLongValue : ValueBase
                 this.Value((ulong)(long)(IntPtr)((IntPtrValue)source).GetValue());
                 break;
             case 17:
-                this.Value((ulong)(UIntPtr)((NativeUIntSlot)source).GetNativeValue());
+                this.Value((ulong)((NativeUIntSlot)source).GetNativeValue());
                 break;
             case 3:
                 this.Value((ulong)((FloatItem)source).GetValue());
