@@ -4,7 +4,7 @@ using System.Reflection;
 internal sealed class MethodHolder : ValueBase {
 	 private MethodBase myMethod;
     /// <summary>
-    /// Type code 26 marks this holder, and InternalCopy accepts only sources with that code.
+    /// Type code 26 marks this holder, and AssignFrom accepts only sources with that code.
     /// </summary>
     public MethodHolder() : base(26) {
     }
@@ -20,15 +20,15 @@ internal sealed class MethodHolder : ValueBase {
     public IntPtr GetMethodPointer() {
         return GetMethod().MethodHandle.GetFunctionPointer();
     }
-    public override object InternalGetValue() {
+    public override object GetBoxedValue() {
         return GetMethod();
     }
-    public override void InternalSetValue(object cNewValue) {
+    public override void SetBoxedValue(object cNewValue) {
         SetMethod((MethodBase)cNewValue);
     }
-    public override ValueBase InternalCopy(ValueBase cCopyFrom) {
-        InternalSetValueType(cCopyFrom.InternalGetOriginalType());
-        if (cCopyFrom.InternalGetValueType() == 26) {
+    public override ValueBase AssignFrom(ValueBase cCopyFrom) {
+        SetTag(cCopyFrom.GetTag());
+        if (cCopyFrom.GetKind() == 26) {
             SetMethod(((MethodHolder)cCopyFrom).GetMethod());
         } else {
             throw new ArgumentOutOfRangeException();
@@ -41,7 +41,7 @@ internal sealed class MethodHolder : ValueBase {
     public override ValueBase Clone() {
         MethodHolder myNewMethodHolder = new MethodHolder();
         myNewMethodHolder.SetMethod(myMethod);
-        myNewMethodHolder.InternalSetValueType(InternalGetOriginalType());
+        myNewMethodHolder.SetTag(GetTag());
         return myNewMethodHolder;
     }
 }

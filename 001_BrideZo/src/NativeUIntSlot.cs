@@ -3,7 +3,7 @@ using System;
 internal sealed class NativeUIntSlot : ValueBase {
 	 private UIntPtr mNativeValue;
     /// <summary>
-    /// Type code 17 identifies this slot. InternalCopy picks a conversion by the source's code.
+    /// Type code 17 identifies this slot. AssignFrom picks a conversion by the source's code.
     /// </summary>
     public NativeUIntSlot() : base(17) {
     }
@@ -16,20 +16,20 @@ internal sealed class NativeUIntSlot : ValueBase {
     public override ValueBase Clone() {
         NativeUIntSlot myNewNativeUIntSlot = new NativeUIntSlot();
         myNewNativeUIntSlot.SetNativeValue(mNativeValue);
-        myNewNativeUIntSlot.InternalSetValueType(InternalGetOriginalType());
+        myNewNativeUIntSlot.SetTag(GetTag());
         return myNewNativeUIntSlot;
     }
-    public override object InternalGetValue() {
+    public override object GetBoxedValue() {
         return GetNativeValue();
     }
-    public override void InternalSetValue(object cNewValue) {
+    public override void SetBoxedValue(object cNewValue) {
         SetNativeValue((UIntPtr)cNewValue);
     }
-    public override ValueBase InternalCopy(ValueBase cCopyFrom) {
-        InternalSetValueType(cCopyFrom.InternalGetOriginalType());
+    public override ValueBase AssignFrom(ValueBase cCopyFrom) {
+        SetTag(cCopyFrom.GetTag());
         // Each code is cast to one holder class, so a code paired with another class throws
         // InvalidCastException. Unlisted codes throw ArgumentOutOfRangeException.
-        switch (cCopyFrom.InternalGetValueType()) {
+        switch (cCopyFrom.GetKind()) {
             case 17:
                 SetNativeValue(((NativeUIntSlot)cCopyFrom).GetNativeValue());
                 break;

@@ -1,5 +1,5 @@
 /// <summary>
-/// CopyFrom and Clone copy the stored reference and tag, not the object itself.
+/// AssignFrom and Clone copy the stored reference and tag, not the object itself.
 /// </summary>
 internal sealed class ValueNode : ValueBase
 {
@@ -30,7 +30,7 @@ internal sealed class ValueNode : ValueBase
 		SetValue(value);
 	}
 
-	public override ValueBase CopyFrom(ValueBase other)
+	public override ValueBase AssignFrom(ValueBase other)
 	{
 		SetTag(other.GetTag());
 		SetValue(other.GetBoxedValue());
