@@ -10,12 +10,12 @@ internal sealed class BlockTransformStream : BufferedCipherStream
 
     public BlockTransformStream(IBlockCipher cipher, IHashProvider padding)
     {
-        inner = cipher;
+        this.cipher = cipher;
         this.padding = padding;
-        // The buffer is one block long. bufferPosition counts the bytes held in it, from 0 up to
+        // The buffer is one block long. bufferOffset counts the bytes held in it, from 0 up to
         // buffer.Length.
-        buffer = new byte[cipher.__ne03a5ca4eb4d36dfd9cb4ee4()];
-        bufferPosition = 0;
+        buffer = new byte[cipher.GetBlockSize()];
+        bufferOffset = 0;
     }
 
     public BlockTransformStream(IBlockCipher cipher)
@@ -26,10 +26,10 @@ internal sealed class BlockTransformStream : BufferedCipherStream
     {
         // The direction must be recorded before the final call runs, because that call branches on
         // it. The padding and the cipher are set up after it.
-        encrypting = forEncryption;
-        __n433a6eac7a1c8e7eba7723dd();
-        padding.__n1c5b529b68f75f48fcd2bf1c();
-        inner.Configure(forEncryption, parameters);
+        this.forEncryption = forEncryption;
+        Reset();
+        padding.Init();
+        cipher.Configure(forEncryption, parameters);
     }
 
     /// <summary>
@@ -39,11 +39,11 @@ internal sealed class BlockTransformStream : BufferedCipherStream
     /// </summary>
     public override int Encrypt(int length)
     {
-        int total = length + bufferPosition;
+        int total = length + bufferOffset;
         int leftOver = total % buffer.Length;
         if (leftOver == 0)
         {
-            if (encrypting)
+            if (forEncryption)
             {
                 return total + buffer.Length;
             }
@@ -60,7 +60,7 @@ internal sealed class BlockTransformStream : BufferedCipherStream
     /// </summary>
     public override int Decrypt(int length)
     {
-        int total = length + bufferPosition;
+        int total = length + bufferOffset;
         int leftOver = total % buffer.Length;
         if (leftOver == 0)
         {
@@ -77,7 +77,7 @@ internal sealed class BlockTransformStream : BufferedCipherStream
             throw new ArgumentException(StringTable.biy(276897933));
         }
 
-        int blockSize = inner.__ne03a5ca4eb4d36dfd9cb4ee4();
+        int blockSize = cipher.GetBlockSize();
         int outLength = Decrypt(length);
         // The space check uses the update size rather than the padded size, since no padding is
         // written here.
@@ -87,68 +87,68 @@ internal sealed class BlockTransformStream : BufferedCipherStream
         }
 
         int resultLength = 0;
-        int gapLength = buffer.Length - bufferPosition;
+        int gapLength = buffer.Length - bufferOffset;
         // Strictly greater: input that only fills the buffer exactly stays buffered rather than
         // being transformed.
         if (length > gapLength)
         {
-            Array.Copy(input, inOff, buffer, bufferPosition, gapLength);
-            resultLength += inner.Transform(buffer, 0, output, outOff);
-            bufferPosition = 0;
+            Array.Copy(input, inOff, buffer, bufferOffset, gapLength);
+            resultLength += cipher.Transform(buffer, 0, output, outOff);
+            bufferOffset = 0;
             length = length - gapLength;
             inOff += gapLength;
             // Strict comparison again, so at least one full block is always left for the final
             // call.
             while (length > buffer.Length)
             {
-                resultLength += inner.Transform(input, inOff, output, outOff + resultLength);
+                resultLength += cipher.Transform(input, inOff, output, outOff + resultLength);
                 length = length - blockSize;
                 inOff += blockSize;
             }
         }
 
-        Array.Copy(input, inOff, buffer, bufferPosition, length);
-        bufferPosition += length;
+        Array.Copy(input, inOff, buffer, bufferOffset, length);
+        bufferOffset += length;
         return resultLength;
     }
 
     public override int Encrypt(byte[] output, int outOff)
     {
-        int blockSize = inner.__ne03a5ca4eb4d36dfd9cb4ee4();
+        int blockSize = cipher.GetBlockSize();
         int resultLength = 0;
-        if (encrypting)
+        if (forEncryption)
         {
             // A full held-back block plus a padding block needs two blocks of output space.
-            if (bufferPosition == blockSize)
+            if (bufferOffset == blockSize)
             {
                 if (outOff + 2 * blockSize > output.Length)
                 {
-                    __n433a6eac7a1c8e7eba7723dd();
+                    Reset();
                     throw new ProcessingException(StringTable.biy(276898039));
                 }
 
-                resultLength = inner.Transform(buffer, 0, output, outOff);
-                bufferPosition = 0;
+                resultLength = cipher.Transform(buffer, 0, output, outOff);
+                bufferOffset = 0;
             }
 
-            // Padding fills the buffer from bufferPosition up to the block end, so the last block
+            // Padding fills the buffer from bufferOffset up to the block end, so the last block
             // is always transformed, even when it is empty.
-            padding.ComputeHash(buffer, bufferPosition);
-            resultLength += inner.Transform(buffer, 0, output, outOff + resultLength);
-            __n433a6eac7a1c8e7eba7723dd();
+            padding.AddPadding(buffer, bufferOffset);
+            resultLength += cipher.Transform(buffer, 0, output, outOff + resultLength);
+            Reset();
         }
         else
         {
             // Decryption needs exactly one whole block held back. Anything else cannot be
             // unpadded, so it throws.
-            if (bufferPosition == blockSize)
+            if (bufferOffset == blockSize)
             {
-                resultLength = inner.Transform(buffer, 0, buffer, 0);
-                bufferPosition = 0;
+                resultLength = cipher.Transform(buffer, 0, buffer, 0);
+                bufferOffset = 0;
             }
             else
             {
-                __n433a6eac7a1c8e7eba7723dd();
+                Reset();
                 throw new ProcessingException(StringTable.biy(276899553));
             }
 
@@ -156,12 +156,12 @@ internal sealed class BlockTransformStream : BufferedCipherStream
             {
                 // The block is decrypted in place. The padding step returns the pad count, which
                 // is subtracted before copying out.
-                resultLength -= padding.ComputeHash(buffer);
+                resultLength -= padding.PadCount(buffer);
                 Array.Copy(buffer, 0, output, outOff, resultLength);
             }
             finally
             {
-                __n433a6eac7a1c8e7eba7723dd();
+                Reset();
             }
         }
 
