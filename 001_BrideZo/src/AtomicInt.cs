@@ -60,17 +60,17 @@ public struct AtomicInt
     }
 
     // A normal, non-thread-safe member method:
-    public Boolean Equals2(Object number)
+    public Boolean IsEqualTo(Object number)
     {
         return IntegerInvoker.InvokeNullable(_value).Equals(number);
     }
 
-    public Int32 CompareTo3(Int32 number)
+    public Int32 CompareTo(Int32 number)
     {
         return IntegerInvoker.InvokeNullable(_value).CompareTo(number);
     }
 
-    public Int32 CompareTo2(Object number)
+    public Int32 CompareTo(Object number)
     {
         // A non-int argument throws ArgumentException; null returns 1.
         return IntegerInvoker.InvokeNullable(_value).CompareTo(number);
@@ -82,19 +82,19 @@ public struct AtomicInt
     }
 
      
-    public String ToString2()
+    public String ValueToString()
     {
         return IntegerInvoker.InvokeNullable(_value).ToString();
     }
-    public String ToString4(String format)
+    public String ToString(String format)
     {
         return IntegerInvoker.InvokeNullable(_value).ToString(format);
     }
-    public String ToString5(IFormatProvider provider)
+    public String ToString(IFormatProvider provider)
     {
         return IntegerInvoker.InvokeNullable(_value).ToString(provider);
     }
-    public String ToString3(String format, IFormatProvider provider)
+    public String ToString(String format, IFormatProvider provider)
     {
         return IntegerInvoker.InvokeNullable(_value).ToString(format, provider);
     }

@@ -384,7 +384,7 @@ internal sealed class BinaryStreamReader : IDisposable
                 {
                     // The offset is the distance back to the position saved on entry, so the bytes
                     // of the failed char can be read again.
-                    _stream.Seek2(num3 - _stream.GetStreamPosition(), 1);
+                    _stream.Seek(num3 - _stream.GetStreamPosition(), 1);
                 }
                 throw;
             }
@@ -592,7 +592,7 @@ internal sealed class BinaryStreamReader : IDisposable
         return result;
     }
 
-    public float ReadSingle2()
+    public float ReadSingle()
     {
         FillBuffer(4);
         byte[] array = _buffer;
@@ -606,7 +606,7 @@ internal sealed class BinaryStreamReader : IDisposable
         return GetScratchReader(array2).ReadSingle();
     }
 
-    public double ReadDouble2()
+    public double ReadDouble()
     {
         FillBuffer(8);
         byte[] array = _buffer;

@@ -123,7 +123,7 @@ internal sealed class ByteBufferStream : StreamBase, IDisposable
     /// Only clears the flags. buffer stays referenced, so ToArray, which has no open check, still
     /// works afterwards.
     /// </summary>
-    protected override void Dispose2(bool disposing)
+    protected override void Dispose(bool disposing)
     {
         if (!this.disposed)
         {
@@ -408,7 +408,7 @@ internal sealed class ByteBufferStream : StreamBase, IDisposable
     /// loc takes the int value of a SeekOrigin. Moving before origin throws IOException, while
     /// moving past the end is allowed.
     /// </summary>
-    public override long Seek2(long offset, int loc)
+    public override long Seek(long offset, int loc)
     {
         if (!this.isOpen)
         {
@@ -449,7 +449,7 @@ internal sealed class ByteBufferStream : StreamBase, IDisposable
     /// within the existing array clears the bytes between the old and new length, because they may
     /// still hold data from before a truncation.
     /// </summary>
-    public override void SetPosition2(long value)
+    public override void SetLength(long value)
     {
         if (!this.writable)
         {

@@ -3,8 +3,8 @@ using System;
 internal abstract partial class StreamBase : IDisposable {
     public abstract bool CanSeek();
     public abstract void SetPosition(Int64 cPosition);
-    public abstract Int64 Seek2(Int64 cPosition, int cSeekFlags);
-    public abstract void SetPosition2(Int64 cPosition);
+    public abstract Int64 Seek(Int64 cOffset, int cSeekFlags);
+    public abstract void SetLength(Int64 cLength);
     public abstract int Read(byte[] buffer, int offset, int count);
     public abstract void Write(byte[] buffer, int offset, int count);
     protected StreamBase() {}
@@ -13,13 +13,13 @@ internal abstract partial class StreamBase : IDisposable {
 	/// suppressed once cleanup has run.
 	/// </summary>
 	public virtual void Close() {
-	    Dispose2(true);
+	    Dispose(true);
 	    GC.SuppressFinalize(this);
 	}
     public void Dispose() {
         Close();
     }
-    protected virtual void Dispose2(bool cIsDisposing) {}
+    protected virtual void Dispose(bool cIsDisposing) {}
     public virtual int ReadByte() {
         byte[] tempBuffer = new byte[1];
         // Zero bytes read means end of stream and gives -1; otherwise the result is 0 to 255.

@@ -93,7 +93,7 @@ internal sealed class XorStream : StreamBase
 		return bytesRead;
 	}
 
-	public override long Seek2(long offset, int origin)
+	public override long Seek(long offset, int origin)
 	{
 		SeekOrigin seekOrigin;
 		switch (origin)
@@ -113,7 +113,7 @@ internal sealed class XorStream : StreamBase
 		return GetBaseStream().Seek(offset, seekOrigin);
 	}
 
-	public override void SetPosition2(long length)
+	public override void SetLength(long length)
 	{
 		GetBaseStream().SetLength(length);
 	}
