@@ -142,7 +142,7 @@ internal sealed class BinaryStreamReader : IDisposable
         {
             return -1;
         }
-        long position = _stream.GetStreamPosition();
+        long position = _stream.Position();
         int result = ReadChar();
         _stream.SetPosition(position);
         return result;
@@ -342,7 +342,7 @@ internal sealed class BinaryStreamReader : IDisposable
         long num3 = 0L;
         if (_stream.CanSeek())
         {
-            num3 = _stream.GetStreamPosition();
+            num3 = _stream.Position();
         }
         if (_charBytes == null)
         {
@@ -384,7 +384,7 @@ internal sealed class BinaryStreamReader : IDisposable
                 {
                     // The offset is the distance back to the position saved on entry, so the bytes
                     // of the failed char can be read again.
-                    _stream.Seek(num3 - _stream.GetStreamPosition(), 1);
+                    _stream.Seek(num3 - _stream.Position(), 1);
                 }
                 throw;
             }

@@ -43,12 +43,12 @@ internal sealed class XorStream : StreamBase
 		GetBaseStream().Flush();
 	}
 
-	public override long GetLength()
+	public override long Length()
 	{
 		return GetBaseStream().Length;
 	}
 
-	public override long GetPosition()
+	public override long Position()
 	{
 		return GetBaseStream().Position;
 	}
@@ -70,7 +70,7 @@ internal sealed class XorStream : StreamBase
 	{
 		// The position is taken before the write, so each byte is masked for the offset it lands
 		// at.
-		uint position = (uint)GetPosition();
+		uint position = (uint)Position();
 		byte[] encoded = new byte[count];
 		for (uint index = 0u; index < count; index++)
 		{
@@ -81,7 +81,7 @@ internal sealed class XorStream : StreamBase
 
 	public override int Read(byte[] buffer, int offset, int count)
 	{
-		uint position = (uint)GetPosition();
+		uint position = (uint)Position();
 		// Captured before Read advances the base stream, so decoding uses the offsets the bytes
 		// came from.
 		int bytesRead = GetBaseStream().Read(buffer, offset, count);
