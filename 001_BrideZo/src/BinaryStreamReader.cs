@@ -384,7 +384,7 @@ internal sealed class BinaryStreamReader : IDisposable
                 {
                     // The offset is the distance back to the position saved on entry, so the bytes
                     // of the failed char can be read again.
-                    _stream.Seek(num3 - _stream.Position(), 1);
+                    _stream.Seek(num3 - _stream.Position(), (int)SeekOrigin.Current);
                 }
                 throw;
             }

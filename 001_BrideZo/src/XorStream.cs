@@ -98,13 +98,13 @@ internal sealed class XorStream : StreamBase
 		SeekOrigin seekOrigin;
 		switch (origin)
 		{
-		case 0:
+		case (int)SeekOrigin.Begin:
 			seekOrigin = SeekOrigin.Begin;
 			break;
-		case 1:
+		case (int)SeekOrigin.Current:
 			seekOrigin = SeekOrigin.Current;
 			break;
-		case 2:
+		case (int)SeekOrigin.End:
 			seekOrigin = SeekOrigin.End;
 			break;
 		default:
