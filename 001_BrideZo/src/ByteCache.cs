@@ -16,7 +16,7 @@ internal sealed partial class ByteCache
 
         public CachedBuffer(byte[] data, int offset, int count, bool complete)
         {
-            st(data, offset, count, complete);
+            SetData(data, offset, count, complete);
         }
     }
 
@@ -65,8 +65,8 @@ internal sealed partial class ByteCache
             {
                 return;
             }
-            this.blocks = new DataBlock[this.settings.bsq()];
-            int last = this.settings.bsq() - 1;
+            this.blocks = new DataBlock[this.settings.BlockCount()];
+            int last = this.settings.BlockCount() - 1;
             int i = 0;
             while (i <= last)
             {
@@ -76,8 +76,8 @@ internal sealed partial class ByteCache
             this.blockIndex = new Dictionary<int, DataBlock>();
             this.buffers = new Dictionary<int, WeakReference>();
             this.bufferLock = new object();
-            this.pruneThreshold = this.settings.bsr();
-            this.recentBuffers = new object[this.settings.bss()];
+            this.pruneThreshold = this.settings.InitialPruneThreshold();
+            this.recentBuffers = new object[this.settings.RecentBufferCount()];
             this.initialized = true;
         }
         finally
@@ -87,7 +87,7 @@ internal sealed partial class ByteCache
     }
 
     /// <summary>
-    /// Blocks are keyed by Offset; a known key only has its ctx refreshed and its data is not
+    /// Blocks are keyed by Offset; a known key only has its LastUsed refreshed and its data is not
     /// replaced.
     /// </summary>
     public void StoreBlock(DataBlock block)
@@ -99,25 +99,25 @@ internal sealed partial class ByteCache
             DataBlock slot;
             if (this.blockIndex.TryGetValue(block.Offset, out slot) && slot != null)
             {
-                slot.ctx = block.ctx;
+                slot.LastUsed = block.LastUsed;
                 return;
             }
-            // Evicts the slot with the earliest ctx; unused slots hold the default DateTime, so
-            // they are filled first.
+            // Evicts the slot with the earliest LastUsed; unused slots hold the default DateTime,
+            // so they are filled first.
             int oldest = 0;
-            DateTime oldestTime = this.blocks[0].ctx;
-            for (int i = 1; i < this.settings.bsq(); i++)
+            DateTime oldestTime = this.blocks[0].LastUsed;
+            for (int i = 1; i < this.settings.BlockCount(); i++)
             {
-                if (this.blocks[i].ctx < oldestTime)
+                if (this.blocks[i].LastUsed < oldestTime)
                 {
                     oldest = i;
-                    oldestTime = this.blocks[i].ctx;
+                    oldestTime = this.blocks[i].LastUsed;
                 }
             }
             slot = this.blocks[oldest];
             if (slot.Data == null)
             {
-                slot.Data = new byte[this.settings.bso()];
+                slot.Data = new byte[this.settings.BlockSize()];
             }
             else
             {
@@ -128,7 +128,7 @@ internal sealed partial class ByteCache
             this.CopyBlock(block, slot);
             this.blockIndex[slot.Offset] = slot;
             // With 16 slots, the purge runs once the index holds more than 32 keys.
-            if (this.blockIndex.Count > this.settings.bsq() * 2)
+            if (this.blockIndex.Count > this.settings.BlockCount() * 2)
             {
                 this.RemoveEmptyEntries();
             }
@@ -184,13 +184,13 @@ internal sealed partial class ByteCache
 
     private void CopyBlock(DataBlock source, DataBlock target)
     {
-        // Source and target get the same time; exactly bso() bytes are copied, so both Data arrays
-        // must be at least that long.
-        source.ctx = DateTime.UtcNow;
+        // Source and target get the same time; exactly BlockSize() bytes are copied, so both Data
+        // arrays must be at least that long.
+        source.LastUsed = DateTime.UtcNow;
         target.Offset = source.Offset;
         target.Length = source.Length;
-        target.ctx = source.ctx;
-        Buffer.BlockCopy(source.Data, 0, target.Data, 0, this.settings.bso());
+        target.LastUsed = source.LastUsed;
+        Buffer.BlockCopy(source.Data, 0, target.Data, 0, this.settings.BlockSize());
     }
 
     /// <summary>
@@ -258,7 +258,7 @@ internal sealed partial class ByteCache
             {
                 if (buffer.Data.Length < count)
                 {
-                    buffer.st(data, offset, count, complete);
+                    buffer.SetData(data, offset, count, complete);
                 }
             }
             else

@@ -8,7 +8,7 @@ internal sealed class DataBlock
     /// <summary>
     /// Set in UTC when the object is constructed, one tick after the current time.
     /// </summary>
-    public DateTime ts = DateTime.UtcNow.AddTicks(1L);
+    public DateTime LastUsed = DateTime.UtcNow.AddTicks(1L);
     public DataBlock()
     {
     }
