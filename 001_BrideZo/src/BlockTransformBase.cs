@@ -6,19 +6,19 @@ internal abstract partial class BlockTransformBase : ICipher
     /// Subclasses supply the core transforms. The virtual overloads below adapt them to whole
     /// arrays and caller-supplied output buffers.
     /// </summary>
-    public abstract void Configure(bool enabled, ChainableStream stream);
+    public abstract void Init(bool enabled, ChainableStream stream);
 
 
-    public abstract int Encrypt(int length);
+    public abstract int GetOutputSize(int length);
 
 
-    public abstract int Decrypt(int length);
+    public abstract int GetUpdateOutputSize(int length);
 
 
-    public abstract byte[] Encrypt(byte[] input, int offset, int length);
+    public abstract byte[] ProcessBytes(byte[] input, int offset, int length);
 
 
-    public abstract byte[] Decrypt(byte[] input, int offset, int length);
+    public abstract byte[] DoFinal(byte[] input, int offset, int length);
 
 
     protected BlockTransformBase()
@@ -32,15 +32,15 @@ internal abstract partial class BlockTransformBase : ICipher
     protected static readonly byte[] EmptyBytes = new byte[0];
 
 
-    public virtual byte[] Encrypt(byte[] input)
+    public virtual byte[] ProcessBytes(byte[] input)
     {
-        return this.Encrypt(input, 0, input.Length);
+        return this.ProcessBytes(input, 0, input.Length);
     }
 
 
-    public virtual int Encrypt(byte[] input, byte[] output, int outOffset)
+    public virtual int ProcessBytes(byte[] input, byte[] output, int outOffset)
     {
-        return this.Encrypt(input, 0, input.Length, output, outOffset);
+        return this.ProcessBytes(input, 0, input.Length, output, outOffset);
     }
 
 
@@ -49,9 +49,9 @@ internal abstract partial class BlockTransformBase : ICipher
     /// ProcessingException is thrown before any byte is copied; for example, 16 bytes at offset 8
     /// need output.Length of at least 24.
     /// </summary>
-    public virtual int Encrypt(byte[] input, int offset, int length, byte[] output, int outOffset)
+    public virtual int ProcessBytes(byte[] input, int offset, int length, byte[] output, int outOffset)
     {
-        byte[] array = this.Encrypt(input, offset, length);
+        byte[] array = this.ProcessBytes(input, offset, length);
         if (array == null)
         {
             return 0;
@@ -65,19 +65,19 @@ internal abstract partial class BlockTransformBase : ICipher
     }
 
 
-    public virtual byte[] Decrypt(byte[] input)
+    public virtual byte[] DoFinal(byte[] input)
     {
-        return this.Decrypt(input, 0, input.Length);
+        return this.DoFinal(input, 0, input.Length);
     }
 
 
     /// <summary>
-    /// Uses the same bounds rule for the parameterless Encrypt result and returns the count
+    /// Uses the same bounds rule for the parameterless DoFinal result and returns the count
     /// written.
     /// </summary>
-    public virtual int Encrypt(byte[] output, int outOffset)
+    public virtual int DoFinal(byte[] output, int outOffset)
     {
-        byte[] array = this.Encrypt();
+        byte[] array = this.DoFinal();
         if (outOffset + array.Length > output.Length)
         {
             throw new ProcessingException(StringTable.biy(276898039));
@@ -87,16 +87,16 @@ internal abstract partial class BlockTransformBase : ICipher
     }
 
 
-    public virtual int Decrypt(byte[] input, byte[] output, int outOffset)
+    public virtual int DoFinal(byte[] input, byte[] output, int outOffset)
     {
-        return this.Decrypt(input, 0, input.Length, output, outOffset);
+        return this.DoFinal(input, 0, input.Length, output, outOffset);
     }
 
 
-    public virtual int Decrypt(byte[] input, int offset, int length, byte[] output, int outOffset)
+    public virtual int DoFinal(byte[] input, int offset, int length, byte[] output, int outOffset)
     {
-        int num = this.Encrypt(input, offset, length, output, outOffset);
-        num += this.Encrypt(output, outOffset + num);
+        int num = this.ProcessBytes(input, offset, length, output, outOffset);
+        num += this.DoFinal(output, outOffset + num);
         return num;
     }
 }

@@ -22,14 +22,14 @@ internal sealed class BlockTransformStream : BufferedCipherStream
         : this(cipher, new PkcsPaddingStrategy())
     { }
 
-    public override void Configure(bool forEncryption, ChainableStream parameters)
+    public override void Init(bool forEncryption, ChainableStream parameters)
     {
         // The direction must be recorded before the final call runs, because that call branches on
         // it. The padding and the cipher are set up after it.
         this.forEncryption = forEncryption;
         Reset();
         padding.Init();
-        cipher.Configure(forEncryption, parameters);
+        cipher.Init(forEncryption, parameters);
     }
 
     /// <summary>
@@ -37,7 +37,7 @@ internal sealed class BlockTransformStream : BufferedCipherStream
     /// length 12 gives 16, an exact multiple, so encrypting returns 32. Length 16 gives 20, which
     /// rounds up to 32.
     /// </summary>
-    public override int Encrypt(int length)
+    public override int GetOutputSize(int length)
     {
         int total = length + bufferOffset;
         int leftOver = total % buffer.Length;
@@ -58,7 +58,7 @@ internal sealed class BlockTransformStream : BufferedCipherStream
     /// Size of the whole-block output the update call can emit. An exact multiple keeps one block
     /// back, so 32 yields 16. A remainder is dropped, so 20 yields 16.
     /// </summary>
-    public override int Decrypt(int length)
+    public override int GetUpdateOutputSize(int length)
     {
         int total = length + bufferOffset;
         int leftOver = total % buffer.Length;
@@ -70,7 +70,7 @@ internal sealed class BlockTransformStream : BufferedCipherStream
         return total - leftOver;
     }
 
-    public override int Encrypt(byte[] input, int inOff, int length, byte[] output, int outOff)
+    public override int ProcessBytes(byte[] input, int inOff, int length, byte[] output, int outOff)
     {
         if (length < 0)
         {
@@ -78,7 +78,7 @@ internal sealed class BlockTransformStream : BufferedCipherStream
         }
 
         int blockSize = cipher.GetBlockSize();
-        int outLength = Decrypt(length);
+        int outLength = GetUpdateOutputSize(length);
         // The space check uses the update size rather than the padded size, since no padding is
         // written here.
         if (outLength > 0 && outOff + outLength > output.Length)
@@ -112,7 +112,7 @@ internal sealed class BlockTransformStream : BufferedCipherStream
         return resultLength;
     }
 
-    public override int Encrypt(byte[] output, int outOff)
+    public override int DoFinal(byte[] output, int outOff)
     {
         int blockSize = cipher.GetBlockSize();
         int resultLength = 0;

@@ -27,10 +27,10 @@ internal class BufferedCipherStream : BlockTransformBase {
         }
     }
 
-    public override void Configure(bool forEncryption, ChainableStream parameters) {
+    public override void Init(bool forEncryption, ChainableStream parameters) {
         this.forEncryption = forEncryption;
         Reset();
-        cipher.Configure(forEncryption, parameters);
+        cipher.Init(forEncryption, parameters);
     }
 
     public override int GetBlockSize() {
@@ -41,7 +41,7 @@ internal class BufferedCipherStream : BlockTransformBase {
     /// Output size for an update: buffered bytes plus new bytes, rounded down to whole blocks. With
     /// a 16-byte block, 5 buffered and 30 new give 35, so 32.
     /// </summary>
-    public override int Decrypt(int length) {
+    public override int GetUpdateOutputSize(int length) {
         int total = length + bufferOffset;
         int leftOver = total % buffer.Length;
         return total - leftOver;
@@ -50,7 +50,7 @@ internal class BufferedCipherStream : BlockTransformBase {
     /// <summary>
     /// Size bound for a final step: everything buffered plus the new input, not rounded.
     /// </summary>
-    public override int Encrypt(int length) {
+    public override int GetOutputSize(int length) {
         return length + bufferOffset;
     }
 
@@ -58,16 +58,16 @@ internal class BufferedCipherStream : BlockTransformBase {
     /// Returns null for empty input, and also when less than a block has been collected, because
     /// nothing can be emitted yet.
     /// </summary>
-    public override byte[] Encrypt(byte[] input, int inOff, int length) {
+    public override byte[] ProcessBytes(byte[] input, int inOff, int length) {
         if (input == null) {
             throw new System.ArgumentNullException(StringTable.Get(276897922));
         }
         if (length < 1) {
             return null;
         }
-        int outLength = Decrypt(length);
+        int outLength = GetUpdateOutputSize(length);
         byte[] output = outLength > 0 ? new byte[outLength] : null;
-        int written = Encrypt(input, inOff, length, output, 0);
+        int written = ProcessBytes(input, inOff, length, output, 0);
         if (outLength > 0 && written < outLength) {
             byte[] trimmed = new byte[written];
             System.Array.Copy(output, 0, trimmed, 0, written);
@@ -76,7 +76,7 @@ internal class BufferedCipherStream : BlockTransformBase {
         return output;
     }
 
-    public override int Encrypt(byte[] input, int inOff, int length, byte[] output, int outOff) {
+    public override int ProcessBytes(byte[] input, int inOff, int length, byte[] output, int outOff) {
         // A negative length throws. A zero length returns 0 and leaves the buffer untouched.
         if (length < 1) {
             if (length < 0) {
@@ -85,7 +85,7 @@ internal class BufferedCipherStream : BlockTransformBase {
             return 0;
         }
         int blockSize = GetBlockSize();
-        int outLength = Decrypt(length);
+        int outLength = GetUpdateOutputSize(length);
         if (outLength > 0 && outOff + outLength > output.Length) {
             throw new ProcessingException(StringTable.Get(276898039));
         }
@@ -121,10 +121,10 @@ internal class BufferedCipherStream : BlockTransformBase {
     public override byte[] DoFinal() {
         byte[] output = BlockTransformBase.EmptyBytes;
         // With no new input this is the buffered byte count. Reset runs on both paths.
-        int length = Encrypt(0);
+        int length = GetOutputSize(0);
         if (length > 0) {
             output = new byte[length];
-            int written = Encrypt(output, 0);
+            int written = DoFinal(output, 0);
             if (written < output.Length) {
                 byte[] trimmed = new byte[written];
                 System.Array.Copy(output, 0, trimmed, 0, written);
@@ -140,16 +140,16 @@ internal class BufferedCipherStream : BlockTransformBase {
     /// Runs the update and the final flush in one call. The output is sized for all the bytes, then
     /// trimmed to what was actually written.
     /// </summary>
-    public override byte[] Decrypt(byte[] input, int inOff, int length) {
+    public override byte[] DoFinal(byte[] input, int inOff, int length) {
         if (input == null) {
             throw new System.ArgumentNullException(StringTable.Get(276899671));
         }
-        int outLength = Encrypt(length);
+        int outLength = GetOutputSize(length);
         byte[] output = BlockTransformBase.EmptyBytes;
         if (outLength > 0) {
             output = new byte[outLength];
-            int written = length > 0 ? Encrypt(input, inOff, length, output, 0) : 0;
-            written += Encrypt(output, written);
+            int written = length > 0 ? ProcessBytes(input, inOff, length, output, 0) : 0;
+            written += DoFinal(output, written);
             if (written < output.Length) {
                 byte[] trimmed = new byte[written];
                 System.Array.Copy(output, 0, trimmed, 0, written);
@@ -166,7 +166,7 @@ internal class BufferedCipherStream : BlockTransformBase {
     /// whole buffer is transformed in place and only bufferOffset bytes are copied out. The finally
     /// clause resets state even when an exception is thrown.
     /// </summary>
-    public override int Encrypt(byte[] output, int outOff) {
+    public override int DoFinal(byte[] output, int outOff) {
         try {
             if (bufferOffset != 0) {
                 if (!cipher.IsPartialBlockOkay) {

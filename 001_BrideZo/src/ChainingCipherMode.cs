@@ -28,7 +28,7 @@ internal sealed class ChainingCipherMode : IBlockCipher {
     /// unwrapped before the inner parameters reach the cipher. Without one, the previously stored
     /// vector stays in use, which is all zeros at first.
     /// </summary>
-    public void Configure(bool forEncryption, ChainableStream parameters) {
+    public void Init(bool forEncryption, ChainableStream parameters) {
         this.forEncryption = forEncryption;
         if (parameters is ByteSegment) {
             ByteSegment segment = (ByteSegment)parameters;
@@ -42,7 +42,7 @@ internal sealed class ChainingCipherMode : IBlockCipher {
         // Reset copies the initial vector into the chain, so it must run after the vector is
         // stored.
         this.Reset();
-        this.cipher.Configure(this.forEncryption, parameters);
+        this.cipher.Init(this.forEncryption, parameters);
     }
 
     public string AlgorithmName {

@@ -225,7 +225,7 @@ internal sealed class SymmetricCipher2 : IDisposable
             cipherStream = new BufferedCipherStream(blockCipher);
         }
         ByteSegment parameters = new ByteSegment(new KeyParameter(this.GetKey()), this.GetIv());
-        cipherStream.Configure(encrypt, parameters);
+        cipherStream.Init(encrypt, parameters);
         return new CryptoStreamAdapter(cipherStream);
     }
 
