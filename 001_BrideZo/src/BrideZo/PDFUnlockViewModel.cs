@@ -211,7 +211,8 @@ namespace BrideZo
 
                     // The pattern applies to the file-name part only, inside the directory part of
                     // the same path.
-                    string[] fileNames = System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(this.selectedFile)) ? System.IO.Directory.GetFiles(System.IO.Path.GetDirectoryName(this.selectedFile), System.IO.Path.GetFileName(this.selectedFile)) : new string[0];
+                    string folder = System.IO.Path.GetDirectoryName(this.selectedFile);
+                    string[] fileNames = System.IO.Directory.Exists(folder) ? System.IO.Directory.GetFiles(folder, System.IO.Path.GetFileName(this.selectedFile)) : new string[0];
                     foreach (var fileName in fileNames)
                     {
                         // Every matched file is unlocked with the same owner password, and output
