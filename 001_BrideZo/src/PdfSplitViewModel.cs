@@ -172,7 +172,7 @@ internal sealed partial class PdfSplitViewModel : INotifyPropertyChanged, IDataE
             }
             _selectedFile = value;
             // The page count is read with the password current at selection time. Changing the
-            // password later does not refresh it.
+            // password later reads it again.
             _maxPageCount = PdfProcessor.GetMaxPageCount(value, password);
             RaisePropertyChanged(StringTable.Get(276894033));
         }
@@ -208,6 +208,7 @@ internal sealed partial class PdfSplitViewModel : INotifyPropertyChanged, IDataE
                 return;
             }
             _password = value;
+            _maxPageCount = PdfProcessor.GetMaxPageCount(selectedFile, value);
             RaisePropertyChanged(StringTable.Get(276903132));
         }
     }

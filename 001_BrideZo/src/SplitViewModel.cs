@@ -354,6 +354,7 @@ sealed class SplitViewModel : INotifyPropertyChanged, IDataErrorInfo {
                 return;
             }
             _pdfPassword = value;
+            numberOfPagesInFileToSplit = PdfProcessor.GetMaxPageCount(fileToSplit, value);
             RaisePropertyChanged(nameof(pdfPassword));
         }
     }
@@ -385,8 +386,8 @@ sealed class SplitViewModel : INotifyPropertyChanged, IDataErrorInfo {
             }
 
             _fileToSplit = value;
-            // The page count is read using whatever pdfPassword holds at this moment, so a
-            // password entered later doesn't trigger a recount.
+            // The page count is read using whatever pdfPassword holds at this moment; a
+            // password entered later reads it again.
             numberOfPagesInFileToSplit = PdfProcessor.GetMaxPageCount(value, pdfPassword);
             RaisePropertyChanged(nameof(fileToSplit));
         }

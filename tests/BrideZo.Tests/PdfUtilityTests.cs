@@ -74,6 +74,10 @@ namespace BrideZo.Tests
                 Assert.Contains("Hello BrideZo", word.MainDocumentPart.Document.Body.InnerText);
             using (var jpg = SKBitmap.Decode(Convert("convertPDFToJpg")))
                 Assert.Contains(jpg.Pixels, pixel => pixel.Red < 100);
+            Assert.Equal(0x89, File.ReadAllBytes(Convert("convertPDFToPng"))[0]);
+            var zip = (string)typeof(PDFConverter).GetMethod("convertPDFToEpub", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(converter, new object[] { pdf, folder, "", true });
+            using (var archive = Ionic.Zip.ZipFile.Read(zip))
+                Assert.Equal(new[] { "sample.epub" }, archive.EntryFileNames);
         }
 
         /// <summary>
@@ -138,6 +142,16 @@ namespace BrideZo.Tests
             Assert.False(Valid());
             Set("deleteBlankPages", true);
             Assert.True(Valid());
+
+            // A page count read before the password is given is read again with it.
+            var locked = Path.Combine(folder, "locked.pdf");
+            using (var output = File.Create(locked))
+                iTextSharp.text.pdf.PdfEncryptor.Encrypt(new iTextSharp.text.pdf.PdfReader(TestFiles.WritePdf(folder)), output, true, "open", "owner", 0);
+            Set("deleteBlankPages", false);
+            Set("selectedFile", locked);
+            Set("password", "open");
+            Set("pageRanges", "2");
+            Assert.False(Valid());
         }
     }
 }

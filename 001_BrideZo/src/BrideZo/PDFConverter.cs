@@ -218,16 +218,18 @@ namespace BrideZo
         private string convertPDFToText(string file, string outputFolder, string password = "")
         {
             var result = Path.Combine(outputFolder, Path.GetFileNameWithoutExtension(file) + ".txt");
-            var document = new Document(file, password);
-            var textAbsorber = new TextAbsorber();
-            // Flattening merges form fields into page content so their values appear in the
-            // extracted text.
-            document.Flatten();
-            document.Pages.Accept(textAbsorber);
+            using (var document = new Document(file, password))
+            {
+                var textAbsorber = new TextAbsorber();
+                // Flattening merges form fields into page content so their values appear in the
+                // extracted text.
+                document.Flatten();
+                document.Pages.Accept(textAbsorber);
 
-            var extractedText = textAbsorber.Text;
-            var lines = extractedText.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
-            File.WriteAllText(result, textAbsorber.Text);
+                var extractedText = textAbsorber.Text;
+                var lines = extractedText.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+                File.WriteAllText(result, textAbsorber.Text);
+            }
 
             return result;
         }
@@ -384,7 +386,7 @@ namespace BrideZo
                     outputFiles.Add(outputFileName);
                 }
 
-                var joinedImage = Utility.CombineImages(outputFiles);
+                var joinedImage = Utility.CombineImages(outputFiles, System.Drawing.Imaging.ImageFormat.Png);
 
 
                 var resultPath = Path.Combine(outputFolder, Path.GetFileNameWithoutExtension(file) + ".png");
@@ -418,7 +420,7 @@ namespace BrideZo
                 Directory.CreateDirectory(userFolder);
                 var epubFileName = Path.Combine(userFolder,
                     Path.GetFileNameWithoutExtension(file) + ".zip");
-                Utility.zipDirectory(outputFolder, epubFileName);
+                Utility.zipFiles(new List<string> { result }, epubFileName);
                 return epubFileName;
             }
 

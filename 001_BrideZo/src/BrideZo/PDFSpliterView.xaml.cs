@@ -354,6 +354,7 @@ namespace BrideZo
             {
                 if (_pdfPassword == value) return;
                 _pdfPassword = value;
+                _totalPages = PDFUtility.getTotalPagesFromPDF(fileToSplit, value);
                 OnPropertyChanged("pdfPassword");
             }
         }
@@ -379,7 +380,7 @@ namespace BrideZo
                 _fileToSplit = value;
 
                 // The count is read with whatever pdfPassword holds at this moment. Changing the
-                // password later does not re-read it; only a new path does.
+                // password later reads it again.
                 _totalPages = PDFUtility.getTotalPagesFromPDF(value, this.pdfPassword);
 
                 OnPropertyChanged("fileToSplit");

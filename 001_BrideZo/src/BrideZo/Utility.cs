@@ -217,12 +217,12 @@ namespace BrideZo
         }
 
         /// <summary>
-        /// Combines all images from this array into one long strip jpeg image.
+        /// Combines all images from this array into one long strip image, JPEG unless another format is given.
         /// </summary>
-        /// <returns>Returns the path to the combined jpeg image in the temp folder</returns>
-        public static string CombineImages(List<string> files)
+        /// <returns>Returns the path to the combined image in the temp folder</returns>
+        public static string CombineImages(List<string> files, ImageFormat format = null)
         {
-            // Stacks the images top to bottom in list order into a new JPEG with a random name in
+            // Stacks the images top to bottom in list order into a new image with a random name in
             // TEMP. The canvas takes the width of the last image read. For example, heights 100
             // and 200 give a 300-pixel-high canvas, with the second image drawn at y = 100.
             string output = System.IO.Path.Combine(Environment.GetEnvironmentVariable("TEMP"), $"{Guid.NewGuid().ToString()}.jpg");
@@ -273,7 +273,7 @@ namespace BrideZo
                 tempImage.Dispose();//need to dispose here
             }
             g.Dispose();
-            bitmap.Save(output, ImageFormat.Jpeg);
+            bitmap.Save(output, format ?? ImageFormat.Jpeg);
             bitmap.Dispose();
 
             return output;

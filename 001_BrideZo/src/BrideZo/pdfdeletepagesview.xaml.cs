@@ -185,7 +185,7 @@ namespace BrideZo
                 if (_selectedFile == value) return;
                 _selectedFile = value;
                 // Reads the page count using the password held at this moment. The password setter
-                // does not repeat this read.
+                // reads it again with the new password.
                 _totalPages = PDFUtility.getTotalPagesFromPDF(value, password);
                 OnPropertyChanged("selectedFile");
             }
@@ -209,6 +209,7 @@ namespace BrideZo
             {
                 if (_password == value) return;
                 _password = value;
+                _totalPages = PDFUtility.getTotalPagesFromPDF(selectedFile, value);
                 OnPropertyChanged("password");
             }
         }
