@@ -79,6 +79,9 @@ namespace BrideZo
             identifier = pl.Identifier;
             isExistingFile = true;
 
+            CountryChipsPanel.Items.Clear();
+            DomainChipsPanel.Items.Clear();
+            EmailChipsPanel.Items.Clear();
             ExtendedDRMProps extendedProp = pl.ExtendedProp;
 
             if (extendedProp != null)
@@ -212,6 +215,7 @@ namespace BrideZo
             else
             {
                 PdfPathBox.Text = theFile;
+                isExistingFile = false;
             }
         }
 
@@ -685,8 +689,8 @@ namespace BrideZo
                 string filtName = Path.GetFileName(PdfPathBox.Text);
                 threadParameters.MaxDevices = 1;
                 int.TryParse(MaxDevicesBox.Text, out threadParameters.MaxDevices);
-                threadParameters.UseFirstTransform = ReadOnlyRadio.IsChecked.GetValueOrDefault();
-                threadParameters.UseSecondTransform = FullAccessRadio.IsChecked.GetValueOrDefault();
+                threadParameters.UseFirstTransform = EmbedHtmlCheck.IsChecked.GetValueOrDefault() && ReadOnlyRadio.IsChecked.GetValueOrDefault();
+                threadParameters.UseSecondTransform = EmbedHtmlCheck.IsChecked.GetValueOrDefault() && FullAccessRadio.IsChecked.GetValueOrDefault();
                 threadParameters.WebAccess = WebAccessCheck.IsChecked.GetValueOrDefault();
                 threadParameters.Log.Write("Variable All set", true);
                 //Start the processing
@@ -828,7 +832,7 @@ namespace BrideZo
                     ExpireOnDate = ExpireOnDateRadio.IsChecked.GetValueOrDefault(),
                     ExpireAfterXdays = ExpireAfterDaysRadio.IsChecked.GetValueOrDefault(),
                     ExpiryDate = dateDummy1.ToString("yyyy-MM-dd"),
-                    ExpiryTime = dateDummy2.ToString("hh:mm:ss"),
+                    ExpiryTime = dateDummy2.ToString("HH:mm:ss"),
                     ExpiryMessage = ExpiryMessageBox.Text,
                     Xdays = expireAfterdays,
                     LockPDFToCountries = GeoLockCheck.IsChecked.GetValueOrDefault(),
@@ -881,7 +885,7 @@ namespace BrideZo
                     ExpireOnDateRadio.IsChecked = settings.ExpireOnDate;
                     ExpireAfterDaysRadio.IsChecked = settings.ExpireAfterXdays;
                     ExpiryDatePicker.SelectedDate = DateTime.ParseExact(settings.ExpiryDate, "yyyy-MM-dd", invariantCulture);
-                    ExpiryTimePicker.SelectedTime = DateTime.ParseExact(settings.ExpiryTime, "hh:mm:ss", invariantCulture);
+                    ExpiryTimePicker.SelectedTime = DateTime.ParseExact(settings.ExpiryTime, "HH:mm:ss", invariantCulture);
                     ExpiryMessageBox.Text = settings.ExpiryMessage;
                     ExpireDaysBox.Text = string.Format("{0}", settings.Xdays);
                     GeoLockCheck.IsChecked = settings.LockPDFToCountries;
@@ -1051,7 +1055,7 @@ namespace BrideZo
                 }
                 else
                 {
-                    throw new Exception(tuple.Item2);
+                    MessageBox.Show(tuple.Item2, StringResources.Get(276904255), MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
             ActivateButton.IsEnabled = true;
