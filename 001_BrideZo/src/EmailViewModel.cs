@@ -353,12 +353,12 @@ public sealed partial class EmailViewModel : INotifyPropertyChanged, IDataErrorI
 				prompt.ShowMessage();
 			}
 		}
-		catch (Exception)
+		catch (Exception ex)
 		{
 			this.isProcessing = false;
-			// Rethrown from an async void method, so the exception surfaces on the UI thread's
-			// context.
-			throw;
+			InputPromptWindow prompt = new InputPromptWindow();
+			prompt.SetInputText(ex.Message);
+			prompt.ShowMessage();
 		}
 	}
 

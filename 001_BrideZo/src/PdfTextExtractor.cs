@@ -174,9 +174,8 @@ public sealed partial class PdfTextExtractor
 				break;
 			}
 		}
-		// Empty text after trimming throws at text[0].
 		text = text.Trim();
-		if (!char.IsUpper(text[0]))
+		if (text.Length > 0 && !char.IsUpper(text[0]))
 		{
 			string trimmed = text;
 			// The index + 1 removal drops one character at the match, so it covers a one-character

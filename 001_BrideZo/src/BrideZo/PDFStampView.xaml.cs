@@ -55,7 +55,7 @@ namespace BrideZo
 				this._font = fontDialog.Font;
 				this._fontColor = fontDialog.Color;
 				WatermarkStampFrontDetails txtstampFrontDetails = new WatermarkStampFrontDetails();
-				txtstampFrontDetails.fontName = fontDialog.Font.ToString();
+				txtstampFrontDetails.fontName = fontDialog.Font.FontFamily.Name;
 				txtstampFrontDetails.fontSize = fontDialog.Font.Size;
 				txtstampFrontDetails.fontColor = new SolidBrush(fontDialog.Color);
 

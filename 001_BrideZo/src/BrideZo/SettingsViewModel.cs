@@ -87,9 +87,8 @@ namespace BrideZo
             }
             set
             {
-                // This guard ends the recursion: OnPropertyChanged sets showSnackbar to true,
-                // which raises OnPropertyChanged once more and then stops here because the value
-                // is unchanged.
+                // A change to showSnackbar itself does not raise the banner again in
+                // OnPropertyChanged, so hiding it stays hidden.
                 if (value == this._showSnackbar) return;
                 this._showSnackbar = value;
                 this.OnPropertyChanged("showSnackbar");
@@ -152,8 +151,8 @@ namespace BrideZo
 
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
         /// <summary>
-        /// Every change notification also persists the settings and raises the confirmation banner,
-        /// but only while something is subscribed. Without a subscriber nothing is saved here and
+        /// Every change notification also persists the settings and raises the confirmation banner
+        /// (except the banner's own change), but only while something is subscribed. Without a subscriber nothing is saved here and
         /// no banner appears.
         /// </summary>
         protected void OnPropertyChanged(string propertyName)
@@ -164,7 +163,8 @@ namespace BrideZo
                 // already persisted.
                 BrideZo.Properties.Settings.Default.Save();
                 this.PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
-                this.showSnackbar = true;
+                if (propertyName != "showSnackbar")
+                    this.showSnackbar = true;
             }
         }
         public ICommand hideButtonClicked

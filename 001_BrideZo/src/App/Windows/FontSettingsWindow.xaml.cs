@@ -58,7 +58,7 @@ namespace App.Windows
                 selectedFont = fontDialog.Font;
                 selectedColor = fontDialog.Color;
                 FontDetails waterMarkFontInfoStore = new FontDetails();
-                waterMarkFontInfoStore.fontFamilyName1 = fontDialog.Font.ToString();
+                waterMarkFontInfoStore.fontFamilyName1 = fontDialog.Font.FontFamily.Name;
                 waterMarkFontInfoStore.fontSize = fontDialog.Font.Size;
                 waterMarkFontInfoStore.fontColor = new SolidBrush(fontDialog.Color);
                 if (fontDialog.Font.Italic)
