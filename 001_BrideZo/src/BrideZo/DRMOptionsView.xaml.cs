@@ -122,7 +122,6 @@ namespace BrideZo
                 if (extendedProp.IsEmailLocked)
                 {
                     EmailLockCheck.IsChecked = true;
-                    EmailChipsPanel.Items.Clear();
                     foreach (var _domain in extendedProp.AllowedEmails)
                     {
 
